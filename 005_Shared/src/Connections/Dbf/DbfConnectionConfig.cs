@@ -1,0 +1,6 @@
+namespace Shared.Connections.Dbf
+{
+    public class DbfConnectionConfig : BaseFileConnectionConfig
+    {
+    }
+}

@@ -1,0 +1,90 @@
+using Shared.DataStructures;
+using Shared.Enums;
+using System.Collections.Generic;
+using Shared.DataStructures.ExportQuery;
+
+namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
+{
+    /// <summary>
+    /// Describes RACHUNEK_FIRMY and copies company bank accounts from the source database,
+    /// remapping the company and bank references.
+    /// </summary>
+    public class RachunekFirmy
+    {
+        public static TableData CreateTableData(int position, List<string> requiredTables)
+        {
+            // The ID_RACHUNKU definition uses the same flag pattern as FORMA_PLATNOSCI.ID_FORMY.
+            // The export query does not select this column, so the target supplies it.
+            TableData tableData = new TableData("RACHUNEK_FIRMY", "FIRMA", "Kontrahent")
+            {
+                StructureColumns = {
+                    { "ID_RACHUNKU", new ColumnType(ColumnDataType.NUMERIC,null,18,0,false,true,true) },
+                    { "ID_FIRMY", new ColumnType(ColumnDataType.NUMERIC,null,18,0,true) },
+                    { "ID_BANKU", new ColumnType(ColumnDataType.NUMERIC,null,18,0,true) },
+
+                }
+            };
+            tableData.StructureColumns.Add("SYM_WALUTY", new ColumnType(ColumnDataType.VARCHAR, 3, null, null,true));
+            tableData.StructureColumns.Add("NUMER_RACHUNKU", new ColumnType(ColumnDataType.VARCHAR, 100, null, null));
+            tableData.StructureColumns.Add("LK", new ColumnType(ColumnDataType.VARCHAR, 2, null, null, true));
+            tableData.StructureColumns.Add("AKTYWNY", new ColumnType(ColumnDataType.SHORT, null, null, null, true));
+            tableData.StructureColumns.Add("KOD_RACHUNKU", new ColumnType(ColumnDataType.SMALLINT, null, null, null, true));
+            tableData.StructureColumns.Add("NAZWA", new ColumnType(ColumnDataType.VARCHAR, 50, null, null, true));
+            tableData.StructureColumns.Add("KONTO_FK", new ColumnType(ColumnDataType.VARCHAR, 70, null, null, true));
+            tableData.StructureColumns.Add("PP_RACHUNEK_VAT", new ColumnType(ColumnDataType.SHORT, null, null, null,true,false,false, "0"));
+            tableData.StructureColumns.Add("RAP_WALUTOWE", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "0"));
+            tableData.StructureColumns.Add("DOMYSLNY_WAL", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "0"));
+            tableData.StructureColumns.Add("SYM_KRAJU", new ColumnType(ColumnDataType.VARCHAR, 3, null, null, true, false, false, "'PL'"));
+            tableData.StructureColumns.Add("NRB", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0"));
+            tableData.StructureColumns.Add("RODZAJ_RACHUNKU", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0"));
+            // newid() and the date-function default take effect only for inserts that omit these
+            // columns. The export query selects both columns, so copied rows keep their source
+            // values.
+            tableData.StructureColumns.Add("GUID_RODO_RACHUNEK_FIRMY", new ColumnType(ColumnDataType.UNIQUEIDENTIFIER, null, null, null, false, false, false, "newid()"));
+            // Stores yesterday's date converted by the target's
+            // WAPROERP_Func_DateTimeToClarionDate function. That function must exist in the target
+            // database.
+            tableData.StructureColumns.Add("RODO_DATA", new ColumnType(ColumnDataType.SMALLINT, null, null, null, false, false, false, "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))"));
+            tableData.StructureColumns.Add("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.SHORT, null, null, null, false, false, false, "0"));
+
+            // A company cannot hold the same account number twice. Copying accounts that already
+            // exist in the target collides on this pair.
+            tableData.UniqueConstraints.Add(new List<string> { "ID_FIRMY", "NUMER_RACHUNKU" });
+
+            tableData.ApplyPositionAndRequiredTables(position, requiredTables);
+
+            // Unlike KASY_FIRMY, no pre-export query or accessor is set. The query therefore has
+            // no parameter, and ids are not offset.
+            ExportQueryBatch exportQueryBatch = new ExportQueryBatch();
+            // The LEFT JOIN keeps accounts with no matching bank. COALESCE then stores 0 as
+            // ID_BANKU. ID_BANKU is filled from BANKI.NUMER_BANKU, not from the source bank id.
+            // The inner JOIN on FIRMA drops accounts whose company is missing, and idExport
+            // supplies the target company id.
+            exportQueryBatch.SqlExport.Query = @"SELECT
+                FIRMA.idExport AS ID_FIRMY,
+                COALESCE(CAST(BANKI.NUMER_BANKU AS NUMERIC(18,0)),0) AS ID_BANKU,
+                RACHUNEK_FIRMY.SYM_WALUTY,
+                RACHUNEK_FIRMY.NUMER_RACHUNKU,
+                RACHUNEK_FIRMY.LK,
+                RACHUNEK_FIRMY.AKTYWNY,
+                RACHUNEK_FIRMY.KOD_RACHUNKU,
+                RACHUNEK_FIRMY.NAZWA,
+                RACHUNEK_FIRMY.KONTO_FK,
+                RACHUNEK_FIRMY.PP_RACHUNEK_VAT,
+                RACHUNEK_FIRMY.RAP_WALUTOWE,
+                RACHUNEK_FIRMY.DOMYSLNY_WAL,
+                RACHUNEK_FIRMY.SYM_KRAJU,
+                RACHUNEK_FIRMY.NRB,
+                RACHUNEK_FIRMY.RODZAJ_RACHUNKU,
+                RACHUNEK_FIRMY.GUID_RODO_RACHUNEK_FIRMY,
+                RACHUNEK_FIRMY.RODO_DATA,
+                RACHUNEK_FIRMY.RODO_ZANONIMIZOWANY
+            FROM RACHUNEK_FIRMY
+            JOIN FIRMA ON RACHUNEK_FIRMY.ID_FIRMY = FIRMA.ID_FIRMY
+            LEFT JOIN BANKI ON RACHUNEK_FIRMY.ID_BANKU = BANKI.ID_BANKU";
+            tableData.ExportQueryBatch = exportQueryBatch;
+
+            return tableData;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using Shared.DataStructures;
+using Shared.DataStructures.ExportQuery;
+using Shared.Enums;
+
+namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.CenaKategorii;
+
+/// <summary>
+/// Modeluje tabelę CENA_KATEGORII
+/// </summary>
+public class CenaKategoriiTableData
+{
+    /// <summary>
+    /// Tworzy definicję tabeli dla CENA_KATEGORII na podstawie pozycji w hierarchii
+    /// oraz wymaganych tabel.
+    /// </summary>
+    /// <param name="requiredTables">Lista nazw tabel, które muszą być zsynchronizowane przed eksportem CENA_KATEGORII</param>
+    /// <returns>Obiekt TableData zawierający definicję tabeli CENA_KATEGORII</returns>
+    public static TableData CreateTableData(int position, List<string> requiredTables)
+    {
+        // A category without an export ID keeps its source ID_KATEGORII through IFNULL. A price
+        // row without a matching CENA is dropped by the inner join.
+        const string query = @"SELECT
+                    IFNULL(KATEGORIA_ARTYKULU.idExport, CENA_KATEGORII.ID_KATEGORII) AS ID_KATEGORII,
+                    CENA.idExport AS ID_CENY,
+                    CENA_KATEGORII.DOMYSLNY_NARZUT AS DOMYSLNY_NARZUT,
+                    CENA_KATEGORII.AKT_CEN_PRZY_DOSTAWIE AS AKT_CEN_PRZY_DOSTAWIE
+                FROM CENA_KATEGORII
+                LEFT JOIN KATEGORIA_ARTYKULU ON CENA_KATEGORII.ID_KATEGORII = KATEGORIA_ARTYKULU.ID_KATEGORII
+                JOIN CENA ON CENA.ID_CENY = CENA_KATEGORII.ID_CENY";
+        
+        // The primary key is the pair ID_KATEGORII and ID_CENY. The unique rule repeats that pair,
+        // so each category may hold each price at most once.
+        var cenaKategoriiTableData = new TableData("CENA_KATEGORII", "Cena", "Magazyn")
+        {
+            StructureColumns =
+            {
+                { "ID_KATEGORII", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true) },
+                { "ID_CENY", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true)  },
+                { "DOMYSLNY_NARZUT", new ColumnType(ColumnDataType.Decimal, precision: 8, scale: 2, isNullable: true) },
+                { "AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.Bool, isNullable: true, defaultValue: "1") }
+            },
+            UniqueConstraints =
+            {
+               new List<string> { "ID_KATEGORII", "ID_CENY" }
+            }
+        };
+
+        // Position and prerequisite tables must be applied so that CENA is exported before this
+        // table. Otherwise ID_CENY would point to price IDs that do not exist yet.
+        cenaKategoriiTableData.ApplyPositionAndRequiredTables(position, requiredTables);
+        cenaKategoriiTableData.ExportQueryBatch = new ExportQueryBatch
+        {
+            SqlExport = new ExportQueryCommand(ExportQuerySource.Sql, query)
+        };
+        
+        return cenaKategoriiTableData;
+    }
+}
