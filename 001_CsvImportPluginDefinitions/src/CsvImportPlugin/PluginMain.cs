@@ -69,14 +69,14 @@ public class PluginMain : FileImportPluginBase
 
     public override string Name => "Import z plików CSV";
     /// <summary>
-    /// With ConnectionType.None the plugin reads only the CSV files and opens no external source.
+    /// With ConnectionType.FileCsv the plugin reads only the CSV files and opens no external source.
     /// </summary>
-    public override ConnectionType ConnectionType => ConnectionType.None;
+    public override ConnectionType ConnectionType => ConnectionType.FileCsv;
 
     /// <summary>
     /// No parameters are offered, whatever the connection config passed in.
     /// </summary>
-    public IList<ParameterDefinition> BuildParameterDefinitions(IConnectionConfig connectionConfig)
+    public override IList<ParameterDefinition> BuildParameterDefinitions(IConnectionConfig connectionConfig)
     {
         return new List<ParameterDefinition>();
     }
@@ -85,7 +85,7 @@ public class PluginMain : FileImportPluginBase
     /// Returns an empty list, so no cleanup queries run after export unless a subclass overrides
     /// this.
     /// </summary>
-    public virtual List<ExportQueryCommand> BuildPostExportCleanupQueries(PluginExecutionContext context)
+    public override List<ExportQueryCommand> BuildPostExportCleanupQueries(PluginExecutionContext context)
     {
         return [];
     }

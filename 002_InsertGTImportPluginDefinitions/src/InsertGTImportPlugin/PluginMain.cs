@@ -1,6 +1,7 @@
 using InsertGTImportPlugin.Definitions.Dokument.Zamowienie;
 using InsertGTImportPlugin.Definitions.Kontrahent;
 using InsertGTImportPlugin.Definitions.Kontrahent.Bank;
+using InsertGTImportPlugin.Definitions.Kontrahent.Cennik;
 using InsertGTImportPlugin.Definitions.Kontrahent.Firma;
 using InsertGTImportPlugin.Definitions.Kontrahent.Firma.Pracownik;
 using InsertGTImportPlugin.Definitions.Kontrahent.Urzedy;
@@ -17,7 +18,6 @@ using Shared.DataStructures;
 using Shared.PluginCore;
 using Shared.PluginCore.Helpers;
 using Shared.PluginCore.TableDefinition;
-using Shared.PluginCore.Template;
 using Shared.Parameters;
 
 namespace InsertGTImportPlugin
@@ -39,6 +39,7 @@ namespace InsertGTImportPlugin
             new InterFirmaPozycja(),
             new DefinicjaNumeracji(),
             new AdresyFirmy(),
+            new FormaPlatnosci(),
             new KasyFirmy(),
             new RachunekFirmy(),
             new Pracownik(),
@@ -64,6 +65,8 @@ namespace InsertGTImportPlugin
             new KategoriaArtykulu(),
             new KategoriaArtykuluTree(),
             new Magazyn(),
+            new CennikIndywidualny(),
+            new CennikKontrahenta(),
             new KlasyfikacjaKontrahenta(),
             new Rozrachunek(),
             new ArtykulOpis(),
@@ -238,12 +241,12 @@ namespace InsertGTImportPlugin
                 }
             }
 
-            // This first command runs against the target database and yields the ID_FIRMY that the
+            // This first command reads the staging file and yields the ID_FIRMY that the
             // later commands bind as @0 through the "[0]['ID_FIRMY']" path. It has to stay at
             // index 0.
             commands.Add(new ExportQueryCommand
             (
-                ExportQuerySource.Database,
+                ExportQuerySource.SQLite,
                 $"SELECT idExport AS ID_FIRMY FROM FIRMA WHERE ID_FIRMY = {id_firmy}; "
             ));
 
@@ -251,7 +254,7 @@ namespace InsertGTImportPlugin
             // ID_FIRMY here. POLE9 and POLE10 are set to an empty string, not NULL.
             commands.Add(new ExportQueryCommand
             (
-                ExportQuerySource.None,
+                ExportQuerySource.MsSQL,
                 "UPDATE ARTYKUL SET ARTYKUL.POLE10 = '', ARTYKUL.POLE9 = '' FROM ARTYKUL JOIN MAGAZYN ON ARTYKUL.ID_MAGAZYNU = MAGAZYN.ID_MAGAZYNU WHERE MAGAZYN.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']")
             );
@@ -259,7 +262,7 @@ namespace InsertGTImportPlugin
             // Contractors carry ID_FIRMY directly, so no join is needed. Only POLE10 is cleared.
             commands.Add(new ExportQueryCommand
             (
-                ExportQuerySource.None,
+                ExportQuerySource.MsSQL,
                 "UPDATE KONTRAHENT SET KONTRAHENT.POLE10 = '' FROM KONTRAHENT WHERE KONTRAHENT.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']")
             );
@@ -267,7 +270,7 @@ namespace InsertGTImportPlugin
             // Only POLE10 is cleared on orders, scoped to the same company id.
             commands.Add(new ExportQueryCommand
             (
-                ExportQuerySource.None,
+                ExportQuerySource.MsSQL,
                 "UPDATE ZAMOWIENIE SET ZAMOWIENIE.POLE10 = '' FROM ZAMOWIENIE WHERE ZAMOWIENIE.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']")
             );

@@ -55,14 +55,14 @@ namespace Shared.DataStructures
 
         public ColumnType(
           ColumnDataType columnDataType,
-          int? length,
-          int? precision,
-          int? scale,
-          bool isNullable,
-          bool isPrimaryKey,
-          bool isAutoIncrement,
-          string? defaultValue,
-          string? checkConstraint)
+          int? length = null,
+          int? precision = null,
+          int? scale = null,
+          bool isNullable = true,
+          bool isPrimaryKey = false,
+          bool isAutoIncrement = false,
+          string? defaultValue = null,
+          string? checkConstraint = null)
         {
             ColumnDataType = columnDataType;
             Length = length;

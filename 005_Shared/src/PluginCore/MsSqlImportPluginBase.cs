@@ -1,4 +1,5 @@
 using Microsoft.Data.SqlClient;
+using Shared.Connections;
 using Shared.Connections.MsSql;
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;

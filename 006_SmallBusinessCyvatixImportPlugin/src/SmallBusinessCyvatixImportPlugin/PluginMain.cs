@@ -40,12 +40,12 @@ namespace SmallBusinessCyvatixImportPlugin
 
         public override string Name => "Small Business Cyvatix";
 
-        public override ConnectionType ConnectionType => ConnectionType.Gpf;
+        public override ConnectionType ConnectionType => ConnectionType.FileDbf;
 
         /// <summary>
         /// No parameters are offered, so the list is always empty.
         /// </summary>
-        public IList<ParameterDefinition> BuildParameterDefinitions(IConnectionConfig connectionConfig)
+        public override IList<ParameterDefinition> BuildParameterDefinitions(IConnectionConfig connectionConfig)
         {
             return new List<ParameterDefinition>();
         }
@@ -53,7 +53,7 @@ namespace SmallBusinessCyvatixImportPlugin
         /// <summary>
         /// Nothing is cleaned up after export; the returned list is always empty.
         /// </summary>
-        public virtual List<ExportQueryCommand> BuildPostExportCleanupQueries(PluginExecutionContext context)
+        public override List<ExportQueryCommand> BuildPostExportCleanupQueries(PluginExecutionContext context)
         {
             return new List<ExportQueryCommand>();
         }

@@ -14,7 +14,7 @@ public static class ReaderHelper
     /// <returns>
     /// Wartość kolumny jako <c>decimal</c> albo <c>null</c>, gdy kolumna zawiera DB NULL.
     /// </returns>
-    public static decimal? GetDecimal(IDataReader reader, string columnName)
+    public static decimal? GetDecimal(this IDataReader reader, string columnName)
     {
         // GetOrdinal throws IndexOutOfRangeException for an unknown column name, so a missing
         // column fails here rather than returning null.
@@ -49,7 +49,7 @@ public static class ReaderHelper
     /// <returns>
     /// Wartość kolumny jako <c>string</c> albo <c>null</c>, gdy kolumna zawiera DB NULL.
     /// </returns>
-    public static string GetString(IDataReader reader, string columnName)
+    public static string GetString(this IDataReader reader, string columnName)
     {
         int index = reader.GetOrdinal(columnName);
         // GetString throws InvalidCastException when the column is not a text type; use GetObject
@@ -66,7 +66,7 @@ public static class ReaderHelper
     /// <returns>
     /// Wartość kolumny jako <c>byte</c> albo <c>null</c>, gdy kolumna zawiera DB NULL.
     /// </returns>
-    public static byte? GetByte(IDataReader reader, string columnName)
+    public static byte? GetByte(this IDataReader reader, string columnName)
     {
         int index = reader.GetOrdinal(columnName);
         // A value outside 0..255 or a non-byte column makes the provider throw.
@@ -82,7 +82,7 @@ public static class ReaderHelper
     /// <returns>
     /// Wartość kolumny jako <see cref="System.Guid"/> lub nowy GUID wygenerowany w przypadku wartości <c>null</c>, pustej lub błędnej.
     /// </returns>
-    public static Guid GetGuid(IDataReader reader, string columnName)
+    public static Guid GetGuid(this IDataReader reader, string columnName)
     {
         int index = reader.GetOrdinal(columnName);
         // GetValue plus ToString lets both uniqueidentifier and text columns be read the same way.
@@ -104,7 +104,7 @@ public static class ReaderHelper
     /// <returns>
     /// Wartość kolumny jako <c>int</c> albo <c>null</c>, gdy kolumna zawiera DB NULL.
     /// </returns>
-    public static int? GetInt(IDataReader reader, string columnName)
+    public static int? GetInt(this IDataReader reader, string columnName)
     {
         int index = reader.GetOrdinal(columnName);
         // A bigint or decimal column throws InvalidCastException here; the type is not widened or

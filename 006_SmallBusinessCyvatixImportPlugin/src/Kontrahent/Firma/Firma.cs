@@ -1,6 +1,7 @@
 namespace SmallBusinessCyvatixImportPlugin.Definitions.Kontrahent.Firma;
 
 using Shared.PluginCore;
+using Shared.PluginCore.TableDefinition;
 
 /// <summary>
 ///     Definicja pliku Firmy z informacjami o firmie – dane identyfikacyjne wykorzystywane w systemie. Dane z tego

@@ -129,7 +129,7 @@ public sealed class CsvRowParser
         }
 
         // The failure is logged but the table is not marked in error here; the cell becomes null.
-        _logService.AddTableLog(LogLevel.Error, $"Nie można sparsować daty w wierszu {lineIndex}, kolumna {columnIndex}: '{raw}'", tableData, saveInDatabase: false);
+        _logService.AddTableLog(LogLevel.Error, $"Nie można sparsować daty w wierszu {lineIndex}, kolumna {columnIndex}: '{raw}'", tableData, showMessageBox: false);
         return null;
     }
 }

@@ -43,7 +43,7 @@ public sealed class CsvRowValidator
 
         if (missingColumns.Count > 0)
         {
-            _logService.AddTableLog(LogLevel.Error, $"Wiersz {lineIndex}: brakujące wartości w wymaganych kolumnach: {string.Join(", ", missingColumns)}", tableData, saveInDatabase: false);
+            _logService.AddTableLog(LogLevel.Error, $"Wiersz {lineIndex}: brakujące wartości w wymaganych kolumnach: {string.Join(", ", missingColumns)}", tableData, showMessageBox: false);
         }
     }
 }
