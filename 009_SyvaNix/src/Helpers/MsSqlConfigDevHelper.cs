@@ -102,13 +102,13 @@ public static class MsSqlConfigDevHelper
                 break;
 
             default:
-                config.AuthenticationMode = MsSqlAuthenticationMode.SqlServer;
+                config.AuthenticationMode = MsSqlAuthenticationMode.Sql;
                 break;
         }
 
         // Login and password are read only for SQL Server auth; under Windows auth they are forced
         // empty even if the file holds them.
-        if (config.AuthenticationMode == MsSqlAuthenticationMode.SqlServer)
+        if (config.AuthenticationMode == MsSqlAuthenticationMode.Sql)
         {
             config.Login = section.Login ?? string.Empty;
             config.Password = DecodePassword(section.Password ?? string.Empty);

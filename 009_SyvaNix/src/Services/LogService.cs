@@ -97,15 +97,15 @@ public class LogService : ILogService
     {
         switch (level)
         {
-            case LogLevel.Status:
-            case LogLevel.Process:
+            case LogLevel.Info:
+            case LogLevel.Success:
                 MessageHelper.ShowInfo(message);
                 break;
             case LogLevel.Warning:
                 MessageHelper.ShowWarning(message);
                 break;
             case LogLevel.Error:
-            case LogLevel.Exception:
+            case LogLevel.Critical:
                 MessageHelper.ShowError(message);
                 break;
         }
@@ -129,11 +129,11 @@ public class LogService : ILogService
     {
         switch (level)
         {
-            case LogLevel.Status:
-            case LogLevel.Process: LoggerHelper.Logger.Info(line); break;
+            case LogLevel.Info:
+            case LogLevel.Success: LoggerHelper.Logger.Info(line); break;
             case LogLevel.Warning: LoggerHelper.Logger.Warn(line); break;
             case LogLevel.Error:
-            case LogLevel.Exception: LoggerHelper.Logger.Error(line); break;
+            case LogLevel.Critical: LoggerHelper.Logger.Error(line); break;
         }
     }
     #endregion

@@ -233,7 +233,7 @@ public class TableDataService
         foreach (var table in tables)
         {
             // Pomijaj nieistotne tabele.
-            if (table.RequiredTables == null || table.TableStatus == TableStatus.Ignored)
+            if (table.RequiredTables == null || table.TableStatus == TableStatus.Unavailable)
             {
                 continue;
             }
@@ -248,7 +248,7 @@ public class TableDataService
                 }
 
                 // Pomiń niepotrzebne tabelki.
-                var requiredTable = tables.FirstOrDefault(t => t.Name == requiredName && t.TableStatus != TableStatus.Ignored);
+                var requiredTable = tables.FirstOrDefault(t => t.Name == requiredName && t.TableStatus != TableStatus.Unavailable);
                 if (requiredTable == null)
                 {
                     continue;

@@ -60,7 +60,7 @@ namespace SyvaNix.ViewModels
                 _integrationContext.LogService.AddImportLog(
                     LogLevel.Info,
                     "Brak zapisanego stanu migracji. Rozpocznij nową migrację.",
-                    showWindow: true);
+                    showMessageBox: true);
 
                 return;
             }
@@ -74,12 +74,12 @@ namespace SyvaNix.ViewModels
             {
                 // Only steps up to Info can be restored; anything later is rejected and the menu
                 // stays.
-                if (stepResult.Value > WizardStep.Info)
+                if (stepResult.Value > WizardStep.Finish)
                 {
                     _integrationContext.LogService.AddImportLog(
                         LogLevel.Info,
                         "Nie można przywrócić zapisanego stanu kreatora, ponieważ wskazany etap jest nieprawidłowy.",
-                        showWindow: true);
+                        showMessageBox: true);
 
                     return;
                 }
@@ -90,7 +90,7 @@ namespace SyvaNix.ViewModels
                     _integrationContext.LogService.AddImportLog(
                         LogLevel.Warning,
                         $"Nie można przywrócić zapisanego stanu kreatora: {loadResult.Error}",
-                        showWindow: true);
+                        showMessageBox: true);
                     return;
                 }
                 
@@ -184,7 +184,7 @@ namespace SyvaNix.ViewModels
 
                 // In-memory state is reset only after the table was recreated, so it stays in step
                 // with the store.
-                table.TableStatus = TableStatus.Draft;
+                table.TableStatus = TableStatus.Empty;
                 table.Clear();
             }
 

@@ -440,7 +440,7 @@ public class WizardViewModel : ViewModelBase
                     // the same plugin is chosen again.
                     _integrationContext.ImportContext.Plugin.Initialize(_integrationContext.LogService);
                     _integrationContext.ImportContext.ConnectionType = _integrationContext.ImportContext.Plugin.ConnectionType;
-                    _integrationContext.LogService.AddImportLog(LogLevel.Debug, $"Wybrano wtyczkę: {_integrationContext.ImportContext.Plugin.Name}");
+                    _integrationContext.LogService.AddImportLog(LogLevel.Info, $"Wybrano wtyczkę: {_integrationContext.ImportContext.Plugin.Name}");
                     // The plugin is saved again and the parameters are reset only when the
                     // selection really changed. Choosing the same plugin again keeps the
                     // parameters already entered. On the very first choice there is nothing to
@@ -457,7 +457,7 @@ public class WizardViewModel : ViewModelBase
                 }
                 else
                 {
-                    _integrationContext.LogService.AddImportLog(LogLevel.Debug, "Wybierz wtyczkę", true);
+                    _integrationContext.LogService.AddImportLog(LogLevel.Info, "Wybierz wtyczkę", true);
                     IsBusy = false;
                     return;
                 }
@@ -483,8 +483,8 @@ public class WizardViewModel : ViewModelBase
                     }
                     _integrationContext.ImportContext.ConnectionConfig = fileConfig;
                     // The file list decides which tables take part. Unchecked files mark their
-                    // table NotConfiguredForImport, so later steps can tell those tables apart
-                    // from Prepared ones. Files whose table name matches no known table are
+                    // table Disabled, so later steps can tell those tables apart
+                    // from Empty ones. Files whose table name matches no known table are
                     // ignored.
                     UpdateTableDataStatusFromSourceFileConfig();
                 }
@@ -529,10 +529,10 @@ public class WizardViewModel : ViewModelBase
                 // to migration.
                 var (verificationStatus, verificationDetails) = await Task.Run(() => _processingVm.ExecuteVerificationStep());
 
-                if (verificationStatus == TableStatus.VerificationWarnings)
+                if (verificationStatus == TableStatus.WithWarnings)
                 {
                     bool proceed = MessageHelper.ShowQuestion($"Weryfikacja zwróciła następujące ostrzeżenia:\n{verificationDetails}\nCzy chcesz pozostać na obecnym kroku, aby poprawić zgłoszone wiersze?", "Ostrzeżenia z weryfikacji");
-                    _integrationContext.LogService.AddImportLog(LogLevel.Debug, proceed ? $"Użytkownik zdecydował się pozostać na weryfikacji i poprawić zgłoszone ostrzeżenia:\n{verificationDetails}" : $"Użytkownik zaakceptował przejście do migracji mimo ostrzeżeń:\n{verificationDetails}");
+                    _integrationContext.LogService.AddImportLog(LogLevel.Info, proceed ? $"Użytkownik zdecydował się pozostać na weryfikacji i poprawić zgłoszone ostrzeżenia:\n{verificationDetails}" : $"Użytkownik zaakceptował przejście do migracji mimo ostrzeżeń:\n{verificationDetails}");
                     if (proceed)
                     {
                         IsBusy = false;
@@ -549,19 +549,19 @@ public class WizardViewModel : ViewModelBase
                 ExportSpinnerText = "Trwa generowanie danych";
                 TableStatus exportStatus = await _processingVm.ExecuteExportStep();
 
-                // A canceled or optimized export keeps the user on the migration step and does not
-                // run cleanup.
-                if (exportStatus == TableStatus.ExportCanceled || exportStatus == TableStatus.ExportOptimized)
+                // An export blocked by prerequisites with errors keeps the user on the migration
+                // step and does not run cleanup.
+                if (exportStatus == TableStatus.PrerequisitesWithErrors)
                 {
                     IsBusy = false;
                     return;
                 }
-                else if (exportStatus == TableStatus.MappingError || exportStatus == TableStatus.MappingProblems)
+                else if (exportStatus == TableStatus.ExportedWithErrors || exportStatus == TableStatus.ExportedPartially)
                 {
-                    // With mapping problems, the user must confirm explicitly before cleanup runs
-                    // and the wizard moves on.
+                    // With rows exported with errors or filtered out, the user must confirm
+                    // explicitly before cleanup runs and the wizard moves on.
                     bool proceed = MessageHelper.ShowQuestion("Eksport zakończył się problemami związanymi z mapowaniem.\r\nZaleca się zweryfikować stan migracji i ponowny eksport.\r\nCzy mimo to chcesz przejść dalej?", "Problem z mapowaniem");
-                    _integrationContext.LogService.AddImportLog(LogLevel.Debug, proceed ? "Użytkownik zaakceptował przejście dalej mimo problemów z mapowaniem." : "Użytkownik pozostał na migracji po problemach z mapowaniem.");
+                    _integrationContext.LogService.AddImportLog(LogLevel.Info, proceed ? "Użytkownik zaakceptował przejście dalej mimo problemów z mapowaniem." : "Użytkownik pozostał na migracji po problemach z mapowaniem.");
                     if (!proceed)
                     {
                         IsBusy = false;
@@ -605,7 +605,7 @@ public class WizardViewModel : ViewModelBase
             var table = _integrationContext.Tables.FirstOrDefault(t => t.Name == fileItem.TableName);
             if (table != null)
             {
-                table.TableStatus = fileItem.IsToImport ? TableStatus.Prepared : TableStatus.NotConfiguredForImport;
+                table.TableStatus = fileItem.IsToImport ? TableStatus.Empty : TableStatus.Disabled;
             }
         }
     }
@@ -743,8 +743,8 @@ public class WizardViewModel : ViewModelBase
 
     public Result<WizardStep> LoadStepState(WizardStep? step)
     {
-        _integrationContext.LogService.AddImportLog(LogLevel.Debug, "Poprzednie logi są dostępne w folderze aplikacji");
-        _integrationContext.LogService.AddImportLog(LogLevel.Debug, $"Wczytano etap: {LocalizationHelper.GetWizardStepDisplayText(step)}");
+        _integrationContext.LogService.AddImportLog(LogLevel.Info, "Poprzednie logi są dostępne w folderze aplikacji");
+        _integrationContext.LogService.AddImportLog(LogLevel.Info, $"Wczytano etap: {LocalizationHelper.GetWizardStepDisplayText(step)}");
 
         // Each threshold restores the state saved by that step and every earlier step. The
         // comparisons rely on the order of the enum values. A null step fails every comparison,
@@ -824,7 +824,7 @@ public class WizardViewModel : ViewModelBase
             {
                 _isBackEnabled = false;
                 _stepsAfterLoadSavedError.Push(WizardStep.SourceConfig);
-                _integrationContext.LogService.AddImportLog(LogLevel.Warning, $"Wczytana konfiguracja plików {(_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.Csv ? "CSV" : "DBF")} jest nieprawidłowa – sprawdź szczegóły w logach", true);
+                _integrationContext.LogService.AddImportLog(LogLevel.Warning, $"Wczytana konfiguracja plików {(_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.FileCsv ? "CSV" : "DBF")} jest nieprawidłowa – sprawdź szczegóły w logach", true);
             }
         }
 
@@ -855,7 +855,7 @@ public class WizardViewModel : ViewModelBase
 
         // File plugins need the shared table list and the file config view model bound to them
         // before saved file settings are applied in LoadSavedFileConfig.
-        if (_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.Csv || _integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.Dbf)
+        if (_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.FileCsv || _integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.FileDbf)
         {
             IFilePlugin plugin = _integrationContext.ImportContext.Plugin as IFilePlugin;
             plugin.SetTables(_integrationContext.Tables);
@@ -885,7 +885,7 @@ public class WizardViewModel : ViewModelBase
         }
 
         string connectionName = import ? "źródłowa" : "docelowa";
-        _integrationContext.LogService.AddImportLog(LogLevel.Debug, $"Wczytano konfigurację połączenia ({connectionName}): serwer='{config.Server}', baza='{config.Database}'.");
+        _integrationContext.LogService.AddImportLog(LogLevel.Info, $"Wczytano konfigurację połączenia ({connectionName}): serwer='{config.Server}', baza='{config.Database}'.");
     }
 
     private void ApplyMsSqlConfigToViewModel(MsSqlConfigViewModel viewModel, MsSqlConnectionConfig config)
@@ -912,7 +912,7 @@ public class WizardViewModel : ViewModelBase
         _integrationContext.ImportContext.ConnectionConfig = config;
         ApplyFileConfigToViewModel(config);
 
-        _integrationContext.LogService.AddImportLog(LogLevel.Debug, $"Wczytano konfigurację dla plików {(_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.Csv ? "CSV" : "DBF")}: folder='{config.BaseFolder}'.");
+        _integrationContext.LogService.AddImportLog(LogLevel.Info, $"Wczytano konfigurację dla plików {(_integrationContext.ImportContext.Plugin.ConnectionType == ConnectionType.FileCsv ? "CSV" : "DBF")}: folder='{config.BaseFolder}'.");
     }
 
     private void ApplyFileConfigToViewModel(BaseFileConnectionConfig config)
@@ -946,7 +946,7 @@ public class WizardViewModel : ViewModelBase
             // is still logged afterwards.
             if (_parametersVm.LoadParameters(loadResult.Value).IsFailure)
                 FinishCriticalError($"Ładowanie parametrów zakończyło się błędem. Prawdodpobnie wybrano złą bazę.");
-           _integrationContext.LogService.AddImportLog(LogLevel.Debug, "Wczytano definicje parametrów.");
+           _integrationContext.LogService.AddImportLog(LogLevel.Info, "Wczytano definicje parametrów.");
             _parametersVm.LoadParameterValues();
         }
         else _integrationContext.LogService.AddImportLog(LogLevel.Warning, loadResult.Error, true);

@@ -1,6 +1,5 @@
 using Microsoft.Data.SqlClient;
 using Shared.Connections.MsSql;
-using Shared.Connections.Sqlite;
 using System;
 using System.Collections.Generic;
 using SyvaNix.Services.Export;

@@ -107,27 +107,27 @@ namespace SyvaNix.Services.Export
 
                 switch (rowStatus)
                 {
-                    case RowStatus.ExportDataCreated:
+                    case RowStatus.Exported:
                         successCreate++;
                         break;
 
-                    case RowStatus.ExportErrorCreated:
+                    case RowStatus.ExportedError:
                         errorCreate++;
                         break;
 
-                    case RowStatus.ExportDataUpdated:
+                    case RowStatus.ExportedWithWarning:
                         successUpdate++;
                         break;
 
-                    case RowStatus.ExportErrorUpdated:
+                    case RowStatus.ExportedWithWarningError:
                         errorUpdate++;
                         break;
 
-                    case RowStatus.FilteredOutByCondition:
+                    case RowStatus.ExportedFilteredOut:
                         filteredOutByCondition++;
                         break;
 
-                    case RowStatus.FilteredOutByEmptyResponseCache:
+                    case RowStatus.ExportedWithWarningFilteredOut:
                         filteredOutByEmptyResponseCache++;
                         break;
                 }
@@ -136,7 +136,7 @@ namespace SyvaNix.Services.Export
             // Filtered rows count toward the total but never affect the log level.
             if (errorCreate + errorUpdate == 0)
             {
-                message = string.Format(Resources.ExportService_LogExportSummary_Success, totalRows, successCreate, successUpdate);
+                message = string.Format(Resources.ExportService_LogExportSummary_Success, context.ExportTable.Name, filteredOutByCondition + filteredOutByEmptyResponseCache, filteredOutByEmptyResponseCache, totalRows);
             }
             else
             {
@@ -149,7 +149,7 @@ namespace SyvaNix.Services.Export
             if (filteredOutByCondition > 0 || filteredOutByEmptyResponseCache > 0)
             {
                 var filteredOut = filteredOutByCondition + filteredOutByEmptyResponseCache;
-                message += " " + string.Format(Resources.ExportService_LogExportSummary_FilteredOut, filteredOut, filteredOutByCondition, filteredOutByEmptyResponseCache);
+                message += " " + string.Format(Resources.ExportService_LogExportSummary_FilteredOut, context.ExportTable.Name, filteredOut, filteredOutByEmptyResponseCache, totalRows);
             }
             
             _logService.AddTableLog(logLevel, message, context.ExportTable);

@@ -106,11 +106,11 @@ namespace SyvaNix.Services.Sqlite
             {
                 string prefix;
 
-                if (connectionType == ConnectionType.CsvConnection)
+                if (connectionType == ConnectionType.FileCsv)
                 {
                     prefix = CsvPrefix;
                 }
-                else if (connectionType == ConnectionType.DbfConnection)
+                else if (connectionType == ConnectionType.FileDbf)
                 {
                     prefix = DbfPrefix;
                 }
@@ -149,7 +149,7 @@ namespace SyvaNix.Services.Sqlite
                     return Result.Success(loaded);
                 }
 
-                if (connectionType == ConnectionType.CsvConnection)
+                if (connectionType == ConnectionType.FileCsv)
                 {
                     var cfg = new CsvConnectionConfig();
                     cfg.BaseFolder = Get(map, "BaseFolder");

@@ -814,7 +814,7 @@ namespace SyvaNix.Services.Sqlite
         {
             int valid = (int)RowStatus.Valid;
             int warning = (int)RowStatus.Warning;
-            int exportedNotMapped = (int)RowStatus.ExportedNotMapped;
+            int exportedNotMapped = (int)RowStatus.NotMapped;
             int exportedWithWarningNotMapped = (int)RowStatus.ExportedWithWarningNotMapped;
             string rowStatusFilter = $"\"{tableName}\".\"RowStatus\" IN ({valid}, {warning}, {exportedNotMapped}, {exportedWithWarningNotMapped})";
 

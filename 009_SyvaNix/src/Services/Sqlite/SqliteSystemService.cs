@@ -287,7 +287,7 @@ namespace SyvaNix.Services.Sqlite
                     }
                     else
                     {
-                        statuses[tableName] = TableStatus.NotImported;
+                        statuses[tableName] = TableStatus.Unknown;
                     }
                 }
 

@@ -113,8 +113,8 @@ namespace SyvaNix.ViewModels.TablePreview
         /// Rows already exported, with or without warnings, do not accept edits.
         /// </summary>
         public bool IsReadOnly =>
-            _rowStatus == RowStatus.Success ||
-            _rowStatus == RowStatus.ExportedWithWarnings;
+            _rowStatus == RowStatus.Exported ||
+            _rowStatus == RowStatus.ExportedWithWarning;
 
         private bool IsValidType(string columnName, object? value)
         {
@@ -129,17 +129,14 @@ namespace SyvaNix.ViewModels.TablePreview
 
             switch (typeDef.ColumnDataType)
             {
-                case ColumnDataType.Smallint:
+                case ColumnDataType.SmallInt:
                 case ColumnDataType.Integer:
-                case ColumnDataType.Bigint:
-                    // All three integer kinds are checked with int, so a Bigint outside the Int32
+                case ColumnDataType.Numeric:
+                    // All three integer kinds are checked with int, so a Numeric outside the Int32
                     // range is rejected.
                     return int.TryParse(stringValue, out _);
 
-                case ColumnDataType.Float:
                 case ColumnDataType.Decimal:
-                case ColumnDataType.Money:
-                case ColumnDataType.Real:
                     // Comma becomes dot before parsing with the invariant culture, so "12,5" and
                     // "12.5" both pass.
                     stringValue = stringValue.Replace(',', '.');

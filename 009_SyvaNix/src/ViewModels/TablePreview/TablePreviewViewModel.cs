@@ -205,7 +205,7 @@ namespace SyvaNix.ViewModels.TablePreview
                     try
                     {
                         _logger.AddTableLog(
-                            Shared.Enums.LogLevel.Change,
+                            Shared.Enums.LogLevel.Info,
                             $"idLocal: {rowId} | " +
                             $"Kolumna: {change.column} | " +
                             $"Poprzednia wartość: {change.oldValue} | " +

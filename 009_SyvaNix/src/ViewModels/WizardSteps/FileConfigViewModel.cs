@@ -133,9 +133,9 @@ namespace SyvaNix.ViewModels.WizardSteps
             }
         }
 
-        public bool IsCsv => _filePlugin.ConnectionType == ConnectionType.Csv;
-        public string FileTypeLabel => _filePlugin.ConnectionType == ConnectionType.Csv ? "CSV" : "DBF";
-        public string FolderLabel => _filePlugin.ConnectionType == ConnectionType.Csv ? "Folder z plikami CSV:" : "Folder z plikami DBF:";
+        public bool IsCsv => _filePlugin.ConnectionType == ConnectionType.FileCsv;
+        public string FileTypeLabel => _filePlugin.ConnectionType == ConnectionType.FileCsv ? "CSV" : "DBF";
+        public string FolderLabel => _filePlugin.ConnectionType == ConnectionType.FileCsv ? "Folder z plikami CSV:" : "Folder z plikami DBF:";
         #endregion
 
         #region Validate
@@ -158,7 +158,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 return false;
             }
 
-            if (_filePlugin.ConnectionType == ConnectionType.Csv && !ValidateSeparator(showMessageBox))
+            if (_filePlugin.ConnectionType == ConnectionType.FileCsv && !ValidateSeparator(showMessageBox))
                 return false;
 
             foreach (FileConfigItemViewModel item in Files)
@@ -234,7 +234,7 @@ namespace SyvaNix.ViewModels.WizardSteps
 
         private List<FileConfigItemViewModel> GetFilteredFiles(ConnectionType connectionType, string tableName = "FIRMA")
         {
-            if (connectionType == ConnectionType.Dbf)
+            if (connectionType == ConnectionType.FileDbf)
             {
                 // For DBF only the FIRMA row is returned, since it is the only CSV file in that
                 // mode. In CSV mode a sample is created for every table.
@@ -256,7 +256,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 tableFiles[csvFile.TableName] = csvFile.FileName;
             }
 
-            if (_filePlugin.ConnectionType == ConnectionType.Csv)
+            if (_filePlugin.ConnectionType == ConnectionType.FileCsv)
             {
                 return new CsvConnectionConfig
                 {
@@ -294,7 +294,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 // In DBF mode the FIRMA table still uses a CSV file. Every other table takes the
                 // extension of the plugin's file type. BuildFileName must apply the same rule, or
                 // the part names will not match.
-                string dataType = (_filePlugin.ConnectionType == ConnectionType.Dbf && string.Equals(tableName, "FIRMA", StringComparison.OrdinalIgnoreCase))
+                string dataType = (_filePlugin.ConnectionType == ConnectionType.FileDbf && string.Equals(tableName, "FIRMA", StringComparison.OrdinalIgnoreCase))
                     ? ".csv"
                     : $".{FileTypeLabel.ToLower()}";
                 if (!IsCsv)
@@ -469,7 +469,7 @@ namespace SyvaNix.ViewModels.WizardSteps
 
         private string BuildFileName(FileConfigItemViewModel item, string nameFile)
         {
-            string dataType = (_filePlugin.ConnectionType == ConnectionType.Dbf && string.Equals(item.TableName, "FIRMA", StringComparison.OrdinalIgnoreCase))
+            string dataType = (_filePlugin.ConnectionType == ConnectionType.FileDbf && string.Equals(item.TableName, "FIRMA", StringComparison.OrdinalIgnoreCase))
                     ? ".csv"
                     : $".{FileTypeLabel.ToLower()}";
             string mainFile = nameFile + dataType;

@@ -380,7 +380,7 @@ public class MsSqlConfigViewModel : ViewModelBase
     private void AddConnectionLog(bool show)
     {
         if (_error.Equals(string.Empty))
-            _logService.AddImportLog(LogLevel.Information, Resources.MsSqlConfigViewModel_TestConnectionAsync_Success, show);
+            _logService.AddImportLog(LogLevel.Info, Resources.MsSqlConfigViewModel_TestConnectionAsync_Success, show);
 
         else
             _logService.AddImportLog(LogLevel.Error, _error, true);

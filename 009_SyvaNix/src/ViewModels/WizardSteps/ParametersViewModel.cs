@@ -62,7 +62,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 }
                 catch (Exception ex)
                 {
-                    _integrationContext.LogService.AddImportLog(LogLevel.Fatal,
+                    _integrationContext.LogService.AddImportLog(LogLevel.Critical,
                         "Błąd podczas budowania definicji parametrów: " + ex.Message, false);
                     return Result.Failure("Error");
                 }
@@ -81,7 +81,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                         Parameters.Add(new BooleanParameterViewModel(def.ParameterId, def.LabelText, def.DefaultValue,
                             def.ToolTipTitle, def.ToolTipText, def.Required));
                         break;
-                    case ParameterInputType.Combo:
+                    case ParameterInputType.ComboBox:
                         Parameters.Add(new ComboBoxParameterViewModel(def.ParameterId, def.LabelText, def.Items,
                             def.DefaultValue, def.ToolTipTitle, def.ToolTipText, def.Required));
                         break;
@@ -144,7 +144,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                     var val = param.Value?.ToString() ?? string.Empty;
                     _integrationContext.ImportContext.Parameters[key] = val;
 
-                    _integrationContext.LogService.AddImportLog(LogLevel.Debug,
+                    _integrationContext.LogService.AddImportLog(LogLevel.Info,
                         $"Wczytano wartość '{result.Value}' dla parametru '{param.ParameterId}'.", false);
                 }
                 else

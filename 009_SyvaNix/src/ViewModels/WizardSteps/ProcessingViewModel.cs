@@ -93,7 +93,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             private set => SetProperty(ref _tableItemsView, value);
         }
         /// <summary>
-        /// Despite the name, the filter hides only tables with status TableNotFound; tables with
+        /// Despite the name, the filter hides only tables with status Unavailable; tables with
         /// status Disabled stay visible.
         /// </summary>
         public bool HideDisabled
@@ -189,12 +189,12 @@ namespace SyvaNix.ViewModels.WizardSteps
             PreviewCommand = new RelayCommand(ExecutePreview, CanExecuteItemCommand);
         }
         /// <summary>
-        /// Counts only tables that will take part in the steps. Tables with status TableNotFound or
+        /// Counts only tables that will take part in the steps. Tables with status Unavailable or
         /// Disabled are skipped everywhere else as well.
         /// </summary>
         public int GetActiveTablesCount()
         {
-            return _tables.Count(t => t.TableStatus != TableStatus.TableNotFound && t.TableStatus != TableStatus.Disabled);
+            return _tables.Count(t => t.TableStatus != TableStatus.Unavailable && t.TableStatus != TableStatus.Disabled);
         }
         private bool FilterTableItems(object item)
         {
@@ -203,11 +203,11 @@ namespace SyvaNix.ViewModels.WizardSteps
             // Jeżeli checkbox nie jest włączony – pokaż wszystko
             if (!HideDisabled) return true;
 
-            // Jeżeli checkbox jest włączony – ukryj te, których TableStatus == TableNotFound
-            return ti.TableStatus != TableStatus.TableNotFound;
+            // Jeżeli checkbox jest włączony – ukryj te, których TableStatus == Unavailable
+            return ti.TableStatus != TableStatus.Unavailable;
         }
         /// <summary>
-        /// Only marks missing tables as TableNotFound; it never sets a table that exists back to
+        /// Only marks missing tables as Unavailable; it never sets a table that exists back to
         /// another status.
         /// </summary>
         public void CheckTables()
@@ -221,7 +221,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 if (!exists)
                 {
                     _integrationContext.LogService.AddTableLog(LogLevel.Warning, "Tabela nie istnieje w pluginie i nie będzie brała udziału w migracji.", table);
-                    table.TableStatus = TableStatus.TableNotFound;
+                    table.TableStatus = TableStatus.Unavailable;
                 }
             }
         }
@@ -290,7 +290,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             return true;
         }
         /// <summary>
-        /// Stops at the first failing table. Tables already imported keep the Imported status, so
+        /// Stops at the first failing table. Tables already imported keep the Loaded status, so
         /// running the step again continues from where it stopped.
         /// </summary>
         public Result ExecuteImportStep()
@@ -305,13 +305,13 @@ namespace SyvaNix.ViewModels.WizardSteps
                 var table = _tables[i];
                 var item = _tableItems[i];
                 // Nie migruj tabel nieistniejących i wyłączonych
-                if (table.TableStatus == TableStatus.TableNotFound || table.TableStatus == TableStatus.Disabled) continue;
+                if (table.TableStatus == TableStatus.Unavailable || table.TableStatus == TableStatus.Disabled) continue;
 
                 TableProgressCurrent += 1;
                 CurrentTableName = TableDataHelper.FormatName(table);
 
                 // Import danych (wiersze załadowane do pamięci w TableData.Rows)
-                if (table.TableStatus != TableStatus.Imported)
+                if (table.TableStatus != TableStatus.Loaded)
                 {
                     var result = _importService.Import(table);
                     if (result.IsFailure)
@@ -325,7 +325,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                         return ImportError(table);
                     }
 
-                    // Save Table main (TableStatus.Imported)
+                    // Save Table main (TableStatus.Loaded)
                     var resultUpdateMain = _saveService.SaveTable(table);
                     // Rows are cleared even when the table save fails, before the error is
                     // returned.
@@ -358,12 +358,12 @@ namespace SyvaNix.ViewModels.WizardSteps
             CurrentTableName = string.Empty;
             IsBusy = false;
             ProgressCaption = "Wczytywanie danych zakończone niepowodzeniem";
-            _integrationContext.LogService.AddTableLog(LogLevel.CriticalError, "Błąd wczytywania danych - operacja przerwana", table);
+            _integrationContext.LogService.AddTableLog(LogLevel.Critical, "Błąd wczytywania danych - operacja przerwana", table);
             return Result.Failure("Error");
         }
         /// <summary>
-        /// Returns Error on the first failing table. Otherwise it returns ValidatedWithWarnings if
-        /// any table ended with that status, and Validated in every other case.
+        /// Returns Error on the first failing table. Otherwise it returns WithWarnings if
+        /// any table ended with that status, and Verified in every other case.
         /// </summary>
         public (TableStatus Status, string Content) ExecuteVerificationStep()
         {
@@ -378,7 +378,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 var item = _tableItems[i];
 
                 // Nie waliduj tabel nieistniejących i wyłączonych
-                if (table.TableStatus == TableStatus.TableNotFound || table.TableStatus == TableStatus.Disabled) continue;
+                if (table.TableStatus == TableStatus.Unavailable || table.TableStatus == TableStatus.Disabled) continue;
 
                 TableProgressCurrent += 1;
                 CurrentTableName = TableDataHelper.FormatName(table);
@@ -424,7 +424,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                     _integrationContext.LogService.AddTableLog(LogLevel.Warning, $"Tabela nie zawiera żadnych wierszy do weryfikacji", table);
                     // A table with no rows gets its own status. The export step treats that status
                     // as already migrated and does not export it.
-                    table.TableStatus = TableStatus.NoRowsToValidate;
+                    table.TableStatus = TableStatus.NoRowsExported;
                     table.WarningRows = 0;
                 }
 
@@ -444,13 +444,13 @@ namespace SyvaNix.ViewModels.WizardSteps
             IsBusy = false;
 
             _integrationContext.LogService.AddImportLog(LogLevel.Info, "Weryfikacja danych zakończona");
-            // Only ValidatedWithWarnings can raise the result. Other statuses, such as
-            // NoRowsToValidate, leave it at Validated.
-            var groupStatus = TableStatus.Validated; // default
+            // Only WithWarnings can raise the result. Other statuses, such as
+            // NoRowsExported, leave it at Verified.
+            var groupStatus = TableStatus.Verified; // default
             foreach (var t in _tables)
             {
-                if (t.TableStatus == TableStatus.ValidatedWithWarnings)
-                    groupStatus = TableStatus.ValidatedWithWarnings;
+                if (t.TableStatus == TableStatus.WithWarnings)
+                    groupStatus = TableStatus.WithWarnings;
             }
 
             return (Status: groupStatus, Content: combinedOutput.ToString().TrimEnd('\r', '\n'));
@@ -460,7 +460,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             CurrentTableName = string.Empty;
             IsBusy = false;
             ProgressCaption = "Weryfikacja danych zakończona niepowodzeniem";
-            _integrationContext.LogService.AddTableLog(LogLevel.CriticalError, "Błąd weryfikacji danych" + error, table);
+            _integrationContext.LogService.AddTableLog(LogLevel.Critical, "Błąd weryfikacji danych" + error, table);
             return (Status: TableStatus.Error, Content: string.Empty);
         }
         /// <summary>
@@ -480,17 +480,16 @@ namespace SyvaNix.ViewModels.WizardSteps
                 var item = _tableItems[i];
 
                 // Nie migruj tabel nieistniejących i wyłączonych
-                if (table.TableStatus == TableStatus.TableNotFound || table.TableStatus == TableStatus.Disabled) continue;
+                if (table.TableStatus == TableStatus.Unavailable || table.TableStatus == TableStatus.Disabled) continue;
 
                 TableProgressCurrent += 1;
                 CurrentTableName = TableDataHelper.FormatName(table);
 
                 // Statuses from earlier exports, including partial and blocked ones, are accepted
                 // again here, so running the step again retries those tables.
-                if (table.TableStatus == TableStatus.Validated || table.TableStatus == TableStatus.ValidatedWithWarnings
-                    || table.TableStatus == TableStatus.ExportPreReqsError || table.TableStatus == TableStatus.ExportedToDestinationWithErrors
-                    || table.TableStatus == TableStatus.ExportedToDestinationWithWarnings || table.TableStatus == TableStatus.ExportBlocked
-                    || table.TableStatus == TableStatus.ExportPreReqsWarning)
+                if (table.TableStatus == TableStatus.Verified || table.TableStatus == TableStatus.WithWarnings
+                    || table.TableStatus == TableStatus.PrerequisitesWithErrors || table.TableStatus == TableStatus.ExportedWithErrors
+                    || table.TableStatus == TableStatus.ExportedPartially)
                 {
                     // Stops a finalisation timer left running by the previous table before the
                     // next table starts.
@@ -526,10 +525,10 @@ namespace SyvaNix.ViewModels.WizardSteps
                                 _finalizationExportTimer.Stop();
                         }
                     };
-                    // Only prerequisites with status ExportPreReqsError block the export.
-                    // Prerequisites with warnings do not block it.
+                    // Only prerequisites with status PrerequisitesWithErrors block the export.
+                    // Prerequisites exported with errors or partially do not block it.
                     List<TableData> prereqTablesToExport = _tableDataService.GetPrerequisiteTables(_tables, table)
-                                                           .Where(p => p != null && p.TableStatus == TableStatus.ExportPreReqsError)
+                                                           .Where(p => p != null && p.TableStatus == TableStatus.PrerequisitesWithErrors)
                                                             .OrderBy(p => p.Position)
                                                             .ToList();
 
@@ -539,9 +538,9 @@ namespace SyvaNix.ViewModels.WizardSteps
                     }
                     else
                     {
-                        // A blocked table is saved as ExportBlocked and stays eligible, so it is
+                        // A blocked table is saved as PrerequisitesWithErrors and stays eligible, so it is
                         // retried on the next run once its prerequisites are fixed.
-                        table.TableStatus = TableStatus.ExportBlocked;
+                        table.TableStatus = TableStatus.PrerequisitesWithErrors;
                         _integrationContext.LogService.AddTableLog(LogLevel.Error, "Eksport nie został wykonany. Wymagane tabele zostały zmigrowane z błędami. Należy najpierw rozwiązać błędy w: "
                         + string.Join(", ", prereqTablesToExport.Select(TableDataHelper.FormatName)), table);
                     }
@@ -559,8 +558,8 @@ namespace SyvaNix.ViewModels.WizardSteps
                     }
                 }
                   // already migrated earlier
-                else if (table.TableStatus == TableStatus.ExportedToDestination
-                    || table.TableStatus == TableStatus.NoRowsToValidate)
+                else if (table.TableStatus == TableStatus.Exported
+                    || table.TableStatus == TableStatus.NoRowsExported)
                 {
                     _integrationContext.LogService.AddTableLog(LogLevel.Info, "Tabela była już wcześniej zmigrowana", table);
                 }
@@ -576,17 +575,17 @@ namespace SyvaNix.ViewModels.WizardSteps
             // errors or warnings. The first matching table in Position order decides.
             foreach (var t in _tables)
             {
-                if (t.TableStatus == TableStatus.ExportPreReqsError || t.TableStatus == TableStatus.ExportPreReqsWarning)
+                if (t.TableStatus == TableStatus.PrerequisitesWithErrors)
                     return t.TableStatus;
             }
 
             foreach (var t in _tables)
             {
-                if (t.TableStatus == TableStatus.ExportedToDestinationWithErrors || t.TableStatus == TableStatus.ExportedToDestinationWithWarnings)
+                if (t.TableStatus == TableStatus.ExportedWithErrors || t.TableStatus == TableStatus.ExportedPartially)
                     return t.TableStatus;
             }
 
-            return TableStatus.ExportedToDestination; // default
+            return TableStatus.Exported; // default
         }
         /// <summary>
         /// Resets the progress state; the caller returns Error as the overall status of the step.
@@ -596,7 +595,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             CurrentTableName = string.Empty;
             IsBusy = false;
             ProgressCaption = "Migracja danych zakończona niepowodzeniem";
-            _integrationContext.LogService.AddTableLog(LogLevel.CriticalError, "Błąd migracji danych - operacja przerwana", table);
+            _integrationContext.LogService.AddTableLog(LogLevel.Critical, "Błąd migracji danych - operacja przerwana", table);
 
             return TableStatus.Error;
         }
@@ -663,13 +662,13 @@ namespace SyvaNix.ViewModels.WizardSteps
 
             var table = itemVM.Table;
 
-            if (table.TableStatus == TableStatus.TableNotFound)
+            if (table.TableStatus == TableStatus.Unavailable)
             {
                 MessageHelper.ShowInfo("Tabela jest niedostępna i nie można zmienić jej statusu", "Operacja niedozwolona");
                 return;
             }
 
-            // Tables with status TableNotFound were excluded above, so any status other than
+            // Tables with status Unavailable were excluded above, so any status other than
             // Disabled means the table is currently on.
             bool isNotDisabled = table.TableStatus != TableStatus.Disabled;
 
@@ -677,12 +676,12 @@ namespace SyvaNix.ViewModels.WizardSteps
             List<TableData> prerequisiteTables = new();
             if (isNotDisabled)
                 dependentTables = _tableDataService.GetDependentTables(_tables, table)
-                                                    .Where(d => d is not null && d.TableStatus != TableStatus.Disabled && d.TableStatus != TableStatus.TableNotFound)
+                                                    .Where(d => d is not null && d.TableStatus != TableStatus.Disabled && d.TableStatus != TableStatus.Unavailable)
                                                     .OrderBy(d => d.Position)
                                                     .ToList();
             else
                 prerequisiteTables = _tableDataService.GetPrerequisiteTables(_tables, table)
-                                                    .Where(p => p is not null && p.TableStatus == TableStatus.Disabled && p.TableStatus != TableStatus.TableNotFound)
+                                                    .Where(p => p is not null && p.TableStatus == TableStatus.Disabled && p.TableStatus != TableStatus.Unavailable)
                                                     .OrderBy(p => p.Position)
                                                     .ToList();
 
@@ -699,7 +698,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 return;
 
             // Toggle the Disabled flag only for this table
-            table.TableStatus = isNotDisabled ? TableStatus.Disabled : TableStatus.New;
+            table.TableStatus = isNotDisabled ? TableStatus.Disabled : TableStatus.Empty;
 
             // Save this specific table
             var saveResult = _saveService.SaveTable(table);
@@ -707,10 +706,10 @@ namespace SyvaNix.ViewModels.WizardSteps
             {
                 // On a failed save the status in memory is put back, so the list does not show a
                 // change that was not saved. The related tables are left unchanged.
-                table.TableStatus = isNotDisabled ? TableStatus.New : TableStatus.Disabled;
+                table.TableStatus = isNotDisabled ? TableStatus.Empty : TableStatus.Disabled;
                 _integrationContext.LogService.AddTableLog(LogLevel.Error,
                     $"Błąd podczas {(isNotDisabled ? "wyłączania" : "włączania")} tabeli {table.Name}. Szczegóły: {saveResult.Error}",
-                    table, toUser: true);
+                    table, showMessageBox: true);
                 return;
             }
 
@@ -724,7 +723,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             }
             else
             {
-                ChangeTablesStatus(prerequisiteTables, TableStatus.New);
+                ChangeTablesStatus(prerequisiteTables, TableStatus.Empty);
             }
         }
         private string BuildActiveMessage(bool isNotDisabled, TableData table, List<TableData> dependentTables, List<TableData> prerequisiteTables)
@@ -769,7 +768,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 var saveResult = _saveService.SaveTable(table);
                 if (saveResult.IsFailure)
                 {
-                    _integrationContext.LogService.AddTableLog(LogLevel.Error, saveResult.Error, table, toUser:true);
+                    _integrationContext.LogService.AddTableLog(LogLevel.Error, saveResult.Error, table, showMessageBox:true);
                 }
 
                 var tableVM = TableItems.FirstOrDefault(vm => vm.Table == table);
@@ -794,7 +793,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             {
                 _integrationContext.LogService.AddTableLog(LogLevel.Error,
                     $"Błąd podczas podglądu danych tabeli \"{TableDataHelper.FormatName(table)}\".\n\nSzczegóły: {loadResult.Error}",
-                    table, toUser: true);
+                    table, showMessageBox: true);
                 return;
             }
             table.Rows = loadResult.Value;

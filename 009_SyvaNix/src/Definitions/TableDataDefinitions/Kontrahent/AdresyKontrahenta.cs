@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent;
 
@@ -12,26 +12,25 @@ public class AdresyKontrahenta {
         // The unique rule includes the generated ID_ADRESY_KONTRAHENTA, so one customer may have
         // several addresses with the same DATA_OD.
         TableData adresyKontrahentaTableData = new TableData(
-            tableName: "ADRESY_KONTRAHENTA",
-            idTableName: "KONTRAHENT",
-            module: "Kontrahent",
-            partitionSize: 0
+            name: "ADRESY_KONTRAHENTA",
+            parent: "KONTRAHENT",
+            root: "Kontrahent"
         ) {
             StructureColumns = {
-                { "ID_ADRESY_KONTRAHENTA", new ColumnType(ColumnDataType.TEXT, isPrimaryKey: true, isAutoIncrement: true) },
-                { "ID_KONTRAHENTA", new ColumnType(ColumnDataType.TEXT) },
-                { "DATA_OD", new ColumnType(ColumnDataType.DATE) },
-                { "NAZWA_PELNA",new ColumnType(ColumnDataType.STRING, 200, isNullable: true) },
-                { "SYM_KRAJU",new ColumnType(ColumnDataType.STRING, 3, isNullable: true) },
-                { "KOD_POCZTOWY", new ColumnType(ColumnDataType.STRING, 20, isNullable: true) },
-                { "MIEJSCOWOSC",new ColumnType(ColumnDataType.STRING, 50, isNullable: true) },
-                { "ULICA_LOKAL", new ColumnType(ColumnDataType.STRING, 50, isNullable: true) },
-                { "WOJEWODZTWO", new ColumnType(ColumnDataType.STRING, 30, isNullable: true) },
-                { "NIP", new ColumnType(ColumnDataType.STRING, 30, isNullable: true) },
-                { "POWIAT", new ColumnType(ColumnDataType.STRING, 50, isNullable: true) },
-                { "GUID_RODO_ADRESY_KONTRAHENTA", new ColumnType(ColumnDataType.GUID, defaultValueSql: "newid()") },
-                { "RODO_DATA", new ColumnType(ColumnDataType.DATETIME) },
-                { "RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.BOOL, defaultValueSql: "0") }
+                new("ID_ADRESY_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isPrimaryKey: true, isAutoIncrement: true)),
+                new("ID_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, null, 18, 0)),
+                new("DATA_OD", new ColumnType(ColumnDataType.Integer)),
+                new("NAZWA_PELNA",new ColumnType(ColumnDataType.Varchar, 200, isNullable: true)),
+                new("SYM_KRAJU",new ColumnType(ColumnDataType.Varchar, 3, isNullable: true)),
+                new("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true)),
+                new("MIEJSCOWOSC",new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)),
+                new("ULICA_LOKAL", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)),
+                new("WOJEWODZTWO", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)),
+                new("NIP", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)),
+                new("POWIAT", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)),
+                new("GUID_RODO_ADRESY_KONTRAHENTA", new ColumnType(ColumnDataType.UniqueIdentifier, defaultValue: "newid()")),
+                new("RODO_DATA", new ColumnType(ColumnDataType.Integer)),
+                new("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0"))
             },
             UniqueConstraints = {
                 new List<string>{ "ID_KONTRAHENTA", "DATA_OD", "ID_ADRESY_KONTRAHENTA" }

@@ -18,15 +18,15 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             {
                 StructureColumns = new List<KeyValuePair<string, ColumnType>>
                 {
-                    new KeyValuePair<string, ColumnType>("ID_GRUPY", new ColumnType(ColumnDataType.NVarChar, isNullable: false, isIdentity: true)),
-                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, numericPrecision: 18, numericScale: 0)),
-                    new KeyValuePair<string, ColumnType>("ID_CENY", new ColumnType(ColumnDataType.NVarChar)),
-                    new KeyValuePair<string, ColumnType>("NARZUT", new ColumnType(ColumnDataType.Money)),
-                    new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.NText, isNullable: false)),
-                    new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Text, characterMaximumLength: 200)),
-                    new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.NVarChar)),
-                    new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.Bit, defaultValue: "0" )), 
-                    new KeyValuePair<string, ColumnType>("DOMYSLNA", new ColumnType(ColumnDataType.Bit, defaultValue: "0"))
+                    new KeyValuePair<string, ColumnType>("ID_GRUPY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true)),
+                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),
+                    new KeyValuePair<string, ColumnType>("ID_CENY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),
+                    new KeyValuePair<string, ColumnType>("NARZUT", new ColumnType(ColumnDataType.Decimal)),
+                    new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                    new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Varchar, length: 200)),
+                    new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),
+                    new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0" )), 
+                    new KeyValuePair<string, ColumnType>("DOMYSLNA", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0"))
                 },
                 UniqueConstraints = new List<List<string>>
                 {
@@ -42,7 +42,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                 PreExportSqlQueries =
                 [
                     new ExportQueryCommand(
-                        ExportQuerySource.Dgt,
+                        ExportQuerySource.MsSQL,
                             $"""
                             DECLARE @idFirmy NUMERIC(18,0);
 
@@ -64,14 +64,14 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                     ),
 
                     new ExportQueryCommand(
-                        ExportQuerySource.Dgt,
+                        ExportQuerySource.MsSQL,
                         $"""
                         SELECT ISNULL(MAX(ID_GRUPY), 0) AS MaxIdGrupy FROM GRUPA_KONTRAHENTA;
                         """
                     )
 
                 ],
-                SqlExport = new ExportQueryCommand(ExportQuerySource.Contex,
+                SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite,
                 $"""
                 SELECT
                 GRUPA_KONTRAHENTA.ID_GRUPY + @0 AS ID_GRUPY,
@@ -85,10 +85,10 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                 GRUPA_KONTRAHENTA.DOMYSLNA
             FROM GRUPA_KONTRAHENTA
             JOIN FIRMA ON GRUPA_KONTRAHENTA.ID_FIRMY = FIRMA.ID_FIRMY
-            """, parameterReference: $"[1]['MaxIdGrupy']"),
+            """, parameters: $"[1]['MaxIdGrupy']"),
                 PostExportSqlQueries =
                 [
-                    new ExportQueryCommand(ExportQuerySource.Dgt,
+                    new ExportQueryCommand(ExportQuerySource.MsSQL,
                 $"""
 
                     UPDATE G
@@ -101,7 +101,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                     WHERE G.DOMYSLNA = 1
                 ;
                 """),
-                    new ExportQueryCommand(ExportQuerySource.Dgt,
+                    new ExportQueryCommand(ExportQuerySource.MsSQL,
                 $"""
 
                     UPDATE GRUPA_KONTRAHENTA

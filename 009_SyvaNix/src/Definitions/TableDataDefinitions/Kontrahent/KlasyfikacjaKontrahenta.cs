@@ -17,13 +17,13 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             {
                 StructureColumns = new List<KeyValuePair<string, ColumnType>>
                 {
-                    new KeyValuePair<string, ColumnType>("ID_KLASYFIKACJI", new ColumnType(ColumnDataType.NVarChar, isNullable: false, isIdentity: true)),
-                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, numericPrecision: 18, numericScale: 0)),
-                    new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.NText, isNullable: false)),
-                    new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Blob)),
-                    new KeyValuePair<string, ColumnType>("KONTO_FK", new ColumnType(ColumnDataType.SmallInt)),
-                    new KeyValuePair<string, ColumnType>("ANALITYKA_KONTRAHENTA", new ColumnType(ColumnDataType.Bit)),
-                    new KeyValuePair<string, ColumnType>("DOMYSLNA", new ColumnType(ColumnDataType.Bit, defaultValue: "0"))
+                    new KeyValuePair<string, ColumnType>("ID_KLASYFIKACJI", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true)),
+                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),
+                    new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                    new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Varchar)),
+                    new KeyValuePair<string, ColumnType>("KONTO_FK", new ColumnType(ColumnDataType.Varchar)),
+                    new KeyValuePair<string, ColumnType>("ANALITYKA_KONTRAHENTA", new ColumnType(ColumnDataType.TinyInt)),
+                    new KeyValuePair<string, ColumnType>("DOMYSLNA", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0"))
                 },
                 UniqueConstraints = new List<List<string>>
                 {
@@ -36,9 +36,9 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             {
                 PreExportSqlQueries =
                 [
-                    new ExportQueryCommand(ExportQuerySource.Dgt, $"""SELECT ISNULL(MAX(ID_KLASYFIKACJI), 0) AS MaxIdKlasyfikacji FROM KLASYFIKACJA_KONTRAHENTA;DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);DELETE FROM KLASYFIKACJA_KONTRAHENTA WHERE ID_FIRMY = @idFirmy;""")
+                    new ExportQueryCommand(ExportQuerySource.MsSQL, $"""SELECT ISNULL(MAX(ID_KLASYFIKACJI), 0) AS MaxIdKlasyfikacji FROM KLASYFIKACJA_KONTRAHENTA;DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);DELETE FROM KLASYFIKACJA_KONTRAHENTA WHERE ID_FIRMY = @idFirmy;""")
                 ],
-                SqlExport = new ExportQueryCommand(ExportQuerySource.Contex,
+                SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite,
                 $"""
                 SELECT
                 KLASYFIKACJA_KONTRAHENTA.ID_KLASYFIKACJI + @0 AS ID_KLASYFIKACJI,
@@ -50,10 +50,10 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                 KLASYFIKACJA_KONTRAHENTA.DOMYSLNA
             FROM KLASYFIKACJA_KONTRAHENTA
             JOIN FIRMA ON KLASYFIKACJA_KONTRAHENTA.ID_FIRMY = FIRMA.ID_FIRMY
-            """, parameterReference: $"[0]['MaxIdKlasyfikacji']"),
+            """, parameters: $"[0]['MaxIdKlasyfikacji']"),
                 PostExportSqlQueries =
                 [
-                    new ExportQueryCommand(ExportQuerySource.Dgt,
+                    new ExportQueryCommand(ExportQuerySource.MsSQL,
                 $"""
 
                     UPDATE K
@@ -66,7 +66,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                     WHERE K.DOMYSLNA = 1
                 ;
                 """),
-                    new ExportQueryCommand(ExportQuerySource.Dgt,
+                    new ExportQueryCommand(ExportQuerySource.MsSQL,
                 $"""
 
                     UPDATE KLASYFIKACJA_KONTRAHENTA

@@ -1,6 +1,5 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using Shared.Models.ExportConfiguration;
 using Shared.Enums;
 using SyvaNix.Services.Validators;
 
@@ -28,139 +27,138 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             {
                 StructureColumns =
                 {
-                    new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA", new ColumnType(ColumnDataType.Integer, null, 18, 0, primaryKeyColumn: true)),
-                    new KeyValuePair<string, ColumnType>("ID_GRUPY", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)),
-                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)),
-                    new KeyValuePair<string, ColumnType>("ID_TABELI_ODSETEK", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)),
-                    new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)),
-                    new KeyValuePair<string, ColumnType>("ID_KLASYFIKACJI", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)),
+                    new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isPrimaryKey: true)),
+                    new KeyValuePair<string, ColumnType>("ID_GRUPY", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                    new KeyValuePair<string, ColumnType>("ID_TABELI_ODSETEK", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                    new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                    new KeyValuePair<string, ColumnType>("ID_KLASYFIKACJI", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
                 }
             };
 
             // Columns are added in the order the SELECT in SqlExport returns them, so any new
             // column needs a matching entry in that query at the same place.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU", new ColumnType(ColumnDataType.Varchar, 3, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_PLATNIKA", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_PELNA", new ColumnType(ColumnDataType.Varchar, 200, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ODBIORCA", new ColumnType(ColumnDataType.Bit, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOSTAWCA", new ColumnType(ColumnDataType.Bit, allowNull: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU", new ColumnType(ColumnDataType.Varchar, 3, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_PLATNIKA", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_PELNA", new ColumnType(ColumnDataType.Varchar, 200, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ODBIORCA", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOSTAWCA", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
             // The default is written as the SQL literal '' with the quotes included, because it
             // goes into the SQL text as it stands. Numeric defaults elsewhere are written without
             // quotes.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIP", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("REGON", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PLATNIK_VAT", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            // Money with precision 14 and scale 4.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LIMIT_KUPIECKI", new ColumnType(ColumnDataType.Money, null, 14, 4, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FORMA_PLATNOSCI", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TERMIN_NALEZNOSCI", new ColumnType(ColumnDataType.FixedDate, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TERMIN_ZOBOWIAZAN", new ColumnType(ColumnDataType.FixedDate, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRIORYTET", new ColumnType(ColumnDataType.TinyInt, allowNull: true, defaultValue: "2")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_KRESKOWY", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DRUKUJ_OSTRZEZENIE", new ColumnType(ColumnDataType.Bit, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POKAZUJ_OSTRZEZENIE", new ColumnType(ColumnDataType.Bit, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OSTRZEZENIE", new ColumnType(ColumnDataType.Varchar, 1000, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("UWAGI", new ColumnType(ColumnDataType.Varchar, 1000, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_KONTRAHENTA", new ColumnType(ColumnDataType.FixedDate, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ADRES_WWW", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIPL", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOS_KOD", new ColumnType(ColumnDataType.Varchar, 5, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZGODA_NA_PRZETWARZANIE", new ColumnType(ColumnDataType.TimeStamp, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTO_WPISAL", new ColumnType(ColumnDataType.Text, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTO_POPRAWIL", new ColumnType(ColumnDataType.Text, allowNull: true)));
-            // Declared as Integer but with precision 6 and scale 2, as the constructor's size
-            // arguments show.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOMYSLNY_RABAT", new ColumnType(ColumnDataType.Integer, null, 6, 2, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ADRES_EMAIL", new ColumnType(ColumnDataType.Varchar, 255, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_HANDLOWCA", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WYROZNIK", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIP", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("REGON", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PLATNIK_VAT", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            // Decimal with precision 14 and scale 4.
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LIMIT_KUPIECKI", new ColumnType(ColumnDataType.Decimal, null, 14, 4, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FORMA_PLATNOSCI", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TERMIN_NALEZNOSCI", new ColumnType(ColumnDataType.Integer, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TERMIN_ZOBOWIAZAN", new ColumnType(ColumnDataType.Integer, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRIORYTET", new ColumnType(ColumnDataType.SmallInt, isNullable: true, defaultValue: "2")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_KRESKOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DRUKUJ_OSTRZEZENIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POKAZUJ_OSTRZEZENIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OSTRZEZENIE", new ColumnType(ColumnDataType.Varchar, 1000, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("UWAGI", new ColumnType(ColumnDataType.Varchar, 1000, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_KONTRAHENTA", new ColumnType(ColumnDataType.Integer, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ADRES_WWW", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIPL", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOS_KOD", new ColumnType(ColumnDataType.Varchar, 5, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZGODA_NA_PRZETWARZANIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTO_WPISAL", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTO_POPRAWIL", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+            // Numeric with precision 6 and scale 2.
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOMYSLNY_RABAT", new ColumnType(ColumnDataType.Numeric, null, 6, 2, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ADRES_EMAIL", new ColumnType(ColumnDataType.Varchar, 255, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_HANDLOWCA", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WYROZNIK", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
             // Adds POLE1 to POLE10 in ascending order, which is the same order the SELECT lists
             // them in.
-            for (var i = 1; i <= 10; ++i) kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>($"POLE{i}", new ColumnType(ColumnDataType.NText, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KontrahentUE", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KLUCZ", new ColumnType(ColumnDataType.Varchar, 200, allowNull: true, defaultValue: "''")));
+            for (var i = 1; i <= 10; ++i) kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>($"POLE{i}", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KontrahentUE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KLUCZ", new ColumnType(ColumnDataType.Varchar, 200, isNullable: true, defaultValue: "''")));
             // This is one of the few NOT NULL columns. Its default of 0 supplies the value
             // whenever an insert omits it.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("UTWORZONY_W_SYSTEMIE_ZEWNETRZNYM", new ColumnType(ColumnDataType.Bit, allowNull: false, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("UTWORZONY_W_SYSTEMIE_ZEWNETRZNYM", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
             // The default is 0 rather than NULL, even though the column allows NULL.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA_JST", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("IDENTYFIKATOR_KSEF", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU_KOR", new ColumnType(ColumnDataType.Varchar, 3, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY_KOR", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC_KOR", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL_KOR", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO_KOR", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PESEL", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_TOZSAMOSCI_NAZWA", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_TOZSAMOSCI_NUMER", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_WYDANY_PRZEZ", new ColumnType(ColumnDataType.Varchar, 100, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_DATA_WYDANIA", new ColumnType(ColumnDataType.FixedDate, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RAKS_KOD_KONTRAHENTA", new ColumnType(ColumnDataType.Varchar, 70, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BLOKOWANIE", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_ID_Zdarzenia", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("Incydentalny", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_TRANSAKCJI_HANDLOWEJ", new ColumnType(ColumnDataType.Varchar, 255, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_EORI", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA_JST", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("IDENTYFIKATOR_KSEF", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU_KOR", new ColumnType(ColumnDataType.Varchar, 3, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY_KOR", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC_KOR", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL_KOR", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO_KOR", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PESEL", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_TOZSAMOSCI_NAZWA", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_TOZSAMOSCI_NUMER", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_WYDANY_PRZEZ", new ColumnType(ColumnDataType.Varchar, 100, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOKUMENT_DATA_WYDANIA", new ColumnType(ColumnDataType.Integer, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RAKS_KOD_KONTRAHENTA", new ColumnType(ColumnDataType.Varchar, 70, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BLOKOWANIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_ID_Zdarzenia", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("Incydentalny", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_TRANSAKCJI_HANDLOWEJ", new ColumnType(ColumnDataType.Varchar, 255, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_EORI", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true, defaultValue: "''")));
             // The condition restricts ZABLOKOWANY to NULL, 0 or 1, on top of its default of 0.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZABLOKOWANY", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0", conditionValue: "(ZABLOKOWANY IS NULL OR ZABLOKOWANY = 1 OR ZABLOKOWANY = 0)")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AUTOFISKALIZACJA", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZBIORCZE_PLATNOSCI", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZABLOKOWANY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0", checkConstraint: "(ZABLOKOWANY IS NULL OR ZABLOKOWANY = 1 OR ZABLOKOWANY = 0)")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AUTOFISKALIZACJA", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZBIORCZE_PLATNOSCI", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
             // The default is the quoted SQL string 'Netto', which fits within the six-character
             // length.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZAKUP_WG_CEN", new ColumnType(ColumnDataType.Varchar, 6, allowNull: true, defaultValue: "'Netto'")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOJAL_PKT", new ColumnType(ColumnDataType.FixedDate, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOJAL_WARTOSC", new ColumnType(ColumnDataType.Real, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MP", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PODLEGA_PROMOCJI", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "1")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WEWNETRZNY", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OPERATOR_PLATNOSCI", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZGODA_NA_FAKTURY_ELEKTRONICZNE", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_FORMY_DOSTAWY_DOM", new ColumnType(ColumnDataType.Identifier, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_MIEJSCA_DOSTAWY_DOM", new ColumnType(ColumnDataType.Identifier, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ETYKIETY", new ColumnType(ColumnDataType.Identifier, allowNull: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZAKUP_WG_CEN", new ColumnType(ColumnDataType.Varchar, 6, isNullable: true, defaultValue: "'Netto'")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOJAL_PKT", new ColumnType(ColumnDataType.Decimal, null, 16, 2, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOJAL_WARTOSC", new ColumnType(ColumnDataType.Decimal, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MP", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PODLEGA_PROMOCJI", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WEWNETRZNY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OPERATOR_PLATNOSCI", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZGODA_NA_FAKTURY_ELEKTRONICZNE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_FORMY_DOSTAWY_DOM", new ColumnType(ColumnDataType.T_ID_TYP, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_MIEJSCA_DOSTAWY_DOM", new ColumnType(ColumnDataType.T_ID_TYP, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ETYKIETY", new ColumnType(ColumnDataType.T_ID_TYP, isNullable: true, defaultValue: "0")));
             // NOT NULL with an empty-string default, so rows without an excise number still
             // insert.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_AKCYZOWY", new ColumnType(ColumnDataType.Varchar, 30, allowNull: false, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_GLN", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_AKCYZOWY", new ColumnType(ColumnDataType.Varchar, 30, isNullable: false, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_GLN", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true, defaultValue: "''")));
             // NOT NULL with a default of 0.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AKCYZA_ZWOLNIONY", new ColumnType(ColumnDataType.Bit, allowNull: false, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOM_SYM_WAL", new ColumnType(ColumnDataType.Varchar, 3, allowNull: true, defaultValue: "''")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("VAT_CZYNNY", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "1")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON_FIRMOWY", new ColumnType(ColumnDataType.Varchar, 20, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTORY_MAIL_DO_RAPORTOW", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOSTEPNY_W_B2B", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT_KOR", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AKCYZA_ZWOLNIONY", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOM_SYM_WAL", new ColumnType(ColumnDataType.Varchar, 3, isNullable: true, defaultValue: "''")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("VAT_CZYNNY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON_FIRMOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KTORY_MAIL_DO_RAPORTOW", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOSTEPNY_W_B2B", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT_KOR", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true)));
             // Passing defaultValue: null explicitly means the column gets no default.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ALLEGRO", new ColumnType(ColumnDataType.Varchar, 30, allowNull: true, defaultValue: null)));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOGIN_ALLEGRO", new ColumnType(ColumnDataType.Varchar, 50, allowNull: true, defaultValue: null)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ALLEGRO", new ColumnType(ColumnDataType.Varchar, 30, isNullable: true, defaultValue: null)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOGIN_ALLEGRO", new ColumnType(ColumnDataType.Varchar, 50, isNullable: true, defaultValue: null)));
             // The default is 0 rather than NULL, even though the column allows NULL.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_FIRMY", new ColumnType(ColumnDataType.Integer, null, 18, 0, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PP_PREFEROWANA", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PLATNIK_CUKROWY", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOSZTOWY", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRODUCENT", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("IMPORTER", new ColumnType(ColumnDataType.TimeStamp, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRG_LOJAL", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRG_LOJAL_KWOTA", new ColumnType(ColumnDataType.Money, null, 16, 2, allowNull: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_FIRMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PP_PREFEROWANA", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PLATNIK_CUKROWY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOSZTOWY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRODUCENT", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("IMPORTER", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRG_LOJAL", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PRG_LOJAL_KWOTA", new ColumnType(ColumnDataType.Decimal, null, 16, 2, isNullable: true, defaultValue: "0")));
             // NOT NULL, so when the value is missing the server generates a fresh GUID through
             // newid(). Rows copied from the source keep their own GUID, because the SELECT passes
             // it through.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GUID_RODO_KONTRAHENT", new ColumnType(ColumnDataType.UniqueIdentifier, allowNull: false, defaultValue: "newid()")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GUID_RODO_KONTRAHENT", new ColumnType(ColumnDataType.UniqueIdentifier, isNullable: false, defaultValue: "newid()")));
             // This column is declared without allowNull or a default, so it uses whatever
             // ColumnType assumes for those parameters.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_DATA", new ColumnType(ColumnDataType.FixedDate)));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_DATA", new ColumnType(ColumnDataType.Integer)));
             // NOT NULL with a default of 0.
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.Bit, allowNull: false, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DNI_PO_TERMINIE", new ColumnType(ColumnDataType.FixedDate, allowNull: true, defaultValue: "0")));
-            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GRUPA_VAT", new ColumnType(ColumnDataType.Bit, allowNull: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DNI_PO_TERMINIE", new ColumnType(ColumnDataType.Integer, isNullable: true, defaultValue: "0")));
+            kontrahentTable.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GRUPA_VAT", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
 
             // SEMAFOR together with ID_KONTRAHENTA must be unique as a pair. Because
             // ID_KONTRAHENTA is shifted past the target maximum, imported rows do not collide with
@@ -196,12 +194,12 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             // "[0]['MaxIdKontrahenta']" passed to SqlExport.
             exportBatch.PreExportSqlQueries = new List<ExportQueryCommand>
             {
-                new ExportQueryCommand(ExportQuerySource.Assembly, "SELECT ISNULL(MAX(ID_KONTRAHENTA), 0) AS MaxIdKontrahenta FROM KONTRAHENT;")
+                new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(ID_KONTRAHENTA), 0) AS MaxIdKontrahenta FROM KONTRAHENT;")
             };
 
             #region Pobieranie Rekordów z danych źródłowych do zapytania
 
-            exportBatch.SqlExport = new ExportQueryCommand(ExportQuerySource.Database, @"SELECT
+            exportBatch.SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, @"SELECT
                 KONTRAHENT.ID_KONTRAHENTA + @0 AS ID_KONTRAHENTA,
                 GRUPA_KONTRAHENTA.idExport AS ID_GRUPY,
                 FIRMA.idExport AS ID_FIRMY,
@@ -339,7 +337,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
             // running the updates again changes nothing.
             exportBatch.PostExportSqlQueries = new List<ExportQueryCommand>
             {
-                new ExportQueryCommand(ExportQuerySource.Assembly, @"
+                new ExportQueryCommand(ExportQuerySource.MsSQL, @"
                   UPDATE KONTRAHENT
                     SET ID_KLASYFIKACJI = 
                     (
@@ -350,7 +348,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
                     )
                   WHERE KONTRAHENT.ID_KLASYFIKACJI IS NULL AND KONTRAHENT.ID_KONTRAHENTA <> 1
                 ;"),
-                new ExportQueryCommand(ExportQuerySource.Assembly, @"
+                new ExportQueryCommand(ExportQuerySource.MsSQL, @"
                   UPDATE KONTRAHENT
                     SET ID_GRUPY = 
                     (

@@ -17,33 +17,32 @@ public class MiejsceDostawy
         // The source schema is KONTRAHENT, so the addresses are gathered under their owning
         // contractor.
         var tableData = new TableData(
-            schemaName: "MIEJSCE_DOSTAWY",
-            sourceSchemaName: "KONTRAHENT",
-            printableName: "Miejsce dostawy",
-            rank: TableRank.Pierwszy
+            name: "MIEJSCE_DOSTAWY",
+            parent: "KONTRAHENT",
+            root: "Miejsce dostawy"
         )
         {
             StructureColumns =
             {
-                new("ID_MIEJSCA_DOSTAWY", new(ColumnDataType.Identyfikator, primary: true, notNull: true)),
-                new("ID_KONTRAHENTA", new(ColumnDataType.Identyfikator, onCreateUseNotNull: true)),
-                new("SYM_KRAJU", new(ColumnDataType.Tekst, 3, onCreateUseNotNull: true)),
-                new("KOD_POCZTOWY", new(ColumnDataType.Tekst, 20, onCreateUseNotNull: true)),
-                new("MIEJSCOWOSC", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)),
-                new("ULICA_LOKAL", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)),
-                new("FIRMA", new(ColumnDataType.Tekst, 100)),
-                new("ODBIORCA", new(ColumnDataType.Tekst, 100)),
-                new("TEL", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)),
-                new("EMAIL", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)),
-                new("OPIS", new(ColumnDataType.Tekst, 500, onCreateUseNotNull: true)),
-                new("TYP_ADRESU", new(ColumnDataType.Liczba)),
-                new("ID_FIRMY_MIEJSCA", new(ColumnDataType.Identyfikator, onCreateUseNotNull: true)),
-                new("KOD_OPERATORA", new(ColumnDataType.Tekst, 30, onCreateUseNotNull: true)),
-                new("KOD_PUNKTU", new(ColumnDataType.Tekst, 20, onCreateUseNotNull: true)),
-                new("ARCHIWALNE", new(ColumnDataType.Boolean, onCreateUseNotNull: true)),
-                new("GUID_RODO_MIEJSCE_DOSTAWY", new(ColumnDataType.Guid, onCreateUseNotNull: false, defaultValue: "newid()")),
-                new("RODO_DATA", new(ColumnDataType.Liczba)),
-                new("RODO_ZANONIMIZOWANY", new(ColumnDataType.Boolean))
+                new("ID_MIEJSCA_DOSTAWY", new(ColumnDataType.T_ID_TYP, isPrimaryKey: true, isNullable: false, isAutoIncrement: true)),
+                new("ID_KONTRAHENTA", new(ColumnDataType.T_ID_TYP, isNullable: false)),
+                new("SYM_KRAJU", new(ColumnDataType.Varchar, 3, isNullable: false)),
+                new("KOD_POCZTOWY", new(ColumnDataType.Varchar, 20, isNullable: false)),
+                new("MIEJSCOWOSC", new(ColumnDataType.Varchar, 50, isNullable: false)),
+                new("ULICA_LOKAL", new(ColumnDataType.Varchar, 50, isNullable: false)),
+                new("FIRMA", new(ColumnDataType.Varchar, 100)),
+                new("ODBIORCA", new(ColumnDataType.Varchar, 100)),
+                new("TEL", new(ColumnDataType.Varchar, 50, isNullable: false)),
+                new("EMAIL", new(ColumnDataType.Varchar, 50, isNullable: false)),
+                new("OPIS", new(ColumnDataType.Varchar, 500, isNullable: false)),
+                new("TYP_ADRESU", new(ColumnDataType.Integer)),
+                new("ID_FIRMY_MIEJSCA", new(ColumnDataType.T_ID_TYP, isNullable: false)),
+                new("KOD_OPERATORA", new(ColumnDataType.Varchar, 30, isNullable: false)),
+                new("KOD_PUNKTU", new(ColumnDataType.Varchar, 20, isNullable: false)),
+                new("ARCHIWALNE", new(ColumnDataType.TinyInt, isNullable: false)),
+                new("GUID_RODO_MIEJSCE_DOSTAWY", new(ColumnDataType.UniqueIdentifier, isNullable: true, defaultValue: "newid()")),
+                new("RODO_DATA", new(ColumnDataType.Integer)),
+                new("RODO_ZANONIMIZOWANY", new(ColumnDataType.TinyInt))
             },
             UniqueConstraints =
             {

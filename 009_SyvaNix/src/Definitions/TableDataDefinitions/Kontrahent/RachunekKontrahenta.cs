@@ -14,57 +14,56 @@ public static class RachunekKontrahenta
     {
         // The printable name is shared with the contractor table.
         var tableData = new TableData(
-            schemaName: "RACHUNEK_KONTRAHENTA",
-            sourceSchemaName: "KONTRAHENT",
-            printableName: "Kontrahent",
-            rank: TableRank.Pierwszy
+            name: "RACHUNEK_KONTRAHENTA",
+            parent: "KONTRAHENT",
+            root: "Kontrahent"
         )
         {
             StructureColumns =
             {
-                new("ID_RACHUNKU", new(ColumnDataType.Numeric, null, 18, 0, primary: true, notNull: true)),
-                new("ID_KONTRAHENTA", new(ColumnDataType.Numeric, null, 18, 0, onCreateUseNotNull: true))
+                new("ID_RACHUNKU", new(ColumnDataType.Numeric, null, 18, 0, isPrimaryKey: true, isNullable: false, isAutoIncrement: true)),
+                new("ID_KONTRAHENTA", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false))
             }
         };
 
         tableData.StructureColumns.Add(
-            new("NUMER_RACHUNKU", new(ColumnDataType.Tekst, 100, onCreateUseNotNull: true)));
+            new("NUMER_RACHUNKU", new(ColumnDataType.Varchar, 100, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("SYM_WALUTY", new(ColumnDataType.Tekst, 3, onCreateUseNotNull: true)));
+            new("SYM_WALUTY", new(ColumnDataType.Varchar, 3, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("ID_BANKU", new(ColumnDataType.Numeric, null, 18, 0, onCreateUseNotNull: true)));
+            new("ID_BANKU", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("LK", new(ColumnDataType.Tekst, 2, onCreateUseNotNull: true)));
+            new("LK", new(ColumnDataType.Varchar, 2, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("AKTYWNY", new(ColumnDataType.Boolean, onCreateUseNotNull: true)));
+            new("AKTYWNY", new(ColumnDataType.TinyInt, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("NAZWA", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)));
+            new("NAZWA", new(ColumnDataType.Varchar, 50, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("PP_BLOKADA", new(ColumnDataType.Boolean, onCreateUseNotNull: true, defaultValue: "0")));
+            new("PP_BLOKADA", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
 
         tableData.StructureColumns.Add(
-            new("NRB", new(ColumnDataType.Boolean, onCreateUseNotNull: true, defaultValue: "0")));
+            new("NRB", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
 
         tableData.StructureColumns.Add(
-            new("NUMER_RB", new(ColumnDataType.Tekst, 26, onCreateUseNotNull: true)));
+            new("NUMER_RB", new(ColumnDataType.Varchar, 26, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("RACHUNEK_VAT", new(ColumnDataType.Boolean, onCreateUseNotNull: true, defaultValue: "0")));
+            new("RACHUNEK_VAT", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
 
         tableData.StructureColumns.Add(
-            new("GUID_RODO_RACHUNEK_KONTRAHENTA", new(ColumnDataType.Guid, onCreateUseNotNull: false, defaultValue: "newid()")));
+            new("GUID_RODO_RACHUNEK_KONTRAHENTA", new(ColumnDataType.UniqueIdentifier, isNullable: true, defaultValue: "newid()")));
 
         tableData.StructureColumns.Add(
-            new("RODO_DATA", new(ColumnDataType.Liczba, onCreateUseNotNull: false, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
+            new("RODO_DATA", new(ColumnDataType.Integer, isNullable: true, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
 
         tableData.StructureColumns.Add(
-            new("RODO_ZANONIMIZOWANY", new(ColumnDataType.Boolean, onCreateUseNotNull: false, defaultValue: "0")));
+            new("RODO_ZANONIMIZOWANY", new(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
 
 
 
@@ -107,14 +106,14 @@ public static class RachunekKontrahenta
             PostExportSqlQueries = new List<ExportQueryCommand>
             {
                 new ExportQueryCommand(
-                ExportQuerySource.ImportedExportData,
+                ExportQuerySource.MsSQL,
                 @"UPDATE K
                   SET K.ID_RACHUNKU = RK.ID_RACHUNKU
                   FROM KONTRAHENT K
                   JOIN RACHUNEK_KONTRAHENTA RK
                     ON RK.ID_KONTRAHENTA = K.ID_KONTRAHENTA;"),
                 new ExportQueryCommand(
-                ExportQuerySource.ImportedExportData,
+                ExportQuerySource.MsSQL,
                 @"UPDATE RK
                   SET RK.ID_BANKU = B.ID_BANKU
                   FROM RACHUNEK_KONTRAHENTA RK

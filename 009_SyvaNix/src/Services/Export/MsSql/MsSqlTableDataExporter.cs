@@ -134,11 +134,11 @@ namespace SyvaNix.Services.Export.MsSql
                         return Result.Failure($"numer {queryNumber} - {queryExecutionResult.Error}");
                     }
 
-                    if(exportQueryCommand.Source == ExportQuerySource.MsSql)
+                    if(exportQueryCommand.Source == ExportQuerySource.MsSQL)
                     {
                         queryResult = QueryExecutor.ExecuteMsSqlQuery(connection, queryExecutionResult.Value);
                     }
-                    else if(exportQueryCommand.Source == ExportQuerySource.Sqlite)
+                    else if(exportQueryCommand.Source == ExportQuerySource.SQLite)
                     {
                         queryResult = QueryExecutor.ExecuteSqliteQuery(context, queryExecutionResult.Value);
                     }
@@ -597,7 +597,7 @@ namespace SyvaNix.Services.Export.MsSql
                     if (column.Scale.HasValue) param.Scale = (byte)column.Scale.Value;
                 }
                 // Dla NVarChar ustaw rozmiar, jeżeli dostępny (np. NVARCHAR(50))
-                if (column.ColumnDataType == ColumnDataType.NVarChar || column.ColumnDataType == ColumnDataType.Char)
+                if (column.ColumnDataType == ColumnDataType.Varchar || column.ColumnDataType == ColumnDataType.Char)
                 {
                     // Length 0 or less, for example for MAX columns, leaves the size unset.
                     if (column.Length.HasValue)
@@ -655,7 +655,7 @@ namespace SyvaNix.Services.Export.MsSql
                     }
 
                     // Specjalne przetwarzanie dla kolumn GUID
-                    if (tableData.StructureColumns.First(x => x.Key == colName).Value.ColumnDataType == ColumnDataType.Guid)
+                    if (tableData.StructureColumns.First(x => x.Key == colName).Value.ColumnDataType == ColumnDataType.UniqueIdentifier)
                     {
                         // GUIDs stored as text in SQLite, with or without braces, are parsed into
                         // Guid so they bind as uniqueidentifier.
@@ -708,7 +708,7 @@ namespace SyvaNix.Services.Export.MsSql
                 errorMessage = $"{ex.GetType().Name}: {ex.Message}";
 
                 // Zapisujemy wyjątek w logach
-                _logService.AddTableLog(LogLevel.Error, string.Format(Resources.MsSqlTableDataExporter_ExportSingleRow_Error,tableData.Name, ex.GetType().Name, ex.Message), tableData, false);
+                _logService.AddTableLog(LogLevel.Error, string.Format(Resources.MsSqlTableDataExporter_ExportSingleRow_Error,tableData.Name, errorMessage), tableData, false);
 
                 // The exception is kept in the row instead of being rethrown; the outer loop still
                 // commits the transaction.
@@ -764,30 +764,26 @@ namespace SyvaNix.Services.Export.MsSql
             // Jeśli wiersz został odfiltrowany
             if (exportResult == ExportResult.FilteredOut)
             {
-                // Dla nowych, mapujemy na NewAndFilteredOut
-                if (inputStatus == RowStatus.New)
+                // Dla wierszy z ostrzeżeniem, mapujemy na ExportedWithWarningFilteredOut
+                if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped)
                 {
-                    // Only a New row becomes NewAndFilteredOut. New variants with an error or
-                    // modification fall into ExportedAndFilteredOut.
-                    return RowStatus.NewAndFilteredOut;
+                    return RowStatus.ExportedWithWarningFilteredOut;
                 }
-                // Dla pozostałych, mapujemy na ExportedAndFilteredOut
+                // Dla pozostałych, mapujemy na ExportedFilteredOut
                 else
                 {
-                    return RowStatus.ExportedAndFilteredOut;
+                    return RowStatus.ExportedFilteredOut;
                 }
             }
 
-            // Dla nowych wierszy (również po wcześniejszym błędzie lub modyfikacji przed eksportem)
-            if (inputStatus == RowStatus.New || inputStatus == RowStatus.NewWithError || inputStatus == RowStatus.NewModified)
+            // Dla wierszy z ostrzeżeniem (również wcześniej niepowiązanych)
+            if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped)
             {
-                // New-type rows stay NewWithError on failure, so they are still treated as new on
-                // a retry.
-                return exportResult == ExportResult.Success ? RowStatus.ExportedNew : RowStatus.NewWithError;
+                return exportResult == ExportResult.Success ? RowStatus.ExportedWithWarning : RowStatus.ExportedWithWarningError;
             }
 
-            // Dla pozostałych wierszy - Exported jeśli udało się wyeksportować, Error jeśli nie
-            return exportResult == ExportResult.Success ? RowStatus.Exported : RowStatus.Error;
+            // Dla pozostałych wierszy - Exported jeśli udało się wyeksportować, ExportedError jeśli nie
+            return exportResult == ExportResult.Success ? RowStatus.Exported : RowStatus.ExportedError;
         }
 
         /// <summary>
@@ -801,7 +797,7 @@ namespace SyvaNix.Services.Export.MsSql
             switch (columnType.ColumnDataType)
             {
                 case ColumnDataType.Binary:
-                case ColumnDataType.VarBinary:
+                case ColumnDataType.Image:
                     return SqlDbType.VarBinary;
 
                 case ColumnDataType.Bit:
@@ -811,7 +807,7 @@ namespace SyvaNix.Services.Export.MsSql
                     // Char is sent as NChar, so values are transmitted as Unicode.
                     return SqlDbType.NChar;
 
-                case ColumnDataType.NVarChar:
+                case ColumnDataType.Varchar:
                     return SqlDbType.NVarChar;
 
                 case ColumnDataType.DateTime:
@@ -821,7 +817,7 @@ namespace SyvaNix.Services.Export.MsSql
                 case ColumnDataType.Decimal:
                     return SqlDbType.Decimal;
 
-                case ColumnDataType.Int:
+                case ColumnDataType.Integer:
                     return SqlDbType.Int;
 
                 case ColumnDataType.SmallInt:
@@ -831,7 +827,7 @@ namespace SyvaNix.Services.Export.MsSql
                     return SqlDbType.TinyInt;
 
                 // Mapowanie GUID wymaga specjalnego podejścia w SQL Server
-                case ColumnDataType.Guid:
+                case ColumnDataType.UniqueIdentifier:
                     return SqlDbType.UniqueIdentifier;
 
                 default:

@@ -2,7 +2,7 @@ using Shared.DataStructures;
 using Shared.Enums;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using SyvaNix.Definitions.DataGenerators;
+using SyvaNix.Definitions.DataGeneratorDefinitions;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Bank
 {
@@ -14,27 +14,27 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Bank
         public static TableData CreateTableData(int position, List<string> requiredTables)
         {
             var data = new TableData(
-                tableName: "BANKI",
-                identityField: "KONTRAHENT",
-                tableDefinitionFolder: TableData.TableDir.Kontrahent)
+                name: "BANKI",
+                parent: "KONTRAHENT",
+                root: "Kontrahent")
             {
                 StructureColumns = {
-                new("ID_BANKU", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: false, isIdentity: true))
+                new("ID_BANKU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isAutoIncrement: true))
                 }
             };
 
-            data.StructureColumns.Add(new ("SYMBOL", new ColumnType(ColumnDataType.VARCHAR, length: 10)));
-            data.StructureColumns.Add(new ("NAZWA", new ColumnType(ColumnDataType.VARCHAR, length: 100)));
-            data.StructureColumns.Add(new("NUMER_BANKU", new ColumnType(ColumnDataType.VARCHAR, length: 8)));
-            data.StructureColumns.Add(new("MIEJSCOWOSC", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            data.StructureColumns.Add(new("ULICA_LOKAL", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            data.StructureColumns.Add(new("KOD_POCZTOWY", new ColumnType(ColumnDataType.VARCHAR, length: 20)));
-            data.StructureColumns.Add(new("TEL", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            data.StructureColumns.Add(new("E_MAIL", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            data.StructureColumns.Add(new("SEMAFOR", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0)));
-            data.StructureColumns.Add(new("FLAGA_STANU", new ColumnType(ColumnDataType.BIT, defaultValue: "0")));
-            data.StructureColumns.Add(new("ADRES_WWW", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            data.StructureColumns.Add(new("SWIFT", new ColumnType(ColumnDataType.VARCHAR, length: 20, defaultValue: "''")));
+            data.StructureColumns.Add(new ("SYMBOL", new ColumnType(ColumnDataType.Varchar, length: 10)));
+            data.StructureColumns.Add(new ("NAZWA", new ColumnType(ColumnDataType.Varchar, length: 100)));
+            data.StructureColumns.Add(new("NUMER_BANKU", new ColumnType(ColumnDataType.Varchar, length: 8)));
+            data.StructureColumns.Add(new("MIEJSCOWOSC", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            data.StructureColumns.Add(new("ULICA_LOKAL", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            data.StructureColumns.Add(new("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, length: 20)));
+            data.StructureColumns.Add(new("TEL", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            data.StructureColumns.Add(new("E_MAIL", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            data.StructureColumns.Add(new("SEMAFOR", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)));
+            data.StructureColumns.Add(new("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0")));
+            data.StructureColumns.Add(new("ADRES_WWW", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            data.StructureColumns.Add(new("SWIFT", new ColumnType(ColumnDataType.Varchar, length: 20, defaultValue: "''")));
 
             // A bank number can appear only once among the loaded rows.
             data.UniqueConstraints.Add(new List<string>() { "NUMER_BANKU" });

@@ -14,41 +14,41 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Cennik
         public static TableData CreateTableData(int position, List<string> requiredTables)
         {
             TableData cennikIndywidualnyTableData = new TableData(
-                tableName: "CENNIK_INDYWIDUALNY",
-                identityField: "KONTRAHENT",
-                tableDefinitionFolder: TableData.TableDir.Kontrahent
+                name: "CENNIK_INDYWIDUALNY",
+                parent: "KONTRAHENT",
+                root: "Kontrahent"
             )
             {
                 StructureColumns =
                     {
-                        new("ID_GRUPY", new ColumnType(ColumnDataType.INT, isNullable: false)),
+                        new("ID_GRUPY", new ColumnType(ColumnDataType.Numeric, isNullable: false)),
 
-                        new("ID_ARTYKULU", new ColumnType(ColumnDataType.INT, isNullable: false)),
+                        new("ID_ARTYKULU", new ColumnType(ColumnDataType.Numeric, isNullable: false)),
 
-                        new("ID_CENY", new ColumnType(ColumnDataType.INT)),
+                        new("ID_CENY", new ColumnType(ColumnDataType.Numeric)),
 
-                        new("INDEKS", new ColumnType(ColumnDataType.VARCHAR, length: 20)),
+                        new("INDEKS", new ColumnType(ColumnDataType.Varchar, length: 20)),
 
-                        new("NAZWA_ARTYKULU", new ColumnType(ColumnDataType.VARCHAR, length: 230)),
+                        new("NAZWA_ARTYKULU", new ColumnType(ColumnDataType.Varchar, length: 230)),
 
-                        new("UWAGI", new ColumnType(ColumnDataType.TEXT)),
+                        new("UWAGI", new ColumnType(ColumnDataType.Varchar)),
 
-                        new("TRYB", new ColumnType(ColumnDataType.BIT)),
+                        new("TRYB", new ColumnType(ColumnDataType.TinyInt)),
 
-                        new("SYM_WAL", new ColumnType(ColumnDataType.VARCHAR, length: 3, defaultValue: "''")),
+                        new("SYM_WAL", new ColumnType(ColumnDataType.Varchar, length: 3, defaultValue: "''")),
 
-                        new("CENA_NETTO", new ColumnType(ColumnDataType.DECIMAL)),
+                        new("CENA_NETTO", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("CENA_BRUTTO", new ColumnType(ColumnDataType.DECIMAL)),
+                        new("CENA_BRUTTO", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("UPUST", new ColumnType(ColumnDataType.REAL)),
+                        new("UPUST", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("SPRZEDAZ_ZAKUP", new ColumnType(ColumnDataType.BIT, isNullable: false, defaultValue: "0"))
+                        new("SPRZEDAZ_ZAKUP", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0"))
                     }
             };
 
             // Added after the initializer, so the identity column comes last in the column list.
-            cennikIndywidualnyTableData.StructureColumns.Add(new("ID_CENNIK_INDYWIDUALNY", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: false, isIdColumn: true, isIdentity: true)));
+            cennikIndywidualnyTableData.StructureColumns.Add(new("ID_CENNIK_INDYWIDUALNY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true, isAutoIncrement: true)));
 
             // One price per group, article and direction; a duplicate triple in the source would
             // break the load.
@@ -76,14 +76,14 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Cennik
             FROM CENNIK_INDYWIDUALNY
             JOIN ARTYKUL ON CENNIK_INDYWIDUALNY.ID_ARTYKULU = ARTYKUL.POLE10
             JOIN CENA ON CENNIK_INDYWIDUALNY.ID_CENY = CENA.ID_CENY
-            JOIN GRUPA_KONTRAHENTA ON CENNIK_INDYWIDUALNY.ID_GRUPY = GRUPA_KONTRAHENTA.ID_GRUPY;";
+            JOIN GRUPA_KONTRAHENTA ON CENNIK_INDYWIDUALNY.ID_GRUPY = GRUPA_KONTRAHENTA.ID_GRUPY";
             // Once loaded, INDEKS is set to the article's catalogue index wherever they differ.
             // Rows whose INDEKS is NULL fail the <> test and are left unchanged.
             batch.PostExportSqlQueries = new List<ExportQueryCommand>
             {
                 new ExportQueryCommand
                 (
-                    source: ExportQuerySource.Sql,
+                    source: ExportQuerySource.MsSQL,
                     query: @"
                     UPDATE CENNIK_INDYWIDUALNY 
                         SET CENNIK_INDYWIDUALNY.INDEKS = ARTYKUL.INDEKS_KATALOGOWY  

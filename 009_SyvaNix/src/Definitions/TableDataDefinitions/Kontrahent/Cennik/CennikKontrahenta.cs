@@ -14,40 +14,40 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Cennik
         public static TableData CreateTableData(int position, List<string> requiredTables)
         {
             TableData cennikKontrahentaTableData = new TableData(
-                tableName: "CENNIK_KONTRAHENTA",
-                identityField: "KONTRAHENT",
-                tableDefinitionFolder: TableData.TableDir.Kontrahent
+                name: "CENNIK_KONTRAHENTA",
+                parent: "KONTRAHENT",
+                root: "Kontrahent"
             )
             {
                 StructureColumns =
                     {
-                        new("ID_ARTYKULU", new ColumnType(ColumnDataType.INT, isNullable: false)),
+                        new("ID_ARTYKULU", new ColumnType(ColumnDataType.Numeric, isNullable: false)),
 
-                        new("ID_KONTRAHENTA", new ColumnType(ColumnDataType.INT, isNullable: false)),
+                        new("ID_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, isNullable: false)),
 
-                        new("ID_CENY", new ColumnType(ColumnDataType.INT)),
+                        new("ID_CENY", new ColumnType(ColumnDataType.Numeric)),
 
-                        new("INDEKS", new ColumnType(ColumnDataType.VARCHAR, length: 20)),
+                        new("INDEKS", new ColumnType(ColumnDataType.Varchar, length: 20)),
 
-                        new("NAZWA_ARTYKULU", new ColumnType(ColumnDataType.VARCHAR, length: 230)),
+                        new("NAZWA_ARTYKULU", new ColumnType(ColumnDataType.Varchar, length: 230)),
 
-                        new("UWAGI", new ColumnType(ColumnDataType.TEXT)),
+                        new("UWAGI", new ColumnType(ColumnDataType.Varchar)),
 
-                        new("TRYB", new ColumnType(ColumnDataType.BIT)),
+                        new("TRYB", new ColumnType(ColumnDataType.TinyInt)),
 
-                        new("SYM_WAL", new ColumnType(ColumnDataType.VARCHAR, length: 3, defaultValue: "''")),
+                        new("SYM_WAL", new ColumnType(ColumnDataType.Varchar, length: 3, defaultValue: "''")),
 
-                        new("CENA_NETTO", new ColumnType(ColumnDataType.DECIMAL)),
+                        new("CENA_NETTO", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("CENA_BRUTTO", new ColumnType(ColumnDataType.DECIMAL)),
+                        new("CENA_BRUTTO", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("UPUST", new ColumnType(ColumnDataType.REAL)),
+                        new("UPUST", new ColumnType(ColumnDataType.Decimal)),
 
-                        new("SPRZEDAZ_ZAKUP", new ColumnType(ColumnDataType.BIT, isNullable: false, defaultValue: "0"))
+                        new("SPRZEDAZ_ZAKUP", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0"))
                     }
             };
 
-            cennikKontrahentaTableData.StructureColumns.Add(new("ID_CENNIK_KONTRAHENTA", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: false, isIdColumn: true, isIdentity: true)));
+            cennikKontrahentaTableData.StructureColumns.Add(new("ID_CENNIK_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true, isAutoIncrement: true)));
 
             // One price per article, customer and direction; a duplicate triple in the source
             // would break the load.
@@ -82,7 +82,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Cennik
             {
                 new ExportQueryCommand
                 (
-                    source: ExportQuerySource.Sql,
+                    source: ExportQuerySource.MsSQL,
                     query: @"
                     UPDATE CENNIK_KONTRAHENTA 
                         SET CENNIK_KONTRAHENTA.INDEKS = ARTYKUL.INDEKS_KATALOGOWY  

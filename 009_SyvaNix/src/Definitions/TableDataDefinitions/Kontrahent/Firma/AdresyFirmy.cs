@@ -19,41 +19,41 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             {
                 StructureColumns =
                 {
-                    new KeyValuePair<string, ColumnType>("ID_ADRESY_FIRMY", new ColumnType(ColumnDataType.NUMERIC, isUnique: true, precision: 18, scale: 0, isKey: true)),
-                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)),
+                    new KeyValuePair<string, ColumnType>("ID_ADRESY_FIRMY", new ColumnType(ColumnDataType.Numeric, isAutoIncrement: true, precision: 18, scale: 0, isPrimaryKey: true)),
+                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)),
                 }
             };
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU", new ColumnType(ColumnDataType.NVARCHAR, size: 3, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DATA_OD", new ColumnType(ColumnDataType.INT, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO", new ColumnType(ColumnDataType.NVARCHAR, size: 30 , isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT", new ColumnType(ColumnDataType.NVARCHAR, size: 40, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GMINA", new ColumnType(ColumnDataType.NVARCHAR, size: 40, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.NVARCHAR, size: 40, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.NVARCHAR, size: 20, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POCZTA", new ColumnType(ColumnDataType.NVARCHAR, size: 40, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA", new ColumnType(ColumnDataType.NVARCHAR, size: 40, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_DOMU", new ColumnType(ColumnDataType.NVARCHAR, size: 10, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_LOKALU", new ColumnType(ColumnDataType.NVARCHAR, size: 10, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FAKS", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("E_MAIL", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SKRYTKA", new ColumnType(ColumnDataType.NVARCHAR, size: 10, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AKTYWNY", new ColumnType(ColumnDataType.SMALLINT, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYM_KRAJU", new ColumnType(ColumnDataType.Varchar, length: 3, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DATA_OD", new ColumnType(ColumnDataType.Integer, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WOJEWODZTWO", new ColumnType(ColumnDataType.Varchar, length: 30 , isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POWIAT", new ColumnType(ColumnDataType.Varchar, length: 40, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GMINA", new ColumnType(ColumnDataType.Varchar, length: 40, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.Varchar, length: 40, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, length: 20, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POCZTA", new ColumnType(ColumnDataType.Varchar, length: 40, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA", new ColumnType(ColumnDataType.Varchar, length: 40, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_DOMU", new ColumnType(ColumnDataType.Varchar, length: 10, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_LOKALU", new ColumnType(ColumnDataType.Varchar, length: 10, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FAKS", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("E_MAIL", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SKRYTKA", new ColumnType(ColumnDataType.Varchar, length: 10, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AKTYWNY", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
             // The default is written as the SQL literal 'S', so the quotes are part of the default
             // text.
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TYP_ADRESU", new ColumnType(ColumnDataType.CHAR, size: 1, isNullable: true, defaultValue: "'S'")));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_DATA_OD", new ColumnType(ColumnDataType.DATE, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_URZEDU_SKARBOWEGO", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_PELNA", new ColumnType(ColumnDataType.NVARCHAR, size: 200, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEX", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KRAJ", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZAKONCZENIE", new ColumnType(ColumnDataType.SMALLINT, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TYP_ADRESU", new ColumnType(ColumnDataType.Char, length: 1, isNullable: true, defaultValue: "'S'")));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_DATA_OD", new ColumnType(ColumnDataType.DateTime, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_URZEDU_SKARBOWEGO", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_PELNA", new ColumnType(ColumnDataType.Varchar, length: 200, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEX", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KRAJ", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ZAKONCZENIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true)));
             // Not nullable; the target fills a new GUID through newid() when none is given.
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GUID_RODO_ADRESY_FIRMY", new ColumnType(ColumnDataType.UNIQUEIDENTIFIER, defaultValue: "newid()")));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GUID_RODO_ADRESY_FIRMY", new ColumnType(ColumnDataType.UniqueIdentifier, defaultValue: "newid()")));
             // Not nullable; the default is yesterday's date, converted by the database function
             // named in the string.
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_DATA", new ColumnType(ColumnDataType.INT, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.SMALLINT, defaultValue: "0")));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_DATA", new ColumnType(ColumnDataType.Integer, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0")));
 
             // Called after the column list is complete, matching the order used by the other
             // definitions.

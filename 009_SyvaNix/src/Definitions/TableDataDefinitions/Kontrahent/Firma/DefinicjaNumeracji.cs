@@ -19,14 +19,14 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             {
                 StructureColumns =
                 {
-                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.BIGINT)),
-                    new KeyValuePair<string, ColumnType>("DOKUMENT", new ColumnType(ColumnDataType.SMALLINT)),
-                    new KeyValuePair<string, ColumnType>("ID_TYPU", new ColumnType(ColumnDataType.BIGINT)),
-                    new KeyValuePair<string, ColumnType>("ID_ZASOBU", new ColumnType(ColumnDataType.BIGINT)),
-                    new KeyValuePair<string, ColumnType>("FORMAT", new ColumnType(ColumnDataType.NVARCHAR, size: 50)),
-                    new KeyValuePair<string, ColumnType>("OKRESNUMERACJI", new ColumnType(ColumnDataType.SMALLINT)),
-                    new KeyValuePair<string, ColumnType>("PARAMETR1", new ColumnType(ColumnDataType.TINYINT)),
-                    new KeyValuePair<string, ColumnType>("PARAMETR2", new ColumnType(ColumnDataType.TINYINT)),
+                    new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric)),
+                    new KeyValuePair<string, ColumnType>("DOKUMENT", new ColumnType(ColumnDataType.TinyInt)),
+                    new KeyValuePair<string, ColumnType>("ID_TYPU", new ColumnType(ColumnDataType.Numeric)),
+                    new KeyValuePair<string, ColumnType>("ID_ZASOBU", new ColumnType(ColumnDataType.Numeric)),
+                    new KeyValuePair<string, ColumnType>("FORMAT", new ColumnType(ColumnDataType.Varchar, length: 50)),
+                    new KeyValuePair<string, ColumnType>("OKRESNUMERACJI", new ColumnType(ColumnDataType.TinyInt)),
+                    new KeyValuePair<string, ColumnType>("PARAMETR1", new ColumnType(ColumnDataType.TinyInt)),
+                    new KeyValuePair<string, ColumnType>("PARAMETR2", new ColumnType(ColumnDataType.TinyInt)),
                 }
             };
 

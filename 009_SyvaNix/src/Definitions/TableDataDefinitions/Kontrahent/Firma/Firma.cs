@@ -25,272 +25,272 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
                 StructureColumns =
                 {
                     new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(
-                        dataType: ColumnDataType.INTEGER,
+                        columnDataType: ColumnDataType.Numeric,
                         precision: 18,
                         scale: 0,
                         isNullable: false,
-                        isUnique: true
+                        isPrimaryKey: true
                     ))
                 }
             };
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 50
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_PELNA", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 200,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PLATNIK_VAT", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NKP", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 50,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("EKD", new ColumnType(
-                dataType: ColumnDataType.CHAR,
+                columnDataType: ColumnDataType.Char,
                 length: 4,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("STRUKT_WL_FIRMY", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 30,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_PLATNIKA", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 40,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIP", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 20,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("REGON", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 20,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_BDO", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 20,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_DZIAL_U", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_DZIAL_P", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODZAJ_DZIAL_H", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ADRESU_DOMYSLNEGO", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_ZUS", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_US", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ORGAN_ZAL", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 100,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA_REJ", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 100,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DATA_REJ", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_W_REJ", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 25,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DATA_ROZP_DZIAL", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("AKTYWNA", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAGLOWEK", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 500,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("UWAGI", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 500,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_DATA_REJ", new ColumnType(
-                dataType: ColumnDataType.REAL,
+                columnDataType: ColumnDataType.DateTime,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_TRYB_NUMERACJI", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_MIESIAC_AKTUALNY", new ColumnType(
-                dataType: ColumnDataType.REAL,
+                columnDataType: ColumnDataType.DateTime,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_DATA_ROZP_DZIAL", new ColumnType(
-                dataType: ColumnDataType.REAL,
+                columnDataType: ColumnDataType.DateTime,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FAKIR", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KAPER", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MAG", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("EST2000", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_OSOBA_FIZYCZNA", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_NUMER_STARTOWY", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOGO_FIRMY", new ColumnType(
-                        dataType: ColumnDataType.VARCHAR,
+                        columnDataType: ColumnDataType.Varchar,
                         length: 255,
                         isNullable: true
                     )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_ID_RODZAJU", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_RCA", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KWARTALNY_VAT", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MP", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_WLASCICIEL_PLATNIKIEM_ZUS", new ColumnType(
-                dataType: ColumnDataType.TEXT,
+                columnDataType: ColumnDataType.Bit,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_Odliczenie_ZUS_DW", new ColumnType(
-                dataType: ColumnDataType.TEXT,
+                columnDataType: ColumnDataType.Bit,
                 isNullable: true
             )));
 
-            // Defaults are given as text for every type. Here "1" is a number for a DATE-typed
+            // Defaults are given as text for every type. Here "1" is a number for an Integer
             // column, not a date string.
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("kp_aktywna", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true,
                 defaultValue: "1"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_FK_PULA_OD", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true,
                 defaultValue: "0"
             )));
@@ -298,25 +298,25 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             // Together with NR_FK_PULA_OD at 0, this default makes the range run from 0 to
             // 99999999 when neither bound is supplied.
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_FK_PULA_DO", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true,
                 defaultValue: "99999999"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_FK_PULA_AKTUALNY", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA_JST", new ColumnType(
-                dataType: ColumnDataType.INTEGER,
+                columnDataType: ColumnDataType.Numeric,
                 precision: 18,
                 scale: 0,
                 isNullable: true,
@@ -324,31 +324,31 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("IDENTYFIKATOR_KSEF", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 50,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GANG", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KATALOG", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 260,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("METODA_KASOWA", new ColumnType(
-                dataType: ColumnDataType.LOGICAL,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: true,
                 defaultValue: "0"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOGO_FIRMY_BLOB", new ColumnType(
-                dataType: ColumnDataType.OLE,
+                columnDataType: ColumnDataType.Image,
                 isNullable: true
             )));
 
@@ -356,95 +356,95 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             // text of two quote marks. Removing the inner quotes would change what the default
             // evaluates to.
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NR_EORI", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 20,
                 isNullable: true,
                 defaultValue: "''"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("STOPKA_FIRMY", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 255,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("STOPKA_FIRMY_BLOB", new ColumnType(
-                dataType: ColumnDataType.OLE,
+                columnDataType: ColumnDataType.Image,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("PKD", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 15,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KP_KDU_PATH", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 300,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAGLOWEK2", new ColumnType(
-                dataType: ColumnDataType.VARCHAR,
+                columnDataType: ColumnDataType.Varchar,
                 length: 500,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(
-                dataType: ColumnDataType.NUMERIC,
+                columnDataType: ColumnDataType.Varchar,
                 isNullable: true
             )));
 
             // The default is a SQL expression, not a literal. Rows inserted without this column
             // get a fresh GUID from newid().
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("GUID_RODO_FIRMA", new ColumnType(
-                dataType: ColumnDataType.UNIQUEIDENTIFIER,
+                columnDataType: ColumnDataType.UniqueIdentifier,
                 isNullable: false,
                 defaultValue: "newid()"
             )));
@@ -452,13 +452,13 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             // This default is also SQL text that is evaluated on insert. It converts the day
             // before the insert into the Clarion date number that the DATE-typed columns store.
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_DATA", new ColumnType(
-                dataType: ColumnDataType.DATE,
+                columnDataType: ColumnDataType.Integer,
                 isNullable: false,
                 defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))"
             )));
 
             model.StructureColumns.Add(new KeyValuePair<string, ColumnType>("RODO_ZANONIMIZOWANY", new ColumnType(
-                dataType: ColumnDataType.BYTE,
+                columnDataType: ColumnDataType.TinyInt,
                 isNullable: false,
                 defaultValue: "0"
             )));
@@ -485,12 +485,12 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
                 PreExportSqlQueries = new List<ExportQueryCommand>
                 {
                     new ExportQueryCommand(
-                        source: ExportQuerySource.Main,
+                        source: ExportQuerySource.MsSQL,
                         query: "SELECT ISNULL(MAX(ID_FIRMY), 0) AS MaxIdFirmy FROM FIRMA;"
                     )
                 },
                 SqlExport = new ExportQueryCommand(
-                    query: @"SELECT
+                    source: ExportQuerySource.SQLite, query: @"SELECT
                     ID_FIRMY + @0 AS ID_FIRMY,
                     NAZWA,
                     NAZWA_PELNA,
@@ -567,34 +567,34 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
                     RODO_ZANONIMIZOWANY
                 FROM FIRMA",
 
-                    equationOptionsPath: "[0]['MaxIdFirmy']"
+                    parameters: "[0]['MaxIdFirmy']"
                 ),
                 PostExportSqlQueries = new List<ExportQueryCommand>
                 {
                     new ExportQueryCommand(
-                        source: ExportQuerySource.Main,
+                        source: ExportQuerySource.MsSQL,
                         query: "DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);exec AP_InicjacjaSystemu @idFirmy;DELETE FROM PRACOWNIK WHERE ID_FIRMY = @idFirmy;DELETE FROM CENA WHERE ID_FIRMY = @idFirmy;DELETE FROM JEDNOSTKA WHERE ID_FIRMY = @idFirmy;DELETE FROM MAGAZYN WHERE ID_FIRMY = @idFirmy;DELETE FROM KASY_FIRMY WHERE ID_FIRMY = @idFirmy;DELETE FROM PRACOWNIK WHERE ID_FIRMY = @idFirmy;DELETE FROM KATEGORIA_ARTYKULU WHERE NOT EXISTS(SELECT 1 FROM MAGAZYN WHERE MAGAZYN.ID_MAGAZYNU = KATEGORIA_ARTYKULU.ID_MAGAZYNU);DELETE FROM KATEGORIA_ARTYKULU_TREE WHERE ID_FIRMY = @idFirmy;DELETE FROM ARTYKUL_OPIS WHERE NOT EXISTS(SELECT 1 FROM ARTYKUL WHERE ARTYKUL.ID_ARTYKULU = ARTYKUL_OPIS.ID_ARTYKULU);DELETE FROM CENA_ARTYKULU WHERE NOT EXISTS(SELECT 1 FROM ARTYKUL WHERE ARTYKUL.ID_ARTYKULU = CENA_ARTYKULU.ID_ARTYKULU);DELETE FROM KOD_KRESKOWY WHERE NOT EXISTS(SELECT 1 FROM ARTYKUL WHERE ARTYKUL.ID_ARTYKULU = KOD_KRESKOWY.ID_ARTYKULU AND ARTYKUL.ID_MAGAZYNU = KOD_KRESKOWY.ID_MAGAZYNU);DELETE FROM NUMERACJA WHERE ID_FIRMY = @idFirmy;DELETE FROM INTERMAGAZYNGRUPA WHERE NOT EXISTS(SELECT 1 FROM MAGAZYN WHERE MAGAZYN.ID_MAGAZYNU = INTERMAGAZYNGRUPA.ID_MAGAZYNU);DELETE FROM INTER_UZYTKOWNIK_KAT_TREE WHERE NOT EXISTS(SELECT 1 FROM KATEGORIA_ARTYKULU_TREE WHERE KATEGORIA_ARTYKULU_TREE.ID_KATEGORII_TREE = INTER_UZYTKOWNIK_KAT_TREE.ID_KATEGORII_TREE);DELETE FROM ARTYKUL_CENA_IE WHERE ID_FIRMY = @idFirmy;"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_kod_art ON KOD_KRESKOWY(ID_ARTYKULU, ID_MAGAZYNU);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_kod_art ON KOD_KRESKOWY(ID_ARTYKULU, ID_MAGAZYNU);"),
 
                     new ExportQueryCommand(
-                        query: @"CREATE INDEX IF NOT EXISTS idx_art_pole10_mag ON ARTYKUL(POLE10, ID_MAGAZYNU);"),
+                        source: ExportQuerySource.SQLite, query: @"CREATE INDEX IF NOT EXISTS idx_art_pole10_mag ON ARTYKUL(POLE10, ID_MAGAZYNU);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_mag_id ON MAGAZYN(ID_MAGAZYNU);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_mag_id ON MAGAZYN(ID_MAGAZYNU);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_art_jedn ON ARTYKUL(ID_JEDNOSTKI);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_art_jedn ON ARTYKUL(ID_JEDNOSTKI);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_jedn ON JEDNOSTKA(ID_JEDNOSTKI, ID_FIRMY);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_jedn ON JEDNOSTKA(ID_JEDNOSTKI, ID_FIRMY);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_kod_mag_art ON KOD_KRESKOWY(ID_MAGAZYNU, ID_ARTYKULU);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_kod_mag_art ON KOD_KRESKOWY(ID_MAGAZYNU, ID_ARTYKULU);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_kod_jedn ON KOD_KRESKOWY(ID_JEDNOSTKI);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_kod_jedn ON KOD_KRESKOWY(ID_JEDNOSTKI);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_art_pole10_mag ON ARTYKUL(POLE10, ID_MAGAZYNU);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_art_pole10_mag ON ARTYKUL(POLE10, ID_MAGAZYNU);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_mag_id_firma ON MAGAZYN(ID_MAGAZYNU, ID_FIRMY);"),
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_mag_id_firma ON MAGAZYN(ID_MAGAZYNU, ID_FIRMY);"),
                     new ExportQueryCommand(
-                        query: "CREATE INDEX IF NOT EXISTS idx_jedn_id_firma ON JEDNOSTKA(ID_JEDNOSTKI, ID_FIRMY);")
+                        source: ExportQuerySource.SQLite, query: "CREATE INDEX IF NOT EXISTS idx_jedn_id_firma ON JEDNOSTKA(ID_JEDNOSTKI, ID_FIRMY);")
                 }
             };
             // The validators find their column by name, so these strings must match the column

@@ -19,21 +19,21 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             TableData tableData = new TableData("FORMA_PLATNOSCI", "KONTRAHENT", "Kontrahent")
             {
                 StructureColumns = {
-                {"ID_FORMY", new ColumnType(ColumnDataType.INT, null, null, null,false, true, true) },
-                {"NAZWA", new ColumnType(ColumnDataType.STRING, null, null, null) },
-                {"SYSTEMOWY", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "1") },
-                {"DNI_NALEZNOSCI", new ColumnType(ColumnDataType.SMALLINT, null, null, null, true, false, false, "0") },
-                {"DNI_ZOBOWIAZAN", new ColumnType(ColumnDataType.SMALLINT, null, null, null, true, false, false, "0") },
-                {"GEN_AUTO_ROZLICZ", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0") },
-                {"WLICZAJ_DO_LIMITU", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "1") },
-                {"TERMINAL", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0") },
-                {"KOD", new ColumnType(ColumnDataType.VARCHAR, 3, null, null, true, false, false) },
-                {"PROSTY_DETAL", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0") },
-                {"LINKI_PLATNOSCI", new ColumnType(ColumnDataType.VARCHAR, 20, null, null, true, false, false, "''") },
-                {"MA_NR_TRANSAKCJI", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0")},
-                {"AKTYWNA", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "1") },
-                {"ID_FIRMY", new ColumnType(ColumnDataType.INT, null, null, null, true, false, false) },
-                {"ID_PLATNIKA", new ColumnType(ColumnDataType.INT, null, null, null, true, false, false) }
+                new("ID_FORMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0,false, true, true)),
+                new("NAZWA", new ColumnType(ColumnDataType.Varchar, null, null, null)),
+                new("SYSTEMOWY", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "1")),
+                new("DNI_NALEZNOSCI", new ColumnType(ColumnDataType.Integer, null, null, null, true, false, false, "0")),
+                new("DNI_ZOBOWIAZAN", new ColumnType(ColumnDataType.Integer, null, null, null, true, false, false, "0")),
+                new("GEN_AUTO_ROZLICZ", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")),
+                new("WLICZAJ_DO_LIMITU", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "1")),
+                new("TERMINAL", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")),
+                new("KOD", new ColumnType(ColumnDataType.Varchar, 3, null, null, true, false, false)),
+                new("PROSTY_DETAL", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")),
+                new("LINKI_PLATNOSCI", new ColumnType(ColumnDataType.Varchar, 20, null, null, true, false, false, "''")),
+                new("MA_NR_TRANSAKCJI", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")),
+                new("AKTYWNA", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "1")),
+                new("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0, true, false, false)),
+                new("ID_PLATNIKA", new ColumnType(ColumnDataType.Numeric, null, 18, 0, true, false, false))
                 }
             };
             // Applied after all columns are declared, so the definition is complete when position

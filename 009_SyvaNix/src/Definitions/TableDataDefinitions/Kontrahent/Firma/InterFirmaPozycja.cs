@@ -15,10 +15,10 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             TableData tableData = new TableData("INTERFIRMAPOZYCJA", "FIRMA", "Kontrahent")
             {
                 StructureColumns = {
-                { "ID", new ColumnType(ColumnDataType.INT, null, null, null,false, true, true) },
-                { "ID_POZYCJI", new ColumnType(ColumnDataType.INT, null, null, null)},
-                { "ID_FIRMY", new ColumnType(ColumnDataType.INT, null, null, null)},
-                { "WARTOSC", new ColumnType(ColumnDataType.VARCHAR,200, null, null) }
+                new("ID", new ColumnType(ColumnDataType.Numeric, null, 18, 0,false, true, true)),
+                new("ID_POZYCJI", new ColumnType(ColumnDataType.Numeric, null, 18, 0)),
+                new("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0)),
+                new("WARTOSC", new ColumnType(ColumnDataType.Varchar,200, null, null))
                 }
             };
             tableData.ApplyPositionAndRequiredTables(position, requiredTables);

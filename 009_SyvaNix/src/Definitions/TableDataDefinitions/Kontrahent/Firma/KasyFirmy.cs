@@ -16,16 +16,16 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             TableData tableData = new TableData("KASY_FIRMY", "FIRMA", "Kontrahent")
             {
                 StructureColumns = {
-                    { "ID_KASY", new ColumnType(ColumnDataType.NUMERIC,null,18,0,true,true,false) },
-                    { "ID_FIRMY", new ColumnType(ColumnDataType.NUMERIC, null, 18, 0) }
+                    new("ID_KASY", new ColumnType(ColumnDataType.Numeric,null,18,0,true,true,false)),
+                    new("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, null, 18, 0))
                 }
             };
 
-            tableData.StructureColumns.Add("SYMBOL", new ColumnType(ColumnDataType.VARCHAR, 5, null, null, true));
-            tableData.StructureColumns.Add("NAZWA", new ColumnType(ColumnDataType.VARCHAR, 50, null, null));
-            tableData.StructureColumns.Add("KONTO_FK", new ColumnType(ColumnDataType.VARCHAR, 70, null, null, true));
-            tableData.StructureColumns.Add("RAP_WALUTOWE", new ColumnType(ColumnDataType.BIT, 2, null, null, true));
-            tableData.StructureColumns.Add("ARCHIWUM", new ColumnType(ColumnDataType.BIT, null, null, null, true));
+            tableData.StructureColumns.Add(new("SYMBOL", new ColumnType(ColumnDataType.Varchar, 5, null, null, true)));
+            tableData.StructureColumns.Add(new("NAZWA", new ColumnType(ColumnDataType.Varchar, 50, null, null)));
+            tableData.StructureColumns.Add(new("KONTO_FK", new ColumnType(ColumnDataType.Varchar, 70, null, null, true)));
+            tableData.StructureColumns.Add(new("RAP_WALUTOWE", new ColumnType(ColumnDataType.TinyInt, 2, null, null, true)));
+            tableData.StructureColumns.Add(new("ARCHIWUM", new ColumnType(ColumnDataType.TinyInt, null, null, null, true)));
 
             // This is a composite unique pair. The same ID_KASY may repeat only under different
             // ID_FIRMY values.
@@ -39,10 +39,10 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             {
                 PreExportSqlQueries = new List<ExportQueryCommand>
                 {
-                    new ExportQueryCommand(ExportQuerySource.TargetDatabase, "SELECT ISNULL(MAX(ID_KASY), 0) AS MaxIdKasy FROM KASY_FIRMY;")                            
+                    new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(ID_KASY), 0) AS MaxIdKasy FROM KASY_FIRMY;")                            
                 },
                 SqlExport = new ExportQueryCommand(
-                    ExportQuerySource.SourceDatabase, 
+                    ExportQuerySource.SQLite, 
                     @"SELECT
                 FIRMA.idExport AS ID_FIRMY,
                 KASY_FIRMY.ID_KASY + @0 AS ID_KASY,
@@ -53,7 +53,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
                 KASY_FIRMY.ARCHIWUM
             FROM KASY_FIRMY
             JOIN FIRMA ON KASY_FIRMY.ID_FIRMY = FIRMA.ID_FIRMY",
-                    jsonValueAccessor: "[0]['MaxIdKasy']"
+                    parameters: "[0]['MaxIdKasy']"
                 )
             };
 

@@ -18,34 +18,34 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             TableData tableData = new TableData("RACHUNEK_FIRMY", "FIRMA", "Kontrahent")
             {
                 StructureColumns = {
-                    { "ID_RACHUNKU", new ColumnType(ColumnDataType.NUMERIC,null,18,0,false,true,true) },
-                    { "ID_FIRMY", new ColumnType(ColumnDataType.NUMERIC,null,18,0,true) },
-                    { "ID_BANKU", new ColumnType(ColumnDataType.NUMERIC,null,18,0,true) },
+                    new("ID_RACHUNKU", new ColumnType(ColumnDataType.Numeric,null,18,0,false,true,true)),
+                    new("ID_FIRMY", new ColumnType(ColumnDataType.Numeric,null,18,0,true)),
+                    new("ID_BANKU", new ColumnType(ColumnDataType.Numeric,null,18,0,true)),
 
                 }
             };
-            tableData.StructureColumns.Add("SYM_WALUTY", new ColumnType(ColumnDataType.VARCHAR, 3, null, null,true));
-            tableData.StructureColumns.Add("NUMER_RACHUNKU", new ColumnType(ColumnDataType.VARCHAR, 100, null, null));
-            tableData.StructureColumns.Add("LK", new ColumnType(ColumnDataType.VARCHAR, 2, null, null, true));
-            tableData.StructureColumns.Add("AKTYWNY", new ColumnType(ColumnDataType.SHORT, null, null, null, true));
-            tableData.StructureColumns.Add("KOD_RACHUNKU", new ColumnType(ColumnDataType.SMALLINT, null, null, null, true));
-            tableData.StructureColumns.Add("NAZWA", new ColumnType(ColumnDataType.VARCHAR, 50, null, null, true));
-            tableData.StructureColumns.Add("KONTO_FK", new ColumnType(ColumnDataType.VARCHAR, 70, null, null, true));
-            tableData.StructureColumns.Add("PP_RACHUNEK_VAT", new ColumnType(ColumnDataType.SHORT, null, null, null,true,false,false, "0"));
-            tableData.StructureColumns.Add("RAP_WALUTOWE", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "0"));
-            tableData.StructureColumns.Add("DOMYSLNY_WAL", new ColumnType(ColumnDataType.BIT, null, null, null, true, false, false, "0"));
-            tableData.StructureColumns.Add("SYM_KRAJU", new ColumnType(ColumnDataType.VARCHAR, 3, null, null, true, false, false, "'PL'"));
-            tableData.StructureColumns.Add("NRB", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0"));
-            tableData.StructureColumns.Add("RODZAJ_RACHUNKU", new ColumnType(ColumnDataType.SHORT, null, null, null, true, false, false, "0"));
+            tableData.StructureColumns.Add(new("SYM_WALUTY", new ColumnType(ColumnDataType.Varchar, 3, null, null,true)));
+            tableData.StructureColumns.Add(new("NUMER_RACHUNKU", new ColumnType(ColumnDataType.Varchar, 100, null, null)));
+            tableData.StructureColumns.Add(new("LK", new ColumnType(ColumnDataType.Varchar, 2, null, null, true)));
+            tableData.StructureColumns.Add(new("AKTYWNY", new ColumnType(ColumnDataType.TinyInt, null, null, null, true)));
+            tableData.StructureColumns.Add(new("KOD_RACHUNKU", new ColumnType(ColumnDataType.Integer, null, null, null, true)));
+            tableData.StructureColumns.Add(new("NAZWA", new ColumnType(ColumnDataType.Varchar, 50, null, null, true)));
+            tableData.StructureColumns.Add(new("KONTO_FK", new ColumnType(ColumnDataType.Varchar, 70, null, null, true)));
+            tableData.StructureColumns.Add(new("PP_RACHUNEK_VAT", new ColumnType(ColumnDataType.TinyInt, null, null, null,true,false,false, "0")));
+            tableData.StructureColumns.Add(new("RAP_WALUTOWE", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")));
+            tableData.StructureColumns.Add(new("DOMYSLNY_WAL", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")));
+            tableData.StructureColumns.Add(new("SYM_KRAJU", new ColumnType(ColumnDataType.Varchar, 3, null, null, true, false, false, "'PL'")));
+            tableData.StructureColumns.Add(new("NRB", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")));
+            tableData.StructureColumns.Add(new("RODZAJ_RACHUNKU", new ColumnType(ColumnDataType.TinyInt, null, null, null, true, false, false, "0")));
             // newid() and the date-function default take effect only for inserts that omit these
             // columns. The export query selects both columns, so copied rows keep their source
             // values.
-            tableData.StructureColumns.Add("GUID_RODO_RACHUNEK_FIRMY", new ColumnType(ColumnDataType.UNIQUEIDENTIFIER, null, null, null, false, false, false, "newid()"));
+            tableData.StructureColumns.Add(new("GUID_RODO_RACHUNEK_FIRMY", new ColumnType(ColumnDataType.UniqueIdentifier, null, null, null, false, false, false, "newid()")));
             // Stores yesterday's date converted by the target's
             // WAPROERP_Func_DateTimeToClarionDate function. That function must exist in the target
             // database.
-            tableData.StructureColumns.Add("RODO_DATA", new ColumnType(ColumnDataType.SMALLINT, null, null, null, false, false, false, "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))"));
-            tableData.StructureColumns.Add("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.SHORT, null, null, null, false, false, false, "0"));
+            tableData.StructureColumns.Add(new("RODO_DATA", new ColumnType(ColumnDataType.Integer, null, null, null, false, false, false, "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
+            tableData.StructureColumns.Add(new("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.TinyInt, null, null, null, false, false, false, "0")));
 
             // A company cannot hold the same account number twice. Copying accounts that already
             // exist in the target collides on this pair.

@@ -14,40 +14,39 @@ public class RachunekUrzedu
     {
         // The source schema is URZEDY, so rows are taken only for offices that have joined.
         var tableData = new TableData(
-            schemaName: "RACHUNEK_URZEDU",
-            sourceSchemaName: "URZEDY",
-            printableName: "Kontrahent",
-            rank: TableRank.Pierwszy
+            name: "RACHUNEK_URZEDU",
+            parent: "URZEDY",
+            root: "Kontrahent"
         )
         {
             StructureColumns =
             {
-                new("ID_RACHUNKU", new(ColumnDataType.Numeric, null, 18, 0, primary: true, notNull: true)),
-                new("ID_URZEDU", new(ColumnDataType.Numeric, null, 18, 0, onCreateUseNotNull: true)),
-                new("ID_BANKU", new(ColumnDataType.Numeric, null, 18, 0, onCreateUseNotNull: true)) 
+                new("ID_RACHUNKU", new(ColumnDataType.Numeric, null, 18, 0, isPrimaryKey: true, isNullable: false, isAutoIncrement: true)),
+                new("ID_URZEDU", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false)),
+                new("ID_BANKU", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false)) 
             }
         };
 
         tableData.StructureColumns.Add(
-            new("SYM_WALUTY", new(ColumnDataType.Tekst, 3, onCreateUseNotNull: true)));
+            new("SYM_WALUTY", new(ColumnDataType.Varchar, 3, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("NUMER_RACHUNKU", new(ColumnDataType.Tekst, 100, onCreateUseNotNull: true)));
+            new("NUMER_RACHUNKU", new(ColumnDataType.Varchar, 100, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("AKTYWNY", new(ColumnDataType.Boolean, onCreateUseNotNull: true)));
+            new("AKTYWNY", new(ColumnDataType.TinyInt, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("NAZWA", new(ColumnDataType.Tekst, 50, onCreateUseNotNull: true)));
+            new("NAZWA", new(ColumnDataType.Varchar, 50, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("LK", new(ColumnDataType.Tekst, 2, onCreateUseNotNull: true)));
+            new("LK", new(ColumnDataType.Varchar, 2, isNullable: false)));
 
         tableData.StructureColumns.Add(
-            new("NRB", new(ColumnDataType.Boolean, onCreateUseNotNull: true, defaultValue: "0")));
+            new("NRB", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
 
         tableData.StructureColumns.Add(
-            new("RODZAJ_RACHUNKU", new(ColumnDataType.Boolean, onCreateUseNotNull: true, defaultValue: "0")));
+            new("RODZAJ_RACHUNKU", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
 
 
 
@@ -82,7 +81,7 @@ public class RachunekUrzedu
             PostExportSqlQueries = new List<ExportQueryCommand>
             {
                 new ExportQueryCommand(
-                ExportQuerySource.ImportedExportData,
+                ExportQuerySource.MsSQL,
                 @"UPDATE RU
                   SET RU.ID_BANKU = B.ID_BANKU
                   FROM RACHUNEK_URZEDU RU

@@ -17,28 +17,28 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Urzedy
             {
                 StructureColumns =
                 {
-                new KeyValuePair<string, ColumnType>("ID_URZEDU", new ColumnType(ColumnDataType.NUMERIC, isUnique: true, precision: 18, scale: 0))
+                new KeyValuePair<string, ColumnType>("ID_URZEDU", new ColumnType(ColumnDataType.Numeric, isPrimaryKey: true, precision: 18, scale: 0))
                 }
             };
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.NVARCHAR, size: 60)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.NVARCHAR, size: 20, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("E_MAIL", new ColumnType(ColumnDataType.NVARCHAR, size: 50, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TYP_URZEDU", new ColumnType(ColumnDataType.CHAR, size: 3, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_PD", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_VAT", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, length: 60)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_POCZTOWY", new ColumnType(ColumnDataType.Varchar, length: 20, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCOWOSC", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ULICA_LOKAL", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TELEFON", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("E_MAIL", new ColumnType(ColumnDataType.Varchar, length: 50, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("TYP_URZEDU", new ColumnType(ColumnDataType.Char, length: 3, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_PD", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU_VAT", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)));
             // Defaults to 0 when no value is supplied.
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.SMALLINT, isNullable: true, defaultValue: "0")));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOS_KOD", new ColumnType(ColumnDataType.NVARCHAR, size: 5, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BANK_NAZWA", new ColumnType(ColumnDataType.NVARCHAR, size: 100, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BANK_KONTO", new ColumnType(ColumnDataType.NVARCHAR, size: 100, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_WN", new ColumnType(ColumnDataType.NVARCHAR, size: 100, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_MA", new ColumnType(ColumnDataType.NVARCHAR, size: 100, isNullable: true)));
-            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_US", new ColumnType(ColumnDataType.NVARCHAR, size: 10, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("DOS_KOD", new ColumnType(ColumnDataType.Varchar, length: 5, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BANK_NAZWA", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("BANK_KONTO", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_WN", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_MA", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+            structureFields.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOD_US", new ColumnType(ColumnDataType.Varchar, length: 10, isNullable: true)));
             // SEMAFOR together with ID_URZEDU must be unique. Only the id is shifted, so two
             // source rows that differ only by SEMAFOR stay distinct.
             structureFields.UniqueConstraints.Add(new List<string> { "SEMAFOR", "ID_URZEDU" });
@@ -55,9 +55,9 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Urzedy
             {
                 PreExportSqlQueries = new List<ExportQueryCommand>()
                 {
-                    new ExportQueryCommand(ExportQuerySource.RenbedorProductDbSource, @"SELECT ISNULL(MAX(ID_URZEDU), 0) AS MaxIdUrzedu FROM URZEDY;", null)
+                    new ExportQueryCommand(ExportQuerySource.MsSQL, @"SELECT ISNULL(MAX(ID_URZEDU), 0) AS MaxIdUrzedu FROM URZEDY;", null)
                 },
-                SqlExport = new ExportQueryCommand(ExportQuerySource.PelnenexProductDbSource, @"SELECT
+                SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, @"SELECT
                 ID_URZEDU + @0 AS ID_URZEDU,
                 NAZWA,
                 KOD_POCZTOWY,

@@ -17,85 +17,85 @@ public class Pracownik
             StructureColumns =
             {
                 // Klucze
-                new("ID_PRACOWNIKA", new(ColumnDataType.TBigint, null, 18, 0, nullable: false, isPrimaryKey: true)),
-                new("ID_FIRMY", new(ColumnDataType.TBigint, null, 18, 0, nullable: false)),
-                new("KOD_PRACOWNIKA", new(ColumnDataType.TInt)),
+                new("ID_PRACOWNIKA", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false, isPrimaryKey: true)),
+                new("ID_FIRMY", new(ColumnDataType.Numeric, null, 18, 0, isNullable: false)),
+                new("KOD_PRACOWNIKA", new(ColumnDataType.Integer)),
                 
                 // Dane personalne
-                new("NAZWISKO", new(ColumnDataType.TVarchar, 40)),
-                new("NAZWISKO_RODOWE", new(ColumnDataType.TVarchar, 40)),
-                new("IMIE_1", new(ColumnDataType.TVarchar, 30)),
-                new("IMIE_2", new(ColumnDataType.TVarchar, 30)),
-                new("IMIE_OJCA", new(ColumnDataType.TVarchar, 30)),
-                new("IMIE_MATKI", new(ColumnDataType.TVarchar, 30)),
-                new("NAZWISKO_MATKI", new(ColumnDataType.TVarchar, 40)),
-                new("MIEJSCE_URODZ", new(ColumnDataType.TVarchar, 30)),
-                new("DATA_URODZENIA", new(ColumnDataType.TInt)),
-                new("PLEC", new(ColumnDataType.TVarchar, 10)),
+                new("NAZWISKO", new(ColumnDataType.Varchar, 40)),
+                new("NAZWISKO_RODOWE", new(ColumnDataType.Varchar, 40)),
+                new("IMIE_1", new(ColumnDataType.Varchar, 30)),
+                new("IMIE_2", new(ColumnDataType.Varchar, 30)),
+                new("IMIE_OJCA", new(ColumnDataType.Varchar, 30)),
+                new("IMIE_MATKI", new(ColumnDataType.Varchar, 30)),
+                new("NAZWISKO_MATKI", new(ColumnDataType.Varchar, 40)),
+                new("MIEJSCE_URODZ", new(ColumnDataType.Varchar, 30)),
+                new("DATA_URODZENIA", new(ColumnDataType.Integer)),
+                new("PLEC", new(ColumnDataType.Varchar, 10)),
                 
                 // Dokumenty
-                new("PESEL", new(ColumnDataType.TVarchar, 20)),
-                new("NIP", new(ColumnDataType.TVarchar, 20)),
-                new("DOWOD", new(ColumnDataType.TVarchar, 20)),
-                new("WYDANY", new(ColumnDataType.TVarchar, 50)),
-                new("DATA_WYDANIA", new(ColumnDataType.TInt)),
-                new("PASZPORT", new(ColumnDataType.TVarchar, 20)),
+                new("PESEL", new(ColumnDataType.Varchar, 20)),
+                new("NIP", new(ColumnDataType.Varchar, 20)),
+                new("DOWOD", new(ColumnDataType.Varchar, 20)),
+                new("WYDANY", new(ColumnDataType.Varchar, 50)),
+                new("DATA_WYDANIA", new(ColumnDataType.Integer)),
+                new("PASZPORT", new(ColumnDataType.Varchar, 20)),
                 
                 // Płatności i identyfikacja
-                new("ID_RACHUNKU", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("NR_EWIDENCYJNY", new(ColumnDataType.TVarchar, 30)),
-                new("SEMAFOR", new(ColumnDataType.TBigint, null, 18, 0)),
-                new("FLAGA_STANU", new(ColumnDataType.TBit, defaultValue: "0")),
-                new("ID_ZUS", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("ID_US", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("ID_UZYTKOWNIKA", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
+                new("ID_RACHUNKU", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("NR_EWIDENCYJNY", new(ColumnDataType.Varchar, 30)),
+                new("SEMAFOR", new(ColumnDataType.Numeric, null, 18, 0)),
+                new("FLAGA_STANU", new(ColumnDataType.TinyInt, defaultValue: "0")),
+                new("ID_ZUS", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("ID_US", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("ID_UZYTKOWNIKA", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
                 
                 // Dane dokumentów KP
-                new("KP_DATA_WYDANIA", new(ColumnDataType.TDateTime, nullable: true)),
-                new("KP_DATA_URODZENIA", new(ColumnDataType.TDateTime, nullable: true)),
+                new("KP_DATA_WYDANIA", new(ColumnDataType.DateTime, isNullable: true)),
+                new("KP_DATA_URODZENIA", new(ColumnDataType.DateTime, isNullable: true)),
                 
                 // Dodatkowe informacje personalne
-                new("DOS_KOD", new(ColumnDataType.TVarchar, 5)),
-                new("ID_STRUKTURY", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("ID_KALENDARZA", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("ID_SCHEMATU", new(ColumnDataType.TBigint, null, 18, 0, nullable: true)),
-                new("TREE_STRUKTURY", new(ColumnDataType.TVarchar, 50, nullable: true)),
-                new("NR_ANALITYKI", new(ColumnDataType.TVarchar, 20)),
-                new("TELEFON", new(ColumnDataType.TVarchar, 30)),
-                new("ARCHIWUM", new(ColumnDataType.TBit, nullable: false, defaultValue: "0")),
-                new("RODZAJ_PRACOWNIKA", new(ColumnDataType.TInt, nullable: true, defaultValue: "0")),
+                new("DOS_KOD", new(ColumnDataType.Varchar, 5)),
+                new("ID_STRUKTURY", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("ID_KALENDARZA", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("ID_SCHEMATU", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true)),
+                new("TREE_STRUKTURY", new(ColumnDataType.Varchar, 50, isNullable: true)),
+                new("NR_ANALITYKI", new(ColumnDataType.Varchar, 20)),
+                new("TELEFON", new(ColumnDataType.Varchar, 30)),
+                new("ARCHIWUM", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")),
+                new("RODZAJ_PRACOWNIKA", new(ColumnDataType.Integer, isNullable: true, defaultValue: "0")),
                 
                 // Dane techniczne
-                new("DATA_WPROWADZENIA_DANYCH", new(ColumnDataType.TInt, nullable: true)),
-                new("DATA_MODYFIKACJI_DANYCH", new(ColumnDataType.TInt, nullable: true)),
-                new("UZYTKOWNIK_WPROWADZ", new(ColumnDataType.TVarchar, 30)),
-                new("UZYTKOWNIK_MODYFIK", new(ColumnDataType.TVarchar, 30)),
-                new("FUNDUSZ_BEZOSOBOWY", new(ColumnDataType.TBit, nullable: true, defaultValue: "0")),
-                new("AUTONUMER", new(ColumnDataType.TInt, nullable: true)),
-                new("GANG", new(ColumnDataType.TBit, nullable: true, defaultValue: "0")),
+                new("DATA_WPROWADZENIA_DANYCH", new(ColumnDataType.Integer, isNullable: true)),
+                new("DATA_MODYFIKACJI_DANYCH", new(ColumnDataType.Integer, isNullable: true)),
+                new("UZYTKOWNIK_WPROWADZ", new(ColumnDataType.Varchar, 30)),
+                new("UZYTKOWNIK_MODYFIK", new(ColumnDataType.Varchar, 30)),
+                new("FUNDUSZ_BEZOSOBOWY", new(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("AUTONUMER", new(ColumnDataType.Integer, isNullable: true)),
+                new("GANG", new(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
                 
                 // Pola niestandardowe
-                new("POLE1", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE2", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE3", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE4", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE5", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE6", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE7", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE8", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE9", new(ColumnDataType.TVarchar, 100, nullable: true)),
-                new("POLE10", new(ColumnDataType.TVarchar, 100, nullable: true)),
+                new("POLE1", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE2", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE3", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE4", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE5", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE6", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE7", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE8", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE9", new(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("POLE10", new(ColumnDataType.Varchar, 100, isNullable: true)),
                 
                 // CRM i kalendarz
-                new("CRM_KALENDARZ_AKTYWNY", new(ColumnDataType.TBoolean, nullable: true, defaultValue: "0")),
-                new("CRM_GRAFIK_KOLOR", new(ColumnDataType.TInt, nullable: true, defaultValue: "0")),
-                new("ID_CRM_KALENDARZ", new(ColumnDataType.TFloat, nullable: true, defaultValue: "0")),
-                new("CRM_ZADANIE_KOLOR", new(ColumnDataType.TInt, nullable: true, defaultValue: "0")),
+                new("CRM_KALENDARZ_AKTYWNY", new(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("CRM_GRAFIK_KOLOR", new(ColumnDataType.Integer, isNullable: true, defaultValue: "0")),
+                new("ID_CRM_KALENDARZ", new(ColumnDataType.Numeric, null, 18, 0, isNullable: true, defaultValue: "0")),
+                new("CRM_ZADANIE_KOLOR", new(ColumnDataType.Integer, isNullable: true, defaultValue: "0")),
                 
                 // Zgodność z RODO
-                new("GUID_RODO_PRACOWNIK", new(ColumnDataType.TGuid, nullable: false, defaultValue: "newid()")),
-                new("RODO_DATA", new(ColumnDataType.TInt, nullable: false, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")),
-                new("RODO_ZANONIMIZOWANY", new(ColumnDataType.TBit, nullable: false, defaultValue: "0"))
+                new("GUID_RODO_PRACOWNIK", new(ColumnDataType.UniqueIdentifier, isNullable: false, defaultValue: "newid()")),
+                new("RODO_DATA", new(ColumnDataType.Integer, isNullable: false, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")),
+                new("RODO_ZANONIMIZOWANY", new(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0"))
             },
             
             UniqueConstraints =
@@ -120,9 +120,9 @@ public class Pracownik
         {
             PreExportSqlQueries = new List<ExportQueryCommand>
             {
-                new ExportQueryCommand(ExportQuerySource.RalsavelErp, "SELECT ISNULL(MAX(ID_PRACOWNIKA), 0) AS MaxIdPracownika FROM PRACOWNIK;")
+                new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(ID_PRACOWNIKA), 0) AS MaxIdPracownika FROM PRACOWNIK;")
             },
-            SqlExport = new ExportQueryCommand(ExportQuerySource.Mssql, @"SELECT
+            SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, @"SELECT
                 PRACOWNIK.ID_PRACOWNIKA + @0 AS ID_PRACOWNIKA,
                 FIRMA.idExport AS ID_FIRMY,
                 PRACOWNIK.KOD_PRACOWNIKA,

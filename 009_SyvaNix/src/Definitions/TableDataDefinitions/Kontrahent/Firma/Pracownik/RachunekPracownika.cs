@@ -3,7 +3,7 @@ using Shared.DataStructures.ExportQuery;
 using Shared.Enums;
 using System.Collections.Generic;
 using SyvaNix.Definitions;
-using SyvaNix.Definitions.DataGenerators;
+using SyvaNix.Definitions.DataGeneratorDefinitions;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma.Pracownik
 {
@@ -16,31 +16,31 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma.Pracownik
         public static TableData CreateTableData(int position, List<string> requiredTables)
         {
             TableData rachunekPracownikaTableData = new TableData(
-                tableName: "RACHUNEK_PRACOWNIKA",
-                identityField: "PRACOWNIK",
-                tableDefinitionFolder: TableData.TableDir.Kontrahent
+                name: "RACHUNEK_PRACOWNIKA",
+                parent: "PRACOWNIK",
+                root: "Kontrahent"
             )
             {
                 StructureColumns =
                 {
-                    new("ID_RACHUNKU", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0, isNullable: false, isIdentity: true, isIdColumn: true)),
+                    new("ID_RACHUNKU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isAutoIncrement: true, isPrimaryKey: true)),
 
-                    new("ID_PRACOWNIKA", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0)),                    
+                    new("ID_PRACOWNIKA", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),                    
                 }
             };
 
-            rachunekPracownikaTableData.StructureColumns.Add(new("SYM_WALUTY", new ColumnType(ColumnDataType.VARCHAR, length: 3)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("ID_BANKU", new ColumnType(ColumnDataType.NUMERIC, precision: 18, scale: 0)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("NUMER_RACHUNKU", new ColumnType(ColumnDataType.VARCHAR, length: 100)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("LK", new ColumnType(ColumnDataType.VARCHAR, length: 2)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("AKTYWNY", new ColumnType(ColumnDataType.BIT)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("WLASCICIEL_RACHUNKU", new ColumnType(ColumnDataType.VARCHAR, length: 100)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("NAZWA", new ColumnType(ColumnDataType.VARCHAR, length: 50)));
-            rachunekPracownikaTableData.StructureColumns.Add(new("NRB", new ColumnType(ColumnDataType.BIT, defaultValue: "0")));
-            rachunekPracownikaTableData.StructureColumns.Add(new("RODZAJ_RACHUNKU", new ColumnType(ColumnDataType.BIT, defaultValue: "0")));
-            rachunekPracownikaTableData.StructureColumns.Add(new("GUID_RODO_RACHUNEK_PRACOWNIKA", new ColumnType(ColumnDataType.UNIQUEIDENTIFIER, isNullable: false, defaultValue: "newid()")));
-            rachunekPracownikaTableData.StructureColumns.Add(new("RODO_DATA", new ColumnType(ColumnDataType.BIGINT, isNullable: false, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
-            rachunekPracownikaTableData.StructureColumns.Add(new("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.BIT, isNullable: false, defaultValue: "0")));
+            rachunekPracownikaTableData.StructureColumns.Add(new("SYM_WALUTY", new ColumnType(ColumnDataType.Varchar, length: 3)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("ID_BANKU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("NUMER_RACHUNKU", new ColumnType(ColumnDataType.Varchar, length: 100)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("LK", new ColumnType(ColumnDataType.Varchar, length: 2)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("AKTYWNY", new ColumnType(ColumnDataType.TinyInt)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("WLASCICIEL_RACHUNKU", new ColumnType(ColumnDataType.Varchar, length: 100)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("NAZWA", new ColumnType(ColumnDataType.Varchar, length: 50)));
+            rachunekPracownikaTableData.StructureColumns.Add(new("NRB", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0")));
+            rachunekPracownikaTableData.StructureColumns.Add(new("RODZAJ_RACHUNKU", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0")));
+            rachunekPracownikaTableData.StructureColumns.Add(new("GUID_RODO_RACHUNEK_PRACOWNIKA", new ColumnType(ColumnDataType.UniqueIdentifier, isNullable: false, defaultValue: "newid()")));
+            rachunekPracownikaTableData.StructureColumns.Add(new("RODO_DATA", new ColumnType(ColumnDataType.Integer, isNullable: false, defaultValue: "[dbo].[WAPROERP_Func_DateTimeToClarionDate](getdate()-(1))")));
+            rachunekPracownikaTableData.StructureColumns.Add(new("RODO_ZANONIMIZOWANY", new ColumnType(ColumnDataType.TinyInt, isNullable: false, defaultValue: "0")));
             // Each employee can hold a given account number once; a source with duplicate pairs
             // would violate this on load.
             rachunekPracownikaTableData.UniqueConstraints.Add(new List<string>() { "ID_PRACOWNIKA", "NUMER_RACHUNKU" });
@@ -77,7 +77,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma.Pracownik
             batch.PostExportSqlQueries = new List<ExportQueryCommand>
             {
                 new ExportQueryCommand(
-                    ExportQuerySource.Sql,
+                    ExportQuerySource.MsSQL,
                     @"UPDATE P
                   SET P.ID_RACHUNKU = RP.ID_RACHUNKU
                   FROM PRACOWNIK P
