@@ -15,15 +15,15 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Example
         {
             TableData exampleTableData =
                 new TableData(
-                    tableName: "Adresy",
-                    identityField: null,
-                    tableDefinitionFolder: TableData.TableDir.Kontrahent)
+                    name: "Adresy",
+                    parent: null,
+                    root: "Kontrahent")
                 {
                     StructureColumns =
                         {
-                            new("Id", new ColumnType(ColumnDataType.BIGINT, isNullable: false, isIdColumn: true, isIdentity: true)),
-                            new("Adres", new ColumnType(ColumnDataType.VARCHAR, length: 200, isNullable: false)),
-                            new("Opis", new ColumnType(ColumnDataType.VARCHAR, length: 200, isNullable: false))
+                            new("Id", new ColumnType(ColumnDataType.Numeric, isNullable: false, isPrimaryKey: true, isAutoIncrement: true)),
+                            new("Adres", new ColumnType(ColumnDataType.Varchar, length: 200, isNullable: false)),
+                            new("Opis", new ColumnType(ColumnDataType.Varchar, length: 200, isNullable: false))
                         }
                 };
 
@@ -35,7 +35,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Example
             batch.PreExportSqlQueries = new List<ExportQueryCommand>
             {
                 new ExportQueryCommand(
-                    ExportQuerySource.Sql,
+                    ExportQuerySource.MsSQL,
                     "SELECT 'cos' as odp")
             };
 

@@ -16,10 +16,10 @@ public class Lokalizacja
         {
             StructureColumns =
             {
-                new KeyValuePair<string, ColumnType>("ID_LOKALIZACJA", new ColumnType(ColumnDataType.Varchar, null, null, null, isIdentity: true, isPrimaryKey: true)),
+                new KeyValuePair<string, ColumnType>("ID_LOKALIZACJA", new ColumnType(ColumnDataType.Varchar, null, null, null, isAutoIncrement: true, isPrimaryKey: true)),
                 new KeyValuePair<string, ColumnType>("ID_MAGAZYNU", new ColumnType(ColumnDataType.Varchar)),
-                new KeyValuePair<string, ColumnType>("LOKALIZACJA", new ColumnType(ColumnDataType.NVarChar, length: 30, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.NVarCharMax, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("LOKALIZACJA", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("NR", new ColumnType(ColumnDataType.Bit, isNullable: true, defaultValue: "0"))
             }
         };

@@ -16,45 +16,45 @@ public class Magazyn
         {
             StructureColumns =
             {
-                new KeyValuePair<string, ColumnType>("ID_MAGAZYNU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isIdentity: true, isPrimaryKey: true)),
+                new KeyValuePair<string, ColumnType>("ID_MAGAZYNU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isAutoIncrement: true, isPrimaryKey: true)),
                 new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true))
             }
         };
         // The column order here sets the order of the columns in the created table. New columns
         // should go at the end unless the export query is changed to match.
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.NVarChar, length: 50)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYMBOL", new ColumnType(ColumnDataType.NVarChar, length: 10)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOKALIZACJA", new ColumnType(ColumnDataType.VarcharMax, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.NVarCharMax, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar, length: 50)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("SYMBOL", new ColumnType(ColumnDataType.Varchar, length: 10)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("LOKALIZACJA", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
         // Default values are inserted into the DDL as SQL text, so string defaults keep their own
         // quotes. '' is an empty string and 0 is a number.
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("STAN_MAGAZYNU", new ColumnType(ColumnDataType.NVarChar, length: 10, isNullable: true, defaultValue: "'Praca'")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_MAGAZYNU", new ColumnType(ColumnDataType.NChar, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_OPAKOWAN", new ColumnType(ColumnDataType.NChar, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_TOWWDRODZE", new ColumnType(ColumnDataType.NChar, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAGLOWEK", new ColumnType(ColumnDataType.SqlVariant, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCE_WYSTAWIENIA", new ColumnType(ColumnDataType.Binary, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("STAN_MAGAZYNU", new ColumnType(ColumnDataType.Varchar, length: 10, isNullable: true, defaultValue: "'Praca'")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_MAGAZYNU", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_OPAKOWAN", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KONTO_FK_TOWWDRODZE", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NAGLOWEK", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MIEJSCE_WYSTAWIENIA", new ColumnType(ColumnDataType.Varchar, isNullable: true)));
         // This column is not nullable and defaults to an empty string, so rows that leave it out
         // still insert.
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WYROZNIK_SYNCHRONIZACJI", new ColumnType(ColumnDataType.NVarChar, length: 20, defaultValue: "''")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WYROZNIK_SYNCHRONIZACJI", new ColumnType(ColumnDataType.Varchar, length: 20, defaultValue: "''")));
         tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("ID_RACHUNKU", new ColumnType(ColumnDataType.Varchar, defaultValue: "0")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)));
         tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("REMANENT_CZASTKOWY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WSPOLNA_NUM_INDEKSOW", new ColumnType(ColumnDataType.Int, isNullable: true, defaultValue: "0")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MASKA_I_KATALOG", new ColumnType(ColumnDataType.NVarChar, length: 30, isNullable: true, defaultValue: "''")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MASKA_I_HANDL", new ColumnType(ColumnDataType.NVarChar, length: 30, isNullable: true, defaultValue: "''")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WZORZEC_KAT_ART_TREE", new ColumnType(ColumnDataType.Int, isNullable: true, defaultValue: "0")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIEAKTYWNY", new ColumnType(ColumnDataType.Int, defaultValue: "0")));
-        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOSZTOWY", new ColumnType(ColumnDataType.Int, isNullable: true, defaultValue: "0")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WSPOLNA_NUM_INDEKSOW", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MASKA_I_KATALOG", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true, defaultValue: "''")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("MASKA_I_HANDL", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true, defaultValue: "''")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("WZORZEC_KAT_ART_TREE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("NIEAKTYWNY", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0")));
+        tableData.StructureColumns.Add(new KeyValuePair<string, ColumnType>("KOSZTOWY", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")));
         
         
         // One warehouse name and symbol may appear only once per firm. Source rows that repeat
@@ -105,7 +105,7 @@ public class Magazyn
         // to NULL.
         tableData.ExportQueryBatch.PostExportSqlQueries =
         [
-            new ExportQueryCommand(ExportQuerySource.SqlServer,
+            new ExportQueryCommand(ExportQuerySource.MsSQL,
                 """
                 DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);UPDATE dbo.interuzytkownikpozycja
                             SET WARTOSC = (SELECT TOP 1 ID_MAGAZYNU FROM MAGAZYN ORDER BY ID_MAGAZYNU ASC) 

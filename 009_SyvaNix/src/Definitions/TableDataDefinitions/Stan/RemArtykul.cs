@@ -18,53 +18,53 @@ public class RemArtykul
             StructureColumns =
             {
                 new KeyValuePair<string, ColumnType>(
-                    "ID_POZYCJI", new ColumnType(ColumnDataType.StringFixed, null, null, null, false, true, true)),
+                    "ID_POZYCJI", new ColumnType(ColumnDataType.Char, null, null, null, false, true, true)),
                 new KeyValuePair<string, ColumnType>(
                     "ID_DOK_MAGAZYNOWEGO", new ColumnType(ColumnDataType.Numeric, null, 18, 0)),
                 new KeyValuePair<string, ColumnType>(
-                    "ID_ARTYKULU", new ColumnType(ColumnDataType.StringFixed, nullable: false)),
+                    "ID_ARTYKULU", new ColumnType(ColumnDataType.Char, isNullable: false)),
                 new KeyValuePair<string, ColumnType>(
                     "ID_MAGAZYNU", new ColumnType(ColumnDataType.Numeric, null, 18, 0)),
                 new KeyValuePair<string, ColumnType>(
-                    "ID_KATEGORII", new ColumnType(ColumnDataType.StringFixed)),
+                    "ID_KATEGORII", new ColumnType(ColumnDataType.Char)),
                 new KeyValuePair<string, ColumnType>(
-                    "VAT_ZAKUPU", new ColumnType(ColumnDataType.Double, 3)),
+                    "VAT_ZAKUPU", new ColumnType(ColumnDataType.Char, 3)),
                 new KeyValuePair<string, ColumnType>(
-                    "NAZWA", new ColumnType(ColumnDataType.String, 40, nullable: false)),
+                    "NAZWA", new ColumnType(ColumnDataType.Varchar, 40, isNullable: false)),
                 new KeyValuePair<string, ColumnType>(
-                    "NAZWA2", new ColumnType(ColumnDataType.String, 190)),
+                    "NAZWA2", new ColumnType(ColumnDataType.Varchar, 190)),
                 new KeyValuePair<string, ColumnType>(
-                    "INDEKS_KATALOGOWY", new ColumnType(ColumnDataType.String, 20, nullable: false)),
+                    "INDEKS_KATALOGOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: false)),
                 new KeyValuePair<string, ColumnType>(
-                    "INDEKS_HANDLOWY", new ColumnType(ColumnDataType.String, 20, nullable: false)),
+                    "INDEKS_HANDLOWY", new ColumnType(ColumnDataType.Varchar, 20, isNullable: false)),
                 new KeyValuePair<string, ColumnType>(
-                    "RODZAJ", new ColumnType(ColumnDataType.String, 10)),
+                    "RODZAJ", new ColumnType(ColumnDataType.Varchar, 10)),
                 new KeyValuePair<string, ColumnType>(
                     "CENA_ZAKUPU_NETTO", new ColumnType(ColumnDataType.Decimal)),
                 new KeyValuePair<string, ColumnType>(
                     "CENA_ZAKUPU_BRUTTO", new ColumnType(ColumnDataType.Decimal)),
                 new KeyValuePair<string, ColumnType>(
-                    "STAN", new ColumnType(ColumnDataType.Float, defaultValue: "0")),
+                    "STAN", new ColumnType(ColumnDataType.Decimal, defaultValue: "0")),
                 new KeyValuePair<string, ColumnType>(
-                    "STAN_PO", new ColumnType(ColumnDataType.Float)),
+                    "STAN_PO", new ColumnType(ColumnDataType.Decimal)),
                 new KeyValuePair<string, ColumnType>(
-                    "JEDNOSTKA", new ColumnType(ColumnDataType.String, 10)),
+                    "JEDNOSTKA", new ColumnType(ColumnDataType.Varchar, 10)),
                 new KeyValuePair<string, ColumnType>(
-                    "PRZELICZNIK", new ColumnType(ColumnDataType.Float)),
+                    "PRZELICZNIK", new ColumnType(ColumnDataType.Decimal)),
                 new KeyValuePair<string, ColumnType>(
-                    "ID_DOK_MAG_OLD", new ColumnType(ColumnDataType.StringFixed)),
+                    "ID_DOK_MAG_OLD", new ColumnType(ColumnDataType.Char)),
                 new KeyValuePair<string, ColumnType>(
-                    "NR_SERII", new ColumnType(ColumnDataType.StringAnsi, 50)),
+                    "NR_SERII", new ColumnType(ColumnDataType.Varchar, 50)),
                 new KeyValuePair<string, ColumnType>(
-                    "DATA_WAZNOSCI", new ColumnType(ColumnDataType.Date)),
+                    "DATA_WAZNOSCI", new ColumnType(ColumnDataType.Integer)),
                 new KeyValuePair<string, ColumnType>(
-                    "ID_POZ_DOK_MAG", new ColumnType(ColumnDataType.StringFixed)),
+                    "ID_POZ_DOK_MAG", new ColumnType(ColumnDataType.Char)),
                 new KeyValuePair<string, ColumnType>(
-                    "DATA", new ColumnType(ColumnDataType.Date)),
+                    "DATA", new ColumnType(ColumnDataType.Integer)),
                 new KeyValuePair<string, ColumnType>(
-                    "NR_DOSTAWY", new ColumnType(ColumnDataType.String, 30)),
+                    "NR_DOSTAWY", new ColumnType(ColumnDataType.Varchar, 30)),
                 new KeyValuePair<string, ColumnType>(
-                    "WYKONANY", new ColumnType(ColumnDataType.Int, defaultValue: "0"))
+                    "WYKONANY", new ColumnType(ColumnDataType.TinyInt, defaultValue: "0"))
             },
             UniqueConstraints =
             {

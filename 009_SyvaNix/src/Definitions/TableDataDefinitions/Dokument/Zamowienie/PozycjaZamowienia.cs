@@ -17,9 +17,9 @@ public class PozycjaZamowienia
     /// </summary>
     public static TableData CreateTableData(int position, List<string> requiredTables)
     {
-        // The table is registered under the DOKUMENT id column and the Dokument type name rather
-        // than its own key, which groups order lines with the document data they belong to.
-        var tableData = new TableData(name: "POZYCJA_ZAMOWIENIA", idColumnName: "DOKUMENT", typeName: "Dokument")
+        // The table is registered under the DOKUMENT parent and the Dokument root rather than its
+        // own key, which groups order lines with the document data they belong to.
+        var tableData = new TableData(name: "POZYCJA_ZAMOWIENIA", parent: "DOKUMENT", root: "Dokument")
         {
             StructureColumns =
             {
@@ -33,75 +33,75 @@ public class PozycjaZamowienia
                     null, null, null, true)),
                 new KeyValuePair<string, ColumnType>("KOD_VAT", new ColumnType(ColumnDataType.Char, 
                     3, null, null, true)),
-                new KeyValuePair<string, ColumnType>("ZAMOWIONO", new ColumnType(ColumnDataType.Float,
+                new KeyValuePair<string, ColumnType>("ZAMOWIONO", new ColumnType(ColumnDataType.Decimal,
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("ZREALIZOWANO", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("ZREALIZOWANO", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("DO_REALIZACJI", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("DO_REALIZACJI", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("ZAREZERWOWANO", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("ZAREZERWOWANO", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("DO_REZERWACJI", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("DO_REZERWACJI", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, true, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("CENA_NETTO", new ColumnType(ColumnDataType.Money, 
+                new KeyValuePair<string, ColumnType>("CENA_NETTO", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("CENA_BRUTTO", new ColumnType(ColumnDataType.Money, 
+                new KeyValuePair<string, ColumnType>("CENA_BRUTTO", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("CENA_NETTO_WAL", new ColumnType(ColumnDataType.Money, 
+                new KeyValuePair<string, ColumnType>("CENA_NETTO_WAL", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("CENA_BRUTTO_WAL", new ColumnType(ColumnDataType.Money, 
+                new KeyValuePair<string, ColumnType>("CENA_BRUTTO_WAL", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("PRZELICZNIK", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("PRZELICZNIK", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "1")),
-                new KeyValuePair<string, ColumnType>("JEDNOSTKA", new ColumnType(ColumnDataType.Char, 
+                new KeyValuePair<string, ColumnType>("JEDNOSTKA", new ColumnType(ColumnDataType.Varchar, 
                     10, null, null, true)),
-                new KeyValuePair<string, ColumnType>("NARZUT", new ColumnType(ColumnDataType.SmallMoney, 
+                new KeyValuePair<string, ColumnType>("NARZUT", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("DO_REZ_USER", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("DO_REZ_USER", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("DO_REZ_POP", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("DO_REZ_POP", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("STAN_ZREALIZOWANO", new ColumnType(ColumnDataType.Float, 
+                new KeyValuePair<string, ColumnType>("STAN_ZREALIZOWANO", new ColumnType(ColumnDataType.Decimal, 
                     null, null, null, false, false, false, "0")),
-                new KeyValuePair<string, ColumnType>("TYP", new ColumnType(ColumnDataType.SmallInt, 
+                new KeyValuePair<string, ColumnType>("TYP", new ColumnType(ColumnDataType.TinyInt, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Char, 
+                new KeyValuePair<string, ColumnType>("OPIS", new ColumnType(ColumnDataType.Varchar, 
                     500, null, null, true)),
                 new KeyValuePair<string, ColumnType>("TRYBREJESTRACJI", new ColumnType(ColumnDataType.TinyInt, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("ZNACZNIK_CENY", new ColumnType(ColumnDataType.Binary, 
+                new KeyValuePair<string, ColumnType>("ZNACZNIK_CENY", new ColumnType(ColumnDataType.Char, 
                     1, null, null, true)),
                 new KeyValuePair<string, ColumnType>("ID_POZYCJI_OFERTY", new ColumnType(ColumnDataType.Numeric, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("NR_SERII", new ColumnType(ColumnDataType.VarChar, 
+                new KeyValuePair<string, ColumnType>("NR_SERII", new ColumnType(ColumnDataType.Varchar, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("DATA_WAZNOSCI", new ColumnType(ColumnDataType.DateTime, 
+                new KeyValuePair<string, ColumnType>("DATA_WAZNOSCI", new ColumnType(ColumnDataType.Integer, 
                     null, null, null, true)),
                 new KeyValuePair<string, ColumnType>("ID_ETYKIETY", new ColumnType(ColumnDataType.Numeric, 
                     null, null, null, true)),
-                new KeyValuePair<string, ColumnType>("GUID_POZYCJA_ZAMOWIENIA", new ColumnType(ColumnDataType.Variable,  
+                new KeyValuePair<string, ColumnType>("GUID_POZYCJA_ZAMOWIENIA", new ColumnType(ColumnDataType.UniqueIdentifier,  
                     null, null, null, true, false, false, "NEWID()")),
                 new KeyValuePair<string, ColumnType>("ID_DOSTAWY_REZ", new ColumnType(ColumnDataType.Decimal, 
                     null, 18, 0, true)),
-                new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true)),
-                new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.Char,
+                new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.Varchar,
                     100, null, null, true))
             }
         };
@@ -112,7 +112,7 @@ public class PozycjaZamowienia
         // values when this query runs.
         tableData.ApplyPositionAndRequiredTables(position, requiredTables);
         
-        // The export reads from the warehouse SQL Server source and swaps the internal order and
+        // The export reads the staging SQLite tables and swaps the internal order and
         // article keys for their idExport values, aliased back to ID_ZAMOWIENIA and ID_ARTYKULU,
         // so the target database receives the export identifiers in the column names of the
         // structure. ID_POZYCJI_ZAMOWIENIA is not selected, so the source key of each line never
@@ -124,7 +124,7 @@ public class PozycjaZamowienia
         // matching entry here.
         tableData.ExportQueryBatch = new ExportQueryBatch
         {
-            SqlExport = new ExportQueryCommand(Shared.DataStructures.ExportQuery.ExportQuerySource.SqlServerMagazyn,
+            SqlExport = new ExportQueryCommand(Shared.DataStructures.ExportQuery.ExportQuerySource.SQLite,
         @"SELECT 
 	                   ZAMOWIENIE.idExport AS ID_ZAMOWIENIA,
                        ARTYKUL.idExport AS ID_ARTYKULU,

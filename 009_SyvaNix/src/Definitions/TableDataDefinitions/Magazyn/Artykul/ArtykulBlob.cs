@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 
@@ -13,23 +13,22 @@ public class ArtykulBlob {
         // Only one picture per INDEKS_KATALOGOWY and NAZWA pair is allowed, so two rows with the
         // same index and name break the unique rule on import.
         TableData artykulBlobTableData = new TableData(
-            tableName: "ARTYKUL_BLOB",
-            idTableName: "ARTYKUL",
-            module: "Magazyn",
-            partitionSize: 0
+            name: "ARTYKUL_BLOB",
+            parent: "ARTYKUL",
+            root: "Magazyn"
         ) {
             StructureColumns = {
-                {"ID_BLOBA", new ColumnType(ColumnDataType.TEXT, isPrimaryKey: true, isAutoIncrement: true)},
-                {"INDEKS_KATALOGOWY", new ColumnType(ColumnDataType.STRING, 20, defaultValueSql: "''")},
-                {"ZDJECIE", new ColumnType(ColumnDataType.BLOB, isNullable: true)},
-                {"NAZWA", new ColumnType(ColumnDataType.STRING, 100, isNullable: true)},
-                {"DOMYSLNE", new ColumnType(ColumnDataType.BOOL, isNullable: true, defaultValueSql: "0")},
-                {"GUID_ARTYKUL_BLOB", new ColumnType(ColumnDataType.GUID, isNullable: true, defaultValueSql: "newid()")},
-                {"ZDJECIE_TMP", new ColumnType(ColumnDataType.VARBINARY, isNullable: true)},
-                {"DOMYSLNE_AUKCJE", new ColumnType(ColumnDataType.BOOL, isNullable: true, defaultValueSql: "0")},
-                {"DOMYSLNE_ABSTORE", new ColumnType(ColumnDataType.BOOL, isNullable: true, defaultValueSql: "0")},
-                {"DOSTEPNE_ABSTORE", new ColumnType(ColumnDataType.BOOL, isNullable: true, defaultValueSql: "1")},
-                {"DOSTEPNE_AUKCJE", new ColumnType(ColumnDataType.BOOL, isNullable: true, defaultValueSql: "1")},
+                new("ID_BLOBA", new ColumnType(ColumnDataType.Varchar, isPrimaryKey: true, isAutoIncrement: true)),
+                new("INDEKS_KATALOGOWY", new ColumnType(ColumnDataType.Varchar, 20, defaultValue: "''")),
+                new("ZDJECIE", new ColumnType(ColumnDataType.Binary, isNullable: true)),
+                new("NAZWA", new ColumnType(ColumnDataType.Varchar, 100, isNullable: true)),
+                new("DOMYSLNE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("GUID_ARTYKUL_BLOB", new ColumnType(ColumnDataType.UniqueIdentifier, isNullable: true, defaultValue: "newid()")),
+                new("ZDJECIE_TMP", new ColumnType(ColumnDataType.Image, isNullable: true)),
+                new("DOMYSLNE_AUKCJE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("DOMYSLNE_ABSTORE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("DOSTEPNE_ABSTORE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")),
+                new("DOSTEPNE_AUKCJE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")),
             },
             UniqueConstraints = {
                 new List<string>{ "ID_BLOBA" },
@@ -58,7 +57,7 @@ public class ArtykulBlob {
             },
             PostExportSqlQueries = [
                     new ExportQueryCommand(
-                        source: ExportQuerySource.Postgres,
+                        source: ExportQuerySource.MsSQL,
                         query: @"UPDATE AB
                     SET AB.INDEKS_KATALOGOWY = RP.INDEKS_KATALOGOWY
                     FROM ARTYKUL_BLOB AB

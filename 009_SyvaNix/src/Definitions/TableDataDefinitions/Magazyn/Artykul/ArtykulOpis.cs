@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 
@@ -10,14 +10,13 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 public class ArtykulOpis {
     public static TableData CreateTableData(int position, List<string> requiredTables) {
         TableData artykulOpisTableData = new TableData(
-            tableName: "ARTYKUL_OPIS",
-            idTableName: "ARTYKUL",
-            module: "Magazyn",
-            partitionSize: 0
+            name: "ARTYKUL_OPIS",
+            parent: "ARTYKUL",
+            root: "Magazyn"
         ) {
             StructureColumns = {
-                {"ID_ARTYKULU", new ColumnType(ColumnDataType.TEXT, isPrimaryKey: true)},
-                {"OPIS", new ColumnType(ColumnDataType.STRING, size: 8000)}
+                new("ID_ARTYKULU", new ColumnType(ColumnDataType.Varchar, isPrimaryKey: true)),
+                new("OPIS", new ColumnType(ColumnDataType.Varchar, length: 8000))
             }
         };
 

@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 
@@ -12,22 +12,21 @@ public class CenaArtykulu {
         // ID_ARTYKULU with ID_CENY must be unique, so an item can hold each price type only once;
         // ID_CENA_ARTYKULU is generated on the target.
         TableData cenaArtykuluTableData = new TableData(
-            tableName: "CENA_ARTYKULU",
-            idTableName: "ARTYKUL",
-            module: "Magazyn",
-            partitionSize: 0
+            name: "CENA_ARTYKULU",
+            parent: "ARTYKUL",
+            root: "Magazyn"
         ) {
             StructureColumns = {
-                {"ID_ARTYKULU", new ColumnType(ColumnDataType.TEXT)},
-                {"ID_CENY", new ColumnType(ColumnDataType.TEXT)},
-                {"SYM_WAL", new ColumnType(ColumnDataType.STRING, 3, isNullable: true, defaultValueSql: "''")},
-                {"PRZELICZNIK_WAL", new ColumnType(ColumnDataType.DECIMAL, numberPrecision: 14, numberScale: 8, isNullable: true, defaultValueSql: "1")},
-                {"OBL_WG_CEN_ZAK", new ColumnType(ColumnDataType.FLOAT, isNullable: true, defaultValueSql: "0")},
-                {"CENA_NETTO", new ColumnType(ColumnDataType.MONEY, isNullable: true)},
-                {"CENA_BRUTTO", new ColumnType(ColumnDataType.MONEY, isNullable: true)},
-                {"UWAGI", new ColumnType(ColumnDataType.LONG_STRING, isNullable: true)},
-                {"AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.FLOAT, isNullable: true, defaultValueSql: "1")},
-                {"ID_CENA_ARTYKULU", new ColumnType(ColumnDataType.INTEGER, numberPrecision: 18, numberScale: 0, isPrimaryKey: true, isAutoIncrement: true) }
+                new("ID_ARTYKULU", new ColumnType(ColumnDataType.Varchar)),
+                new("ID_CENY", new ColumnType(ColumnDataType.Varchar)),
+                new("SYM_WAL", new ColumnType(ColumnDataType.Varchar, 3, isNullable: true, defaultValue: "''")),
+                new("PRZELICZNIK_WAL", new ColumnType(ColumnDataType.Decimal, precision: 14, scale: 8, isNullable: true, defaultValue: "1")),
+                new("OBL_WG_CEN_ZAK", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("CENA_NETTO", new ColumnType(ColumnDataType.Decimal, isNullable: true)),
+                new("CENA_BRUTTO", new ColumnType(ColumnDataType.Decimal, isNullable: true)),
+                new("UWAGI", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")),
+                new("ID_CENA_ARTYKULU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isPrimaryKey: true, isAutoIncrement: true))
             },
             UniqueConstraints = {
                 new List<string>{ "ID_ARTYKULU", "ID_CENY" },

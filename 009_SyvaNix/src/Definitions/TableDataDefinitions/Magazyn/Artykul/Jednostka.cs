@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 
@@ -9,21 +9,20 @@ public class Jednostka {
         // Describes JEDNOSTKA; it has no export query and its rows come from the named data
         // generator.
         TableData jednostkaTableData = new TableData(
-            tableName: "JEDNOSTKA",
-            idTableName: "ARTYKUL",
-            module: "Magazyn",
-            partitionSize: 0
+            name: "JEDNOSTKA",
+            parent: "ARTYKUL",
+            root: "Magazyn"
         ) {
             StructureColumns = {
-                {"ID_JEDNOSTKI", new ColumnType(ColumnDataType.TEXT, isPrimaryKey: true, isAutoIncrement: true)},
-                {"ID_ARTYKULU", new ColumnType(ColumnDataType.TEXT, isNullable: true)},
-                {"ID_FIRMY", new ColumnType(ColumnDataType.INTEGER, numberPrecision: 18, numberScale: 0, isNullable: true) },
-                {"NAZWA", new ColumnType(ColumnDataType.STRING, 20)},
-                {"SKROT", new ColumnType(ColumnDataType.STRING, 10)},
-                {"PRZELICZNIK", new ColumnType(ColumnDataType.DOUBLE_FLOAT, isNullable: true, defaultValueSql: "1", checkConstraint: "([PRZELICZNIK] IS NULL OR [PRZELICZNIK] > 0)")},
-                {"PODZIELNA", new ColumnType(ColumnDataType.FLOAT, isNullable: true)},
-                {"WZORZEC_INNEJ", new ColumnType(ColumnDataType.FLOAT, isNullable: true, defaultValueSql: "0")},
-                {"ARCHIWALNA", new ColumnType(ColumnDataType.FLOAT, isNullable: true, defaultValueSql: "0")}
+                new("ID_JEDNOSTKI", new ColumnType(ColumnDataType.Varchar, isPrimaryKey: true, isAutoIncrement: true)),
+                new("ID_ARTYKULU", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)),
+                new("NAZWA", new ColumnType(ColumnDataType.Varchar, 20)),
+                new("SKROT", new ColumnType(ColumnDataType.Varchar, 10)),
+                new("PRZELICZNIK", new ColumnType(ColumnDataType.Decimal, isNullable: true, defaultValue: "1", checkConstraint: "([PRZELICZNIK] IS NULL OR [PRZELICZNIK] > 0)")),
+                new("PODZIELNA", new ColumnType(ColumnDataType.TinyInt, isNullable: true)),
+                new("WZORZEC_INNEJ", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("ARCHIWALNA", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0"))
             }
         };
 

@@ -1,6 +1,6 @@
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 
@@ -11,21 +11,20 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul;
 public class KodKreskowy {
     public static TableData CreateTableData(int position, List<string> requiredTables) {
         TableData kodKreskowyTableData = new TableData(
-            tableName: "KOD_KRESKOWY",
-            idTableName: "MAGAZYN",
-            module: "Magazyn",
-            partitionSize: 0
+            name: "KOD_KRESKOWY",
+            parent: "MAGAZYN",
+            root: "Magazyn"
         ) {
             StructureColumns = {
-                { "ID_MAGAZYNU", new ColumnType(ColumnDataType.TEXT) },
-                { "KOD_KRESKOWY", new ColumnType(ColumnDataType.STRING, 20) },
-                { "ID_ARTYKULU", new ColumnType(ColumnDataType.TEXT, isNullable: true) },
-                { "ID_JEDNOSTKI",new ColumnType(ColumnDataType.TEXT, isNullable: true, defaultValueSql: "0") },
-                { "DOM_ILOSC", new ColumnType(ColumnDataType.DECIMAL, numberPrecision: 16, numberScale: 4, isNullable: true, defaultValueSql: "1") },
-                { "OPIS", new ColumnType(ColumnDataType.NTEXT, isNullable: true) },
-                { "OPIS_CD", new ColumnType(ColumnDataType.NTEXT, isNullable: true) },
-                { "PRZENOS_OPIS", new ColumnType(ColumnDataType.FLOAT, isNullable: true, defaultValueSql: "0") },
-                { "ID_KODU_KRESKOWEGO", new ColumnType(ColumnDataType.INTEGER, numberPrecision: 18, numberScale: 0, isPrimaryKey: true, isAutoIncrement: true) }
+                new("ID_MAGAZYNU", new ColumnType(ColumnDataType.Varchar)),
+                new("KOD_KRESKOWY", new ColumnType(ColumnDataType.Varchar, 20)),
+                new("ID_ARTYKULU", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("ID_JEDNOSTKI", new ColumnType(ColumnDataType.Varchar, isNullable: true, defaultValue: "0")),
+                new("DOM_ILOSC", new ColumnType(ColumnDataType.Decimal, precision: 16, scale: 4, isNullable: true, defaultValue: "1")),
+                new("OPIS", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("OPIS_CD", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("PRZENOS_OPIS", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
+                new("ID_KODU_KRESKOWEGO", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isPrimaryKey: true, isAutoIncrement: true))
             },
             UniqueConstraints = {
                 new List<string>{ "ID_KODU_KRESKOWEGO" }
@@ -59,7 +58,7 @@ public class KodKreskowy {
 
             PostExportSqlQueries = [
                  new ExportQueryCommand (
-                     source: ExportQuerySource.Postgres,
+                     source: ExportQuerySource.MsSQL,
                      query: @"
                     UPDATE KOD_KRESKOWY 
                         SET KOD_KRESKOWY.ID_JEDNOSTKI = JEDNOSTKA_POM.ID_JEDNOSTKI  

@@ -45,20 +45,20 @@ public class Cena
         {
             StructureColumns =
             {
-                { "ID_CENY", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true) },
-                { "ID_FIRMY", new ColumnType(ColumnDataType.Decimal, precision: 18, scale:0, isNullable: true) },
-                { "NAZWA", new ColumnType(ColumnDataType.CharacterString, isNullable: false) },
-                { "OPIS", new ColumnType(ColumnDataType.Text, isNullable: true) },
-                { "DLA_WSZYSTKICH", new ColumnType(ColumnDataType.Bool, isNullable: true) },
-                { "SEMAFOR", new ColumnType(ColumnDataType.String, isNullable: true)},
-                { "FLAGA_STANU", new ColumnType(ColumnDataType.Bool, isNullable: true, defaultValue:"0") },
-                { "ID_CENY_ZAL", new ColumnType(ColumnDataType.String, isNullable: true, defaultValue:"0") },
-                { "RODZAJ_ZAL", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0", check: "([RODZAJ_ZAL] IS NULL OR [RODZAJ_ZAL]=2 OR [RODZAJ_ZAL]=1 OR [RODZAJ_ZAL]=0)") },
-                { "PROCENT_CENY_ZAL", new ColumnType(ColumnDataType.Float, isNullable: true, defaultValue:"0") },
-                { "KWOTA_CENY_ZAL", new ColumnType(ColumnDataType.Currency, isNullable: true, defaultValue:"0") },
-                { "ZAOKR_CENY_ZAL", new ColumnType(ColumnDataType.SmallInt, isNullable: true, defaultValue: "2") },
-                { "AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.Bool, isNullable: true, defaultValue: "1") },
-                { "KOLEJNOSC", new ColumnType(ColumnDataType.String, isNullable: true, defaultValue:"0") }
+                new("ID_CENY", new ColumnType(ColumnDataType.Varchar, isNullable: false, isPrimaryKey: true)),
+                new("ID_FIRMY", new ColumnType(ColumnDataType.Decimal, precision: 18, scale:0, isNullable: true)),
+                new("NAZWA", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                new("OPIS", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new("DLA_WSZYSTKICH", new ColumnType(ColumnDataType.TinyInt, isNullable: true)),
+                new("SEMAFOR", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)),
+                new("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue:"0")),
+                new("ID_CENY_ZAL", new ColumnType(ColumnDataType.Varchar, isNullable: true, defaultValue:"0")),
+                new("RODZAJ_ZAL", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0", checkConstraint: "([RODZAJ_ZAL] IS NULL OR [RODZAJ_ZAL]=2 OR [RODZAJ_ZAL]=1 OR [RODZAJ_ZAL]=0)")),
+                new("PROCENT_CENY_ZAL", new ColumnType(ColumnDataType.Decimal, isNullable: true, defaultValue:"0")),
+                new("KWOTA_CENY_ZAL", new ColumnType(ColumnDataType.Decimal, isNullable: true, defaultValue:"0")),
+                new("ZAOKR_CENY_ZAL", new ColumnType(ColumnDataType.Integer, isNullable: true, defaultValue: "2")),
+                new("AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "1")),
+                new("KOLEJNOSC", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true, defaultValue:"0"))
             },
             UniqueConstraints =
             {
@@ -73,9 +73,9 @@ public class Cena
         {
             PreExportSqlQueries = new List<ExportQueryCommand>
             {
-                new ExportQueryCommand(ExportQuerySource.SqlServer, "SELECT ISNULL(MAX(ID_CENY), 0) AS MaxIdCeny FROM CENA;")
+                new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(ID_CENY), 0) AS MaxIdCeny FROM CENA;")
             },
-            SqlExport = new ExportQueryCommand(ExportQuerySource.Sql, query, "[0]['MaxIdCeny']")
+            SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, query, "[0]['MaxIdCeny']")
         };
         
         return tableData;

@@ -34,10 +34,10 @@ public class CenaKategoriiTableData
         {
             StructureColumns =
             {
-                { "ID_KATEGORII", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true) },
-                { "ID_CENY", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true)  },
-                { "DOMYSLNY_NARZUT", new ColumnType(ColumnDataType.Decimal, precision: 8, scale: 2, isNullable: true) },
-                { "AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.Bool, isNullable: true, defaultValue: "1") }
+                new("ID_KATEGORII", new ColumnType(ColumnDataType.Varchar, isNullable: false, isPrimaryKey: true)),
+                new("ID_CENY", new ColumnType(ColumnDataType.Varchar, isNullable: false, isPrimaryKey: true)),
+                new("DOMYSLNY_NARZUT", new ColumnType(ColumnDataType.Decimal, precision: 8, scale: 2, isNullable: true)),
+                new("AKT_CEN_PRZY_DOSTAWIE", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true, defaultValue: "1"))
             },
             UniqueConstraints =
             {
@@ -50,7 +50,7 @@ public class CenaKategoriiTableData
         cenaKategoriiTableData.ApplyPositionAndRequiredTables(position, requiredTables);
         cenaKategoriiTableData.ExportQueryBatch = new ExportQueryBatch
         {
-            SqlExport = new ExportQueryCommand(ExportQuerySource.Sql, query)
+            SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, query)
         };
         
         return cenaKategoriiTableData;

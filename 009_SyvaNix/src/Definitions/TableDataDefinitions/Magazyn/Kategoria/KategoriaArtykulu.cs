@@ -19,28 +19,28 @@ public class KategoriaArtykulu
                 new KeyValuePair<string, ColumnType>("ID_KATEGORII", new ColumnType(ColumnDataType.Varchar, isPrimaryKey: true)),
                 new KeyValuePair<string, ColumnType>("ID_MAGAZYNU", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("KOD_VAT", new ColumnType(ColumnDataType.Char, length: 3, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Text)),
-                new KeyValuePair<string, ColumnType>("NUMER_DZIALU", new ColumnType(ColumnDataType.Bit, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("MASKA_I_KATALOG", new ColumnType(ColumnDataType.NVarChar, length: 30, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("MASKA_I_HANDL", new ColumnType(ColumnDataType.NVarChar, length: 30, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("NAZWA", new ColumnType(ColumnDataType.Varchar)),
+                new KeyValuePair<string, ColumnType>("NUMER_DZIALU", new ColumnType(ColumnDataType.Integer, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("MASKA_I_KATALOG", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("MASKA_I_HANDL", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("ID_DOMYSLNEJ_CENY", new ColumnType(ColumnDataType.Varchar, isNullable: true, defaultValue: "0")),
-                new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("SEMAFOR", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("FLAGA_STANU", new ColumnType(ColumnDataType.TinyInt, isNullable: true  , defaultValue: "0")),
-                new KeyValuePair<string, ColumnType>("KONTO_FK_KATEGORII", new ColumnType(ColumnDataType.NChar, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("KONTO_FK_KATEGORII", new ColumnType(ColumnDataType.Varchar, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("KOD_VAT_ZAK", new ColumnType(ColumnDataType.Char, length: 3, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("GUID_KATEGORIA", new ColumnType(ColumnDataType.UniqueIdentifier, isNullable: true, defaultValue: "newid()")),
-                new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
-                new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.NVarChar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE1", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE2", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE3", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE4", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE5", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE6", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE7", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE8", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE9", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
+                new KeyValuePair<string, ColumnType>("POLE10", new ColumnType(ColumnDataType.Varchar, length: 100, isNullable: true)),
                 new KeyValuePair<string, ColumnType>("DOMYSLNA", new ColumnType(ColumnDataType.TinyInt, isNullable: true, defaultValue: "0")),
-                new KeyValuePair<string, ColumnType>("DOMYSLNY_KOD_JPK", new ColumnType(ColumnDataType.NVarChar, length: 255, defaultValue: "''")),
+                new KeyValuePair<string, ColumnType>("DOMYSLNY_KOD_JPK", new ColumnType(ColumnDataType.Varchar, length: 255, defaultValue: "''")),
             },
             UniqueConstraints =
             {
@@ -56,12 +56,12 @@ public class KategoriaArtykulu
             PreExportSqlQueries =
             [
                 
-                new ExportQueryCommand(ExportQuerySource.SqlServer,
+                new ExportQueryCommand(ExportQuerySource.MsSQL,
                     """
                     SELECT ISNULL(MAX(ID_KATEGORII), 0) AS MaxIdKategorii FROM KATEGORIA_ARTYKULU;DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);DELETE FROM KATEGORIA_ARTYKULU WHERE EXISTS(SELECT 1 FROM MAGAZYN WHERE MAGAZYN.ID_MAGAZYNU = KATEGORIA_ARTYKULU.ID_MAGAZYNU AND ID_FIRMY = @idFirmy)
                     """)
             ],
-            SqlExport = new ExportQueryCommand(ExportQuerySource.Sqlite,
+            SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite,
             @"SELECT
                 @0 + ROW_NUMBER() OVER (ORDER BY KATEGORIA_ARTYKULU.ID_KATEGORII) AS ID_KATEGORII,
                 MAGAZYN.idExport AS ID_MAGAZYNU,
@@ -93,7 +93,7 @@ public class KategoriaArtykulu
                 "[0]['MaxIdKategorii']"),
             PostExportSqlQueries =
             [
-                new ExportQueryCommand(ExportQuerySource.SqlServer,
+                new ExportQueryCommand(ExportQuerySource.MsSQL,
                     """
 
                                     UPDATE K

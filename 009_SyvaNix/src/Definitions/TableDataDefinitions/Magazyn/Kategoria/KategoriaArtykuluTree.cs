@@ -33,20 +33,20 @@ public class KategoriaArtykuluTree
             JOIN FIRMA ON FIRMA.ID_FIRMY = KATEGORIA_ARTYKULU_TREE.ID_FIRMY
             JOIN MAGAZYN ON MAGAZYN.ID_MAGAZYNU = KATEGORIA_ARTYKULU_TREE.ID_MAGAZYNU AND MAGAZYN.ID_FIRMY = FIRMA.ID_FIRMY";
         
-        // ID_KATEGORII_TREE is the required primary key but is not selected by the query, so its
-        // value must come from outside this query.
+        // ID_KATEGORII_TREE is the primary key but is not selected by the query, so its value
+        // comes from the target's identity column.
         var tableData = new TableData("KATEGORIA_ARTYKULU_TREE", "MAGAZYN", "Magazyn")
         {
             StructureColumns =
             {
-                { "ID_FIRMY", new ColumnType(ColumnDataType.String, isNullable: false) },
-                { "ID_MAGAZYNU", new ColumnType(ColumnDataType.String, isNullable: false) },
-                { "ID_KATEGORII_TREE", new ColumnType(ColumnDataType.String, isNullable: false, isPk: true, isRequired: true) },
-                { "NAZWA", new ColumnType(ColumnDataType.CharacterString, isNullable: false) },
-                { "KOD_TREE", new ColumnType(ColumnDataType.StringList, maxLength: 30, isNullable: true) },
-                { "POZIOM", new ColumnType(ColumnDataType.SmallInt, isNullable: true) },
-                { "ROZWIN_ZWIN", new ColumnType(ColumnDataType.SmallInt, isNullable: true, defaultValue: "1") },
-                { "GUID_KATEGORIA_TREE", new ColumnType(ColumnDataType.RowGuid, isNullable: true) }
+                new("ID_FIRMY", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                new("ID_MAGAZYNU", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                new("ID_KATEGORII_TREE", new ColumnType(ColumnDataType.Varchar, isNullable: false, isPrimaryKey: true, isAutoIncrement: true)),
+                new("NAZWA", new ColumnType(ColumnDataType.Varchar, isNullable: false)),
+                new("KOD_TREE", new ColumnType(ColumnDataType.Varchar, length: 30, isNullable: true)),
+                new("POZIOM", new ColumnType(ColumnDataType.Integer, isNullable: true)),
+                new("ROZWIN_ZWIN", new ColumnType(ColumnDataType.Integer, isNullable: true, defaultValue: "1")),
+                new("GUID_KATEGORIA_TREE", new ColumnType(ColumnDataType.UniqueIdentifier, isNullable: true))
             },
             UniqueConstraints =
             {
