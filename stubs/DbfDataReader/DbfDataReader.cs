@@ -82,9 +82,8 @@ namespace DbfDataReader
                 case 'N':
                 case 'F':
                     if (raw.Length == 0) return null;
-                    return field.Decimals == 0 && field.Type == 'N'
-                        ? int.Parse(raw, CultureInfo.InvariantCulture)
-                        : decimal.Parse(raw, NumberStyles.Float, CultureInfo.InvariantCulture);
+                    if (field.Decimals == 0 && field.Type == 'N') return int.Parse(raw, CultureInfo.InvariantCulture);
+                    return decimal.Parse(raw, NumberStyles.Float, CultureInfo.InvariantCulture);
                 case 'D':
                     return raw.Length == 0 ? null : DateTime.ParseExact(raw, "yyyyMMdd", CultureInfo.InvariantCulture);
                 case 'L':
