@@ -1,0 +1,91 @@
+using CsvImportPlugin;
+using Shared.Connections.Csv;
+using Shared.Enums;
+using SyvaNix.Services;
+using SyvaNix.Services.Validators;
+using SyvaNix.Services.Wizard;
+using SyvaNix.Tests.Support;
+using Xunit;
+
+namespace SyvaNix.Tests;
+
+/// <summary>
+/// Import, save and verify as the processing step runs them, on the context the app builds.
+/// </summary>
+public class WizardChainTests
+{
+    private static CsvConnectionConfig Config() => new()
+    {
+        BaseFolder = Path.Combine(StagingContext.DataFolder, "Csv"),
+        Separator = ';',
+        TableFiles = TableDataExtensions.FileNames(("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv"))
+    };
+
+    [Fact]
+    public void ImportedRowsAndStatusesAreKeptAndABadNipEndsAsWarning()
+    {
+        using var staging = new StagingContext();
+        staging.SelectPlugin(new PluginMain(), Config());
+
+        staging.ImportAndVerify("FIRMA", "KASY_FIRMY", "MAGAZYN", "KONTRAHENT");
+
+        var statuses = staging.Context.SqliteService.LoadAllTableStatuses().Value;
+        Assert.Equal(TableStatus.Verified, statuses["FIRMA"]);
+        Assert.Equal(TableStatus.Verified, statuses["MAGAZYN"]);
+        Assert.Equal(TableStatus.WithWarnings, statuses["KONTRAHENT"]);
+
+        var kontrahent = staging.Table("KONTRAHENT");
+        var rows = new TableDataService(staging.Context).LoadTableRows(kontrahent).Value;
+        Assert.Equal([RowStatus.Valid, RowStatus.Warning], rows.Select(r => r.RowStatus));
+        Assert.IsType<NipValidator>(Assert.Single(rows[1].RowStatusReasons));
+        Assert.Equal(2, new TableDataService(staging.Context).LoadTableRows(staging.Table("KASY_FIRMY")).Value.Count);
+    }
+
+    [Fact]
+    public void CorrectedRowLosesItsWarningOnTheNextVerification()
+    {
+        using var staging = new StagingContext();
+        staging.SelectPlugin(new PluginMain(), Config());
+        staging.ImportAndVerify("KONTRAHENT");
+        var kontrahent = staging.Table("KONTRAHENT");
+        var service = new TableDataService(staging.Context);
+
+        // The preview saves an edited row by idLocal.
+        var flagged = service.LoadTableRows(kontrahent).Value[1];
+        Assert.True(staging.Context.SqliteService.UpdateRows(kontrahent, [new Dictionary<string, object> { ["idLocal"] = flagged[0], ["NIP"] = "1234563218" }]).IsSuccess);
+        kontrahent.Rows = service.LoadTableRows(kontrahent).Value;
+        Assert.Equal("1234563218", kontrahent.Value(kontrahent.Rows[1], "NIP"));
+
+        var snapshot = service.CreateRowsStatusSnapshot(kontrahent);
+        Assert.True(new WizardValidatorService(staging.Context).Validate(kontrahent).IsSuccess);
+        Assert.True(service.SaveRowsStatus(kontrahent, snapshot).IsSuccess);
+
+        Assert.Equal(TableStatus.Verified, kontrahent.TableStatus);
+        var reloaded = service.LoadTableRows(kontrahent).Value[1];
+        Assert.Equal(RowStatus.Valid, reloaded.RowStatus);
+        Assert.Empty(reloaded.RowStatusReasons);
+    }
+
+    [Fact]
+    public void TableThePluginLacksIsReportedMissing()
+    {
+        using var staging = new StagingContext();
+        staging.SelectPlugin(new PluginMain(), Config());
+        var import = new WizardImportService(staging.Context);
+
+        Assert.True(import.CheckExsistTable(staging.Table("KONTRAHENT")));
+        Assert.False(import.CheckExsistTable(staging.Table("BANKI")));
+    }
+
+    [Fact]
+    public void MissingSourceFileFailsTheImportAndIsLogged()
+    {
+        using var staging = new StagingContext();
+        var config = Config();
+        config.TableFiles!["MAGAZYN"] = "BRAK.csv";
+        staging.SelectPlugin(new PluginMain(), config);
+
+        Assert.True(new WizardImportService(staging.Context).Import(staging.Table("MAGAZYN")).IsFailure);
+        Assert.Contains(staging.TableLogs("MAGAZYN"), l => l.Contains("BRAK.csv"));
+    }
+}
