@@ -12,8 +12,6 @@ using SymfoniaImportPlugin.Definitions.Stan;
 using Shared.Connections;
 using Shared.DataStructures;
 using Shared.DataStructures.ExportQuery;
-using Shared.DataStructures.Tables;
-using Shared.DataStructures.Tables.Commands;
 using Shared.Parameters;
 using Shared.PluginCore;
 using Shared.PluginCore.Helpers;
@@ -117,7 +115,7 @@ public class PluginMain : MsSqlImportPluginBase
         {
             ParameterId = "$IDAttributeExpiryDateSerialNumber",
             LabelText = "Wybierz odpowiednią kolejność dla pola „Nazwa dostawy”: ",
-            ParameterInputType = ParameterInputType.Combobox,
+            ParameterInputType = ParameterInputType.ComboBox,
             Items = choices,
             DefaultValue = "0",
             ToolTipTitle = "Data ważności / Seria", 
@@ -242,7 +240,7 @@ public class PluginMain : MsSqlImportPluginBase
         // never thrown.
         var selectFirmaSQL = @$"SELECT TOP 1 ID AS ID_FIRMY FROM SSCOMMON.STCOMPANYDATA";
         using (var firmReader = Shared.Connections.MsSql.MsSqlConnectionService
-                   .ExecuteQuery(context.ConnectionConfig, selectFirmaSQL, context.Parameters))
+                   .ExecuteQuery((Shared.Connections.MsSql.MsSqlConnectionConfig)context.ConnectionConfig, selectFirmaSQL, context.Parameters))
         {
             // Pobranie danych firmy
             while (firmReader.Read())
@@ -259,18 +257,18 @@ public class PluginMain : MsSqlImportPluginBase
             }
         }
         
-        // The Ralsavel query runs first because the three updates that follow read its first row
+        // The SQLite query runs first because the three updates that follow read its first row
         // through "[0]['ID_FIRMY']"; if this command is reordered or removed, the updates lose
         // their @0 value.
         cleanupQueries.Add(new ExportQueryCommand(
-                ExportQuerySource.Ralsavel,
+                ExportQuerySource.SQLite,
                 "SELECT idExport AS ID_FIRMY FROM FIRMA "
                 + @$"WHERE ID_FIRMY = {firma}; ",
                 null
             ));
         
         cleanupQueries.Add(new ExportQueryCommand(
-            ExportQuerySource.Local,
+            ExportQuerySource.MsSQL,
             "UPDATE ARTYKUL "
             + "SET ARTYKUL.POLE10 = '', ARTYKUL.POLE9 = '' "
             + "FROM ARTYKUL "
@@ -280,7 +278,7 @@ public class PluginMain : MsSqlImportPluginBase
         ));
 
         cleanupQueries.Add(new ExportQueryCommand(
-            ExportQuerySource.Local,
+            ExportQuerySource.MsSQL,
             "UPDATE KONTRAHENT "
             + "SET KONTRAHENT.POLE10 = '' "
             + "FROM KONTRAHENT "
@@ -289,7 +287,7 @@ public class PluginMain : MsSqlImportPluginBase
         ));
         
         cleanupQueries.Add(new ExportQueryCommand(
-            ExportQuerySource.Local,
+            ExportQuerySource.MsSQL,
             "UPDATE ZAMOWIENIE "
             + "SET ZAMOWIENIE.POLE10 = '' "
             + "FROM ZAMOWIENIE "
