@@ -14,7 +14,7 @@ public class Firma : IFileTableDefinition
     {
         get
         {
-            return "Firma";
+            return "FIRMA";
         }
     }
 

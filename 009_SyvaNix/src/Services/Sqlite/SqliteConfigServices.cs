@@ -214,7 +214,7 @@ namespace SyvaNix.Services.Sqlite
             {
                 // Rethrows with the key in the message so the caller's catch reports which setting
                 // failed. The transaction is then left uncommitted.
-                throw new Exception(string.Format(Properties.Resources.SqliteMsSqlConfigService_UpdateOrInsert_Error, key, ex.Message), ex);
+                throw new Exception(string.Format(Properties.Resources.SqliteFileConfigService_UpdateOrInsert_Error, key, ex.Message), ex);
             }
         }
 

@@ -61,7 +61,7 @@ public class SqliteService
         {
             // Failures come back as a Result whose message is the localized prefix followed by the
             // exception text; nothing is rethrown.
-            return Result.Failure(SyvaNix.Properties.Resources.SqliteService_EnsureDatabaseFileExists + ex.Message);
+            return Result.Failure(string.Format(SyvaNix.Properties.Resources.SqliteService_EnsureDatabaseFileExists, this._dbFilePath) + ex.Message);
         }
     }
 
