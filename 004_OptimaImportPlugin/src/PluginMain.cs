@@ -1,4 +1,3 @@
-using OptimaImportPlugin.Definitions.Dokument.Magazyn;
 using OptimaImportPlugin.Definitions.Dokument.Zamowienie;
 using System;
 using System.Collections.Generic;
@@ -109,7 +108,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$ConfigurationDatabaseName",
                 LabelText = "Nazwa bazy konfiguracyjnej ERP Optima: ",
-                ParameterInputType = ParameterInputType.TextBox,
+                ParameterInputType = ParameterInputType.Text,
                 DefaultValue = "CDN_KNF_Konfiguracja",
                 ToolTipTitle = "Baza konfiguracyjna ERP Optima",
                 ToolTipText = "Wprowadź nazwę bazy konfiguracyjnej ERP Optima. Baza ta jest wykorzystywana do zapytań SQL i może różnić się w zależności od środowiska.",
@@ -125,7 +124,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$ApproveInventory",
                 LabelText = "Zatwierdź remanent: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Zatwierdzanie remanentu",
                 ToolTipText = "Zaznacz, jeśli remanent magazynowy ma być automatycznie zatwierdzany w RALSAVEL podczas importu."
@@ -137,7 +136,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$SkipInactiveWarehouses",
                 LabelText = "Pomiń nieaktywne magazyny: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Pomijanie nieaktywnych magazynów",
                 ToolTipText = "Zaznacz, aby podczas importu ignorować magazyny oznaczone jako nieaktywne. Magazyny, na których widnieją niezrealizowane zamówienia zostaną przeniesione"
@@ -146,7 +145,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$SkipInactiveArticles",
                 LabelText = "Pomiń nieaktywne artykuły: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Pomijanie nieaktywnych artykułów",
                 ToolTipText = "Zaznacz, aby nie importować artykułów, które są oznaczone jako nieaktywne. Towary, które widnieją na niezrealizowanych zamówieniach zostaną przeniesione"
@@ -155,7 +154,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$SkipInactiveContractors",
                 LabelText = "Pomiń nieaktywnych kontrahentów: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Pomijanie nieaktywnych kontrahentów",
                 ToolTipText = "Zaznacz, aby nie importować kontrahentów oznaczonych jako nieaktywni. Kontrahenci, którzy występują na nierozliczonym rozrachunku oraz niezrealizowanych zamówieniach zostaną przeniesieni."
@@ -164,7 +163,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$SkipContractorsWithoutTaxId",
                 LabelText = "Pomiń kontrahentów bez NIP: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Pomijanie kontrahentów bez NIP",
                 ToolTipText = "Zaznacz, aby nie importować kontrahentów, którzy nie posiadają numeru NIP. Kontrahenci, którzy występują na nierozliczonym rozrachunku oraz niezrealizowanych zamówieniach  zostaną przeniesieni."
@@ -173,7 +172,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$SkipOrdersWithUndefinedContractor",
                 LabelText = "Pomiń zamówienia dla kontrahenta: '!NIEOKREŚLONY!': ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Pomijanie zamówień bez przypisanego kontrahenta",
                 ToolTipText = "Po włączeniu tej opcji zamówienia wystawione na kontrahenta „!NIEOKREŚLONY!” nie będą przeniesione do Ralsavel"
@@ -182,7 +181,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$TransferTradeDocumentsNumbering",
                 LabelText = "Przenieś numerację dokumentów handlowych: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Przenoszenie numeracji dokumentów handlowych",
                 ToolTipText = "Zaznacz, aby podczas importu przenieść numerację dokumentów handlowych (np. faktur, paragonów, korekty faktur, korekty paragonów). W przeciwnym wypadku dokumenty otrzymają nową numerację w systemie Ralsavel."
@@ -191,7 +190,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$TransferWarehouseDocumentsNumbering",
                 LabelText = "Przenieś numerację dokumentów magazynowych: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Przenoszenie numeracji dokumentów magazynowych",
                 ToolTipText = "Zaznacz, aby podczas importu przenieść numerację dokumentów magazynowych (np. PZ, WZ, RW, PW). W przeciwnym wypadku dokumenty otrzymają nową numerację w systemie Ralsavel."
@@ -200,7 +199,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$TransferOrdersDocumentsNumbering",
                 LabelText = "Przenieś numerację zamówień: ",
-                ParameterInputType = ParameterInputType.CheckBox,
+                ParameterInputType = ParameterInputType.Boolean,
                 DefaultValue = "0",
                 ToolTipTitle = "Przenoszenie numeracji zamówień",
                 ToolTipText = "Zaznacz, aby podczas importu przenieść numerację zamówień (np. zamówień od klientów i do dostawców). W przeciwnym wypadku zamówienia otrzymają nową numerację w systemie Ralsavel."
@@ -215,7 +214,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$CustomersTransactionsFromlDate",
                 LabelText = "Przenoś kontrahentów posiadających transakcje od daty: ",
-                ParameterInputType = ParameterInputType.Calendar,
+                ParameterInputType = ParameterInputType.Date,
                 ToolTipTitle = "Data rozpoczęcia importu kontrahentów",
                 ToolTipText = "Wybierz datę, od której kontrahenci posiadający transakcje będą brani pod uwagę podczas importu. Kontrahenci, którzy występują na nierozliczonym rozrachunku oraz niezrealizowanych zamówieniach zostaną przeniesieni."
             });
@@ -223,7 +222,7 @@ namespace OptimaImportPlugin
             {
                 ParameterId = "$ArticlesTransactionsFromDate",
                 LabelText = "Przenoś artykuły, które wystąpiły na dokumentach od daty: ",
-                ParameterInputType = ParameterInputType.Calendar,
+                ParameterInputType = ParameterInputType.Date,
                 ToolTipTitle = "Data rozpoczęcia importu artykułów",
                 ToolTipText = "Wybierz datę, od której artykuły pojawiające się na dokumentach będą brane pod uwagę podczas importu. Towary występujące na niezrealizowanych zamówieniach starszych niż wybrana data zostną przeniesione."
             });            
@@ -260,7 +259,7 @@ namespace OptimaImportPlugin
 
 
 
-            using (var reader = MsSqlConnectionService.ExecuteQuery(msSqlConnectionConfig, query))
+            using (var reader = MsSqlConnectionService.ExecuteQuery(msSqlConnectionConfig, query, null))
             {
                 while (reader.Read())
                 {
@@ -271,7 +270,7 @@ namespace OptimaImportPlugin
                     AtrybutyDat.Add(new KeyValuePair<string, string>(key, label));
                 }
             }
-            using (var reader = MsSqlConnectionService.ExecuteQuery(msSqlConnectionConfig, query2))
+            using (var reader = MsSqlConnectionService.ExecuteQuery(msSqlConnectionConfig, query2, null))
             {
                 while (reader.Read())
                 {
@@ -333,12 +332,12 @@ namespace OptimaImportPlugin
                 }
             }
 
-            // This looks up the Ralsavel-side FIRMA row by the configuration database's Baz_BazID.
-            // Its idExport becomes result row 0, column ID_FIRMY, which the Optima cleanup
-            // statements below read through the "[0]['ID_FIRMY']" binding. Keep this command first
-            // so that path resolves.
+            // This looks up the staging file's FIRMA row by the configuration database's Baz_BazID.
+            // Its idExport becomes result row 0, column ID_FIRMY, which the cleanup statements
+            // below, run on the target database, read through the "[0]['ID_FIRMY']" binding. Keep
+            // this command first so that path resolves.
             queries.Add(new ExportQueryCommand(
-                ExportQuerySource.Ralsavel,
+                ExportQuerySource.SQLite,
                 @$"SELECT idExport AS ID_FIRMY FROM FIRMA WHERE ID_FIRMY = {firmaID}; "
             ));
 
@@ -346,21 +345,21 @@ namespace OptimaImportPlugin
             // belonging to the exported company. The filter goes through the MAGAZYN join because
             // ARTYKUL is filtered by its warehouse's ID_FIRMY.
             queries.Add(new ExportQueryCommand(
-                ExportQuerySource.Optima,
+                ExportQuerySource.MsSQL,
                 @"UPDATE ARTYKUL SET ARTYKUL.POLE10 = '', ARTYKUL.POLE9 = '' FROM ARTYKUL JOIN MAGAZYN ON ARTYKUL.ID_MAGAZYNU = MAGAZYN.ID_MAGAZYNU WHERE MAGAZYN.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']"
             ));
 
             // This clears the POLE10 marker on contractors of the exported company only.
             queries.Add(new ExportQueryCommand(
-                ExportQuerySource.Optima,
+                ExportQuerySource.MsSQL,
                 @"UPDATE KONTRAHENT SET KONTRAHENT.POLE10 = '' FROM KONTRAHENT WHERE KONTRAHENT.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']"
             ));
 
             // This clears the POLE10 marker on orders of the exported company only.
             queries.Add(new ExportQueryCommand(
-                ExportQuerySource.Optima,
+                ExportQuerySource.MsSQL,
                 @"UPDATE ZAMOWIENIE SET ZAMOWIENIE.POLE10 = '' FROM ZAMOWIENIE WHERE ZAMOWIENIE.ID_FIRMY = @0;",
                 "[0]['ID_FIRMY']"
             ));

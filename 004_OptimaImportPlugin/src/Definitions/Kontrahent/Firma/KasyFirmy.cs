@@ -3,7 +3,6 @@ using Shared.DataStructures;
 using Shared.PluginCore.Helpers;
 using Shared.PluginCore.TableDefinition;
 using System.ComponentModel;
-using System.Data;
 using System.Text;
 
 namespace OptimaImportPlugin.Definitions.Kontrahent.Firma

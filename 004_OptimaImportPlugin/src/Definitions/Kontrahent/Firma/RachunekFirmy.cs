@@ -3,7 +3,6 @@ using Shared.DataStructures;
 using Shared.PluginCore.Helpers;
 using Shared.PluginCore.TableDefinition;
 using System.ComponentModel;
-using System.Data;
 
 namespace OptimaImportPlugin.Definitions.Kontrahent.Firma
 {
@@ -117,8 +116,8 @@ namespace OptimaImportPlugin.Definitions.Kontrahent.Firma
         [Localizable(false)]
         public TableData MapRow(SqlDataReader reader, TableData tableData)
         {
-            // GetString on SYM_WALUTY expects a value. For the tax account row it comes from
-            // WalNazwy id 1 and is NULL if that row is absent.
+            // SYM_WALUTY of the tax account row comes from WalNazwy id 1; if that row is absent,
+            // GetString returns null and the nullable column stays empty.
             tableData.CreateRow()
                 .AddColumn("ID_RACHUNKU",                  reader.GetDecimal("ID_RACHUNKU"))
                 .AddColumn("ID_FIRMY",                     reader.GetDecimal("ID_FIRMY"))
