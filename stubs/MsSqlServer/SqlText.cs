@@ -287,7 +287,9 @@ static class SqlText
             {
                 int close = Close(t, i + 1), sep = k.Is("CAST") ? LastAs(t, i + 1, close) : Find(t, i + 2, ",");
                 var (type, expr) = k.Is("CAST") ? (t[(sep + 1)..close], t[(i + 2)..sep]) : (t[(i + 2)..sep], SplitCommas(t[(sep + 1)..close])[0]);
-                r.Add(new(K.Raw, $"CAST({Sql(Fix(expr, sysView))} AS {SqliteType(Concat(type))})"));
+                var cast = $"CAST({Sql(Fix(expr, sysView))} AS {SqliteType(Concat(type))})";
+                // SQL Server's INT is 32-bit: int4 raises its overflow error (248) where SQLite's INTEGER would not.
+                r.Add(new(K.Raw, Concat(type).Trim().Equals("INT", StringComparison.OrdinalIgnoreCase) ? $"int4({cast})" : cast));
                 i = close;
             }
             else if (k.Is("OBJECT_ID"))

@@ -160,6 +160,7 @@ sealed class Session(StandInServer server, Stream stream)
             Mode = readOnly && !memory ? SqliteOpenMode.ReadOnly : SqliteOpenMode.ReadWriteCreate
         }.ToString());
         c.Open();
+        c.CreateFunction<long?, long?>("int4", v => v is < int.MinValue or > int.MaxValue ? throw new OverflowException($"int4 overflow: {v}") : v);
         if (!memory && !readOnly)
         {
             using var cmd = c.CreateCommand();
@@ -524,6 +525,7 @@ sealed class Session(StandInServer server, Stream stream)
     static readonly (string Pattern, int Number, string Message)[] Errors =
     [
         (@"^no such table: (?:main\.)?(.+)$", 208, "Invalid object name '$1'."),
+        (@"^int4 overflow: (.+)$", 248, "The conversion of the varchar value '$1' overflowed an int column."),
         (@"^no such column: (?:.*\.)?(.+)$", 207, "Invalid column name '$1'."),
         (@"^NOT NULL constraint failed: (\w+)\.(\w+)", 515, "Cannot insert the value NULL into column '$2', table '{db}.dbo.$1'; column does not allow nulls. INSERT fails."),
         (@"^CHECK constraint failed: trunc (\w+)\.(\w+)", 2628, "String or binary data would be truncated in table '{db}.dbo.$1', column '$2'."),

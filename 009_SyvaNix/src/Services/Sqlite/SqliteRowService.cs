@@ -779,7 +779,8 @@ namespace SyvaNix.Services.Sqlite
 
         /// <summary>
         /// Runs the given <paramref name="sql"/> on the specified table, filters rows by RowStatus
-        /// (Valid, Warning, ExportedNotMapped, ExportedWithWarningNotMapped) and returns them as a list of dictionaries.
+        /// (Valid, Warning, NotMapped, ExportedWithWarningNotMapped, and the rows the target rejected before:
+        /// ExportedError, ExportedWithWarningError) and returns them as a list of dictionaries.
         /// </summary>
         public Result<List<Dictionary<string, object?>>> GetExportRows(string sql, string tableName)
         {
@@ -816,7 +817,9 @@ namespace SyvaNix.Services.Sqlite
             int warning = (int)RowStatus.Warning;
             int exportedNotMapped = (int)RowStatus.NotMapped;
             int exportedWithWarningNotMapped = (int)RowStatus.ExportedWithWarningNotMapped;
-            string rowStatusFilter = $"\"{tableName}\".\"RowStatus\" IN ({valid}, {warning}, {exportedNotMapped}, {exportedWithWarningNotMapped})";
+            int exportedError = (int)RowStatus.ExportedError;
+            int exportedWithWarningError = (int)RowStatus.ExportedWithWarningError;
+            string rowStatusFilter = $"\"{tableName}\".\"RowStatus\" IN ({valid}, {warning}, {exportedNotMapped}, {exportedWithWarningNotMapped}, {exportedError}, {exportedWithWarningError})";
 
             string finalSql = sql;
             // Only the first "where" found anywhere in the text is used, even inside a name or

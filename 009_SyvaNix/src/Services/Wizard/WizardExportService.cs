@@ -70,12 +70,10 @@ public class WizardExportService
             {
                 ["idLocal"] = row.IdLocal,
                 ["idExport"] = row.IdExport!,
-                ["RowStatus"] = row.RowStatus
+                ["RowStatus"] = row.RowStatus,
+                // An empty message replaces the error of a row rejected on an earlier run.
+                ["ExportError"] = row.ExportError ?? string.Empty
             };
-            if (row.ExportError != null)
-            {
-                values["ExportError"] = row.ExportError;
-            }
             return (IDictionary<string, object>)values;
         }).ToList();
         var updateResult = _integrationContext.SqliteService.UpdateRows(table, rows);

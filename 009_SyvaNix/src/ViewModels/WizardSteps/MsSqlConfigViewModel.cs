@@ -335,7 +335,7 @@ public class MsSqlConfigViewModel : ViewModelBase
         // both strings have the same segment layout.
         string requiredVersion = Resources.AppInfo_Constants_RalsavelMagVersion.Replace(".", "");
         const string validationQuery =
-            "SELECT TOP(1) 1 AS OK FROM WAPRODBSTATE WHERE PRGKOD = 3 AND CONVERT(INT, REPLACE(PRGWER,'.','')) >= @requiredVersion;";
+            "SELECT TOP(1) 1 AS OK FROM WAPRODBSTATE WHERE PRGKOD = 3 AND CONVERT(BIGINT, REPLACE(PRGWER,'.','')) >= @requiredVersion;";
 
         try
         {

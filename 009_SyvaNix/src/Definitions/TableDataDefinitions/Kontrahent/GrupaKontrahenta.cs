@@ -16,7 +16,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
         {
             TableData tableData = new TableData("GRUPA_KONTRAHENTA", "KONTRAHENT", "Kontrahent")
             {
-                StructureColumns = new List<KeyValuePair<string, ColumnType>>
+                StructureColumns =
                 {
                     new KeyValuePair<string, ColumnType>("ID_GRUPY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true)),
                     new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),

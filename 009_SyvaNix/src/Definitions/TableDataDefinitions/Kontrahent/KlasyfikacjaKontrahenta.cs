@@ -15,7 +15,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
         {
             TableData tableData = new TableData("KLASYFIKACJA_KONTRAHENTA", "KONTRAHENT", "Kontrahent")
             {
-                StructureColumns = new List<KeyValuePair<string, ColumnType>>
+                StructureColumns =
                 {
                     new KeyValuePair<string, ColumnType>("ID_KLASYFIKACJI", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0, isNullable: false, isPrimaryKey: true)),
                     new KeyValuePair<string, ColumnType>("ID_FIRMY", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),

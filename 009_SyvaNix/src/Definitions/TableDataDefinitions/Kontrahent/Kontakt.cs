@@ -15,7 +15,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent
         {
             TableData tableData = new TableData("KONTAKT", "KONTRAHENT", "Kontrahent")
             {
-                StructureColumns = new List<KeyValuePair<string, ColumnType>>
+                StructureColumns =
                 {
                     new KeyValuePair<string, ColumnType>("ID_KONTAKTU", new ColumnType(ColumnDataType.Numeric, null, 18, 0, false, true, true)),
                     new KeyValuePair<string, ColumnType>("ID_KONTRAHENTA", new ColumnType(ColumnDataType.Numeric, precision: 18, scale: 0)),

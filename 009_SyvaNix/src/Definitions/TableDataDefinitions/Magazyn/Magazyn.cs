@@ -100,15 +100,15 @@ public class Magazyn
             FROM MAGAZYN
             JOIN FIRMA ON MAGAZYN.ID_FIRMY = FIRMA.ID_FIRMY";
 
-        // After the copy, position 502 of the newest firm's user settings is set to the warehouse
-        // with the lowest id. If no warehouse exists, the subquery yields NULL and WARTOSC is set
-        // to NULL.
+        // After the copy, position 502 of the newest firm's user settings is set to that firm's
+        // warehouse with the lowest id. If it has no warehouse, the subquery yields NULL and
+        // WARTOSC is set to NULL.
         tableData.ExportQueryBatch.PostExportSqlQueries =
         [
             new ExportQueryCommand(ExportQuerySource.MsSQL,
                 """
                 DECLARE @idFirmy NUMERIC(18,0);SET @idFirmy = (SELECT TOP 1 ID_FIRMY FROM FIRMA ORDER BY ID_FIRMY DESC);UPDATE dbo.interuzytkownikpozycja
-                            SET WARTOSC = (SELECT TOP 1 ID_MAGAZYNU FROM MAGAZYN ORDER BY ID_MAGAZYNU ASC) 
+                            SET WARTOSC = (SELECT TOP 1 ID_MAGAZYNU FROM MAGAZYN WHERE ID_FIRMY = @idFirmy ORDER BY ID_MAGAZYNU ASC) 
                             WHERE ID_POZYCJI = 502 AND ID_FIRMY = @idFirmy;
                 """)
         ];

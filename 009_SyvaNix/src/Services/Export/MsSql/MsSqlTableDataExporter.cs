@@ -765,7 +765,7 @@ namespace SyvaNix.Services.Export.MsSql
             if (exportResult == ExportResult.FilteredOut)
             {
                 // Dla wierszy z ostrzeżeniem, mapujemy na ExportedWithWarningFilteredOut
-                if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped)
+                if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped || inputStatus == RowStatus.ExportedWithWarningError)
                 {
                     return RowStatus.ExportedWithWarningFilteredOut;
                 }
@@ -776,8 +776,8 @@ namespace SyvaNix.Services.Export.MsSql
                 }
             }
 
-            // Dla wierszy z ostrzeżeniem (również wcześniej niepowiązanych)
-            if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped)
+            // Dla wierszy z ostrzeżeniem (również wcześniej niepowiązanych lub odrzuconych)
+            if (inputStatus == RowStatus.Warning || inputStatus == RowStatus.ExportedWithWarningNotMapped || inputStatus == RowStatus.ExportedWithWarningError)
             {
                 return exportResult == ExportResult.Success ? RowStatus.ExportedWithWarning : RowStatus.ExportedWithWarningError;
             }

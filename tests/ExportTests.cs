@@ -1,0 +1,177 @@
+using CsvImportPlugin;
+using Shared.Connections.Csv;
+using Shared.Enums;
+using SyvaNix.Definitions;
+using SyvaNix.Services;
+using SyvaNix.Services.Wizard;
+using SyvaNix.Tests.Support;
+using Xunit;
+
+namespace SyvaNix.Tests;
+
+/// <summary>
+/// The export step and its finalisation as the wizard runs them, on tables imported from CSV and
+/// verified, into a target database in the stand-in SQL Server.
+/// </summary>
+public class ExportTests
+{
+    private static CsvConnectionConfig Config() => new()
+    {
+        BaseFolder = Path.Combine(StagingContext.DataFolder, "Csv"),
+        Separator = ';',
+        TableFiles = TableDataExtensions.FileNames(("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv"))
+    };
+
+    /// <summary>
+    /// A target that already holds company 1: a row of it in each exported table and its setting
+    /// 502; for the next company (2) what AP_InicjacjaSystemu would create — a default cash desk that
+    /// FIRMA's post-export deletes, its setting 502 and its default classification; empty, the other
+    /// tables the post-export queries touch.
+    /// </summary>
+    private static TargetDatabase Target(StagingContext staging, params (string Column, string Type)[] magazyn)
+    {
+        var target = new TargetDatabase();
+        foreach (var name in new[] { "FIRMA", "KASY_FIRMY", "KONTRAHENT" })
+            target.CreateTable(staging.Table(name));
+        target.CreateTable(staging.Table("MAGAZYN"), magazyn);
+        string[] others =
+        [
+            "PRACOWNIK (ID_FIRMY NUMERIC(18,0))", "CENA (ID_FIRMY NUMERIC(18,0))", "JEDNOSTKA (ID_FIRMY NUMERIC(18,0))",
+            "NUMERACJA (ID_FIRMY NUMERIC(18,0))", "ARTYKUL_CENA_IE (ID_FIRMY NUMERIC(18,0))", "KATEGORIA_ARTYKULU (ID_MAGAZYNU NUMERIC(18,0))",
+            "KATEGORIA_ARTYKULU_TREE (ID_KATEGORII_TREE NUMERIC(18,0), ID_FIRMY NUMERIC(18,0))", "INTERMAGAZYNGRUPA (ID_MAGAZYNU NUMERIC(18,0))",
+            "INTER_UZYTKOWNIK_KAT_TREE (ID_KATEGORII_TREE NUMERIC(18,0))", "ARTYKUL_OPIS (ID_ARTYKULU NUMERIC(18,0))",
+            "ARTYKUL (ID_ARTYKULU NUMERIC(18,0), ID_MAGAZYNU NUMERIC(18,0), POLE9 NVARCHAR(100), POLE10 NVARCHAR(100))",
+            "CENA_ARTYKULU (ID_ARTYKULU NUMERIC(18,0))", "KOD_KRESKOWY (ID_ARTYKULU NUMERIC(18,0), ID_MAGAZYNU NUMERIC(18,0))",
+            "ZAMOWIENIE (ID_FIRMY NUMERIC(18,0), POLE10 NVARCHAR(100))",
+            "interuzytkownikpozycja (ID_POZYCJI INT, ID_FIRMY NUMERIC(18,0), WARTOSC NVARCHAR(50))",
+            "KLASYFIKACJA_KONTRAHENTA (ID_KLASYFIKACJI NUMERIC(18,0), ID_FIRMY NUMERIC(18,0), DOMYSLNA TINYINT)",
+            "GRUPA_KONTRAHENTA (ID_GRUPY NUMERIC(18,0), ID_FIRMY NUMERIC(18,0), DOMYSLNA TINYINT)"
+        ];
+        target.Execute([.. others.Select(t => "CREATE TABLE " + t)]);
+        target.Execute(
+            "INSERT INTO FIRMA (ID_FIRMY, NAZWA, NIP, GUID_RODO_FIRMA, RODO_DATA, RODO_ZANONIMIZOWANY) VALUES (1, 'Firma wcześniejsza', '111-111-11-11', '6F9619FF-8B86-D011-B42D-00C04FC964FF', 0, 0)",
+            "INSERT INTO KASY_FIRMY (ID_KASY, ID_FIRMY, SYMBOL, NAZWA) VALUES (1, 1, 'KW', 'Kasa wcześniejsza'), (5, 2, 'KD', 'Kasa domyślna')",
+            "INSERT INTO MAGAZYN (ID_FIRMY, NAZWA, SYMBOL) VALUES (1, 'Magazyn stary', 'MW')",
+            "INSERT INTO KONTRAHENT (ID_KONTRAHENTA, ID_FIRMY, NAZWA, POLE10, UTWORZONY_W_SYSTEMIE_ZEWNETRZNYM, NR_AKCYZOWY, AKCYZA_ZWOLNIONY, GUID_RODO_KONTRAHENT, RODO_ZANONIMIZOWANY)"
+                + " VALUES (1, 1, 'Kontrahent wcześniejszy', 'x', 0, '', 0, '6F9619FF-8B86-D011-B42D-00C04FC964FE', 0)",
+            "INSERT INTO interuzytkownikpozycja (ID_POZYCJI, ID_FIRMY, WARTOSC) VALUES (502, 1, '1'), (502, 2, NULL)",
+            "INSERT INTO KLASYFIKACJA_KONTRAHENTA (ID_KLASYFIKACJI, ID_FIRMY, DOMYSLNA) VALUES (3, 1, 1), (7, 2, 1)");
+        staging.UseTarget(target);
+        return target;
+    }
+
+    [Fact]
+    public async Task ExportedRowsLandShiftedAndTheirOutcomeIsSavedThenTheRunIsRecorded()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging);
+        var plugin = new PluginMain();
+        staging.SelectPlugin(plugin, Config());
+        staging.ImportAndVerify("FIRMA", "KASY_FIRMY", "MAGAZYN", "KONTRAHENT");
+
+        await staging.Export();
+
+        // Ids shifted past those of company 1; the later tables point at FIRMA's idExport; FIRMA's
+        // post-export removed the new company's default cash desk, KONTRAHENT's set its classification.
+        Assert.Equal(["1;111-111-11-11", "2;526-025-02-74"], target.Rows("SELECT ID_FIRMY, NIP FROM FIRMA ORDER BY ID_FIRMY"));
+        Assert.Equal(["1;1;Kasa wcześniejsza", "2;2;Kasa główna", "3;2;Kasa pomocnicza"], target.Rows("SELECT ID_KASY, ID_FIRMY, NAZWA FROM KASY_FIRMY ORDER BY ID_KASY"));
+        Assert.Equal(["1;1;Magazyn stary", "2;2;Magazyn główny", "3;2;Magazyn zewnętrzny"], target.Rows("SELECT ID_MAGAZYNU, ID_FIRMY, NAZWA FROM MAGAZYN ORDER BY ID_MAGAZYNU"));
+        Assert.Equal(["1;1;", "11;2;7", "12;2;7"], target.Rows("SELECT ID_KONTRAHENTA, ID_FIRMY, ID_KLASYFIKACJI FROM KONTRAHENT ORDER BY ID_KONTRAHENTA"));
+        Assert.Contains(target.Server.ProcedureCalls, c => c.StartsWith("AP_InicjacjaSystemu"));
+
+        // Written back to the staging file: idExport and the row statuses, the Warning row as such.
+        var kontrahent = staging.Table("KONTRAHENT");
+        var rows = new TableDataService(staging.Context).LoadTableRows(kontrahent).Value;
+        Assert.Equal<object>([11L, 12L], rows.Select(r => kontrahent.Value(r, "idExport")));
+        Assert.Equal([RowStatus.Exported, RowStatus.ExportedWithWarning], rows.Select(r => r.RowStatus));
+        var saved = TableDataRegistry.RegisterDefinitions();
+        Assert.True(staging.Context.SqliteService.LoadTableStatuses(saved).IsSuccess);
+        Assert.Equal(["FIRMA Exported 1", "KASY_FIRMY Exported 2", "MAGAZYN Exported 2", "KONTRAHENT Exported 2"],
+            saved.Where(t => t.Name is "FIRMA" or "KASY_FIRMY" or "MAGAZYN" or "KONTRAHENT").Select(t => $"{t.Name} {t.TableStatus} {t.ExportedRows}"));
+
+        // Finalisation: the CSV plug-in has no cleanup queries; the run is recorded for the company's NIP.
+        var service = new WizardExportService(staging.Context);
+        Assert.True(service.PostExportCleanup().IsSuccess);
+        Assert.True(service.SaveExportInfo().IsSuccess);
+        Assert.Equal(["2;526-025-02-74;" + plugin.Name], target.Rows("SELECT ID_FIRMY, NIP, APLIKACJA_ZRODLOWA FROM INTEGRATOR_ZRODLO"));
+    }
+
+    [Fact]
+    public async Task RowTheTargetRejectsEndsExportedErrorWithItsMessageAndTheOthersAreExported()
+    {
+        using var staging = new StagingContext();
+        // A target whose NAZWA is narrower than the definition: "Magazyn zewnętrzny" does not fit.
+        using var target = Target(staging, ("NAZWA", "NVARCHAR(15)"));
+        staging.SelectPlugin(new PluginMain(), Config());
+        staging.ImportAndVerify("FIRMA", "MAGAZYN");
+
+        await staging.Export();
+
+        var magazyn = staging.Table("MAGAZYN");
+        var rows = new TableDataService(staging.Context).LoadTableRows(magazyn).Value;
+        Assert.Equal([RowStatus.Exported, RowStatus.ExportedError], rows.Select(r => r.RowStatus));
+        Assert.Equal<object?>([2L, null], rows.Select(r => magazyn.Value(r, "idExport")));
+        Assert.Contains("truncated", rows[1].ExportError);
+        Assert.Equal(["1;Magazyn stary", "2;Magazyn główny"], target.Rows("SELECT ID_MAGAZYNU, NAZWA FROM MAGAZYN ORDER BY ID_MAGAZYNU"));
+        Assert.Equal(TableStatus.ExportedWithErrors, staging.Context.SqliteService.LoadAllTableStatuses().Value["MAGAZYN"]);
+        Assert.Equal(1, magazyn.ExportedRows);
+    }
+
+    [Fact]
+    public async Task RejectedRowCorrectedInThePreviewIsExportedOnTheNextRun()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging, ("NAZWA", "NVARCHAR(15)"));
+        staging.SelectPlugin(new PluginMain(), Config());
+        staging.ImportAndVerify("FIRMA", "MAGAZYN");
+        await staging.Export();
+        var magazyn = staging.Table("MAGAZYN");
+        var service = new TableDataService(staging.Context);
+
+        // The preview saves the corrected name by idLocal; the wizard asks for the export to be run again.
+        var rejected = service.LoadTableRows(magazyn).Value[1];
+        Assert.True(staging.Context.SqliteService.UpdateRows(magazyn, [new Dictionary<string, object> { ["idLocal"] = rejected[0], ["NAZWA"] = "Magazyn zewn." }]).IsSuccess);
+        await staging.Export();
+
+        var rows = service.LoadTableRows(magazyn).Value;
+        Assert.Equal([RowStatus.Exported, RowStatus.Exported], rows.Select(r => r.RowStatus));
+        Assert.Equal("", rows[1].ExportError);
+        Assert.Equal(["1;Magazyn stary", "2;Magazyn główny", "3;Magazyn zewn."], target.Rows("SELECT ID_MAGAZYNU, NAZWA FROM MAGAZYN ORDER BY ID_MAGAZYNU"));
+        Assert.Equal(TableStatus.Exported, staging.Context.SqliteService.LoadAllTableStatuses().Value["MAGAZYN"]);
+    }
+
+    [Fact]
+    public async Task NewCompanysDefaultWarehouseIsOneOfItsOwn()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging);
+        staging.SelectPlugin(new PluginMain(), Config());
+        staging.ImportAndVerify("FIRMA", "MAGAZYN");
+
+        await staging.Export();
+
+        // Setting 502 of company 2 names its first warehouse (2), not company 1's; company 1's is kept.
+        Assert.Equal(["1;1", "2;2"], target.Rows("SELECT ID_FIRMY, WARTOSC FROM interuzytkownikpozycja WHERE ID_POZYCJI = 502 ORDER BY ID_FIRMY"));
+    }
+
+    [Fact]
+    public async Task InsertGtCleanupClearsTheHelperFieldsOfTheExportedCompanyOnly()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging);
+        staging.SelectPlugin(new PluginMain(), Config());
+        staging.ImportAndVerify("FIRMA", "MAGAZYN");
+        await staging.Export();
+        // An article in each company's warehouse, as the ARTYKUL export leaves them; the source database
+        // the InsertGT plug-in reads the company from (source ID 1 = the staged FIRMA.ID_FIRMY).
+        target.Execute("INSERT INTO ARTYKUL (ID_ARTYKULU, ID_MAGAZYNU, POLE9, POLE10) VALUES (1, 1, 'a', 'b'), (2, 2, 'c', 'd')");
+        target.ExecuteOn("master", "CREATE DATABASE ZRODLO");
+        target.ExecuteOn("ZRODLO", "CREATE TABLE pd__Podmiot (pd_Id INT)", "INSERT INTO pd__Podmiot (pd_Id) VALUES (1)");
+        staging.SelectPlugin(new InsertGTImportPlugin.PluginMain(), target.Config("ZRODLO"));
+
+        Assert.True(new WizardExportService(staging.Context).PostExportCleanup().IsSuccess);
+
+        Assert.Equal(["1;a;b", "2;;"], target.Rows("SELECT ID_ARTYKULU, POLE9, POLE10 FROM ARTYKUL ORDER BY ID_ARTYKULU"));
+        Assert.Equal(["1;x"], target.Rows("SELECT ID_KONTRAHENTA, POLE10 FROM KONTRAHENT"));
+    }
+}
