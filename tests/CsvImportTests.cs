@@ -1,5 +1,4 @@
 using CsvImportPlugin;
-using Shared.Connections.Csv;
 using Shared.Enums;
 using SyvaNix.Tests.Support;
 using Xunit;
@@ -11,18 +10,11 @@ namespace SyvaNix.Tests;
 /// </summary>
 public class CsvImportTests
 {
-    private static CsvConnectionConfig Config(params (string Table, string File)[] files) => new()
-    {
-        BaseFolder = Path.Combine(StagingContext.DataFolder, "Csv"),
-        Separator = ';',
-        TableFiles = TableDataExtensions.FileNames(files)
-    };
-
     [Fact]
     public void ImportsRelatedTablesWithTypedValues()
     {
         using var staging = new StagingContext();
-        staging.SelectPlugin(new PluginMain(), Config(("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv")));
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
 
         var firma = staging.Execute("FIRMA");
         var kasy = staging.Execute("KASY_FIRMY");
@@ -50,7 +42,7 @@ public class CsvImportTests
     public void EmptyRequiredColumnIsLoggedAndTheRowStillLoaded()
     {
         using var staging = new StagingContext();
-        staging.SelectPlugin(new PluginMain(), Config(("FIRMA", "FIRMA_BEZ_ID.csv")));
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(("FIRMA", "FIRMA_BEZ_ID.csv")));
 
         var firma = staging.Execute("FIRMA");
 

@@ -1,5 +1,4 @@
 using CsvImportPlugin;
-using Shared.Connections.Csv;
 using Shared.Enums;
 using SyvaNix.Definitions;
 using SyvaNix.Services;
@@ -15,13 +14,6 @@ namespace SyvaNix.Tests;
 /// </summary>
 public class ExportTests
 {
-    private static CsvConnectionConfig Config() => new()
-    {
-        BaseFolder = Path.Combine(StagingContext.DataFolder, "Csv"),
-        Separator = ';',
-        TableFiles = TableDataExtensions.FileNames(("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv"))
-    };
-
     /// <summary>
     /// A target that already holds company 1: a row of it in each exported table and its setting
     /// 502; for the next company (2) what AP_InicjacjaSystemu would create — a default cash desk that
@@ -66,7 +58,7 @@ public class ExportTests
         using var staging = new StagingContext();
         using var target = Target(staging);
         var plugin = new PluginMain();
-        staging.SelectPlugin(plugin, Config());
+        staging.SelectPlugin(plugin, StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("FIRMA", "KASY_FIRMY", "MAGAZYN", "KONTRAHENT");
 
         await staging.Export();
@@ -102,7 +94,7 @@ public class ExportTests
         using var staging = new StagingContext();
         // A target whose NAZWA is narrower than the definition: "Magazyn zewnętrzny" does not fit.
         using var target = Target(staging, ("NAZWA", "NVARCHAR(15)"));
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("FIRMA", "MAGAZYN");
 
         await staging.Export();
@@ -122,7 +114,7 @@ public class ExportTests
     {
         using var staging = new StagingContext();
         using var target = Target(staging, ("NAZWA", "NVARCHAR(15)"));
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("FIRMA", "MAGAZYN");
         await staging.Export();
         var magazyn = staging.Table("MAGAZYN");
@@ -145,7 +137,7 @@ public class ExportTests
     {
         using var staging = new StagingContext();
         using var target = Target(staging);
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("FIRMA", "MAGAZYN");
 
         await staging.Export();
@@ -159,7 +151,7 @@ public class ExportTests
     {
         using var staging = new StagingContext();
         using var target = Target(staging);
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("FIRMA", "MAGAZYN");
         await staging.Export();
         // An article in each company's warehouse, as the ARTYKUL export leaves them; the source database

@@ -1,5 +1,4 @@
 using CsvImportPlugin;
-using Shared.Connections.Csv;
 using Shared.Enums;
 using SyvaNix.Services;
 using SyvaNix.Services.Validators;
@@ -14,18 +13,11 @@ namespace SyvaNix.Tests;
 /// </summary>
 public class WizardChainTests
 {
-    private static CsvConnectionConfig Config() => new()
-    {
-        BaseFolder = Path.Combine(StagingContext.DataFolder, "Csv"),
-        Separator = ';',
-        TableFiles = TableDataExtensions.FileNames(("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv"))
-    };
-
     [Fact]
     public void ImportedRowsAndStatusesAreKeptAndABadNipEndsAsWarning()
     {
         using var staging = new StagingContext();
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
 
         staging.ImportAndVerify("FIRMA", "KASY_FIRMY", "MAGAZYN", "KONTRAHENT");
 
@@ -45,7 +37,7 @@ public class WizardChainTests
     public void CorrectedRowLosesItsWarningOnTheNextVerification()
     {
         using var staging = new StagingContext();
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         staging.ImportAndVerify("KONTRAHENT");
         var kontrahent = staging.Table("KONTRAHENT");
         var service = new TableDataService(staging.Context);
@@ -70,7 +62,7 @@ public class WizardChainTests
     public void TableThePluginLacksIsReportedMissing()
     {
         using var staging = new StagingContext();
-        staging.SelectPlugin(new PluginMain(), Config());
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
         var import = new WizardImportService(staging.Context);
 
         Assert.True(import.CheckExsistTable(staging.Table("KONTRAHENT")));
@@ -81,7 +73,7 @@ public class WizardChainTests
     public void MissingSourceFileFailsTheImportAndIsLogged()
     {
         using var staging = new StagingContext();
-        var config = Config();
+        var config = StagingContext.CsvSource(StagingContext.CsvTables);
         config.TableFiles!["MAGAZYN"] = "BRAK.csv";
         staging.SelectPlugin(new PluginMain(), config);
 

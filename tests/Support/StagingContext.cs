@@ -1,6 +1,7 @@
 using System.Text;
 using Microsoft.Data.Sqlite;
 using Shared.Connections;
+using Shared.Connections.Csv;
 using Shared.DataStructures;
 using Shared.PluginCore;
 using SyvaNix.Context;
@@ -18,6 +19,18 @@ namespace SyvaNix.Tests.Support;
 internal sealed class StagingContext : IDisposable
 {
     public static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
+
+    /// <summary>The four related CSV files in Data/Csv.</summary>
+    public static readonly (string Table, string File)[] CsvTables =
+        [("FIRMA", "FIRMA.csv"), ("KASY_FIRMY", "KASY_FIRMY.csv"), ("MAGAZYN", "MAGAZYN.csv"), ("KONTRAHENT", "KONTRAHENT.csv")];
+
+    /// <summary>The file step's CSV source on Data/Csv, with its file per table.</summary>
+    public static CsvConnectionConfig CsvSource(params (string Table, string File)[] files) => new()
+    {
+        BaseFolder = Path.Combine(DataFolder, "Csv"),
+        Separator = ';',
+        TableFiles = TableDataExtensions.FileNames(files)
+    };
 
     public StagingContext()
     {
