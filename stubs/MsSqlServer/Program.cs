@@ -14,6 +14,7 @@ static class Program
             return 2;
         }
         using var server = StandInServer.Start(data, login, password, port);
+        server.Recorded = call => Console.WriteLine("procedure call (recorded, status 0): " + call);
         Console.WriteLine($"Stand-in SQL Server (not a SQL Server) on 127.0.0.1,{server.Port}; databases are the *.db files in {Path.GetFullPath(data)}.");
         Console.WriteLine($"Connect with SQL authentication as {login}, encryption Optional (Encrypt=False). Ctrl+C stops it.");
         var stop = new ManualResetEventSlim();

@@ -1,459 +1,605 @@
 // Stand-in for Microsoft SQL Server, for tests and local runs; not a SQL Server.
-// Splits T-SQL batches into statements and IF/BEGIN/END blocks, and rewrites the forms the program sends into SQLite SQL.
-using System.Text;
+// Turns the T-SQL the program and its plug-ins send (parsed by ScriptDom) into SQLite SQL, and works out the T-SQL
+// type of each expression, so that results carry the types SQL Server would give and + joins strings.
+using System.Globalization;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace MsSqlServer;
 
-enum K { Word, Quoted, Str, Num, Var, Op, Raw }
+/// <summary>SQLite SQL for an expression and its T-SQL type (null where unknown).</summary>
+readonly record struct Sql(string S, string? T);
 
-readonly record struct Tok(K Kind, string Text, int Pos = -1, int End = -1)
+/// <summary>A result column: its name and T-SQL type.</summary>
+sealed record ColInfo(string Name, string? Type);
+
+/// <summary>What the translation asks of the session.</summary>
+interface ICatalog
 {
-    public bool Is(string s) => Kind is K.Word or K.Op && string.Equals(Text, s, StringComparison.OrdinalIgnoreCase);
-    public bool IsName => Kind is K.Word or K.Quoted;
-    public override string ToString() => Kind switch
-    {
-        K.Quoted => "\"" + Text.Replace("\"", "\"\"") + "\"",
-        K.Str => "'" + Text.Replace("'", "''") + "'",
-        _ => Text
-    };
+    /// <summary>A table or view as SQLite names it, and its columns (null if it does not exist).</summary>
+    (string Sql, List<ColInfo>? Cols) Table(SchemaObjectName name);
+    string? VarType(string name);
+    object? Global(string name);
+    string SysView(string? database, string view);
+    long? ObjectId(string name, string? type);
+    /// <summary>A scalar function a seed defined: its parameters and the expression it returns.</summary>
+    (List<ProcedureParameter> Params, ScalarExpression Body, string Type)? Function(string name);
 }
 
-abstract record Node;
-sealed record Stmt(List<Tok> T) : Node;
-sealed record Block(List<Node> Body) : Node;
-sealed record If(List<Tok> Cond, Node Then, Node? Else) : Node;
-
-static class SqlText
+sealed class SqlText(ICatalog catalog, string script)
 {
-    static readonly HashSet<string> Starters = new(StringComparer.OrdinalIgnoreCase)
+    sealed record Source(string Alias, List<ColInfo>? Cols, bool Apply);
+    sealed class Scope(Scope? outer)
     {
-        "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "BEGIN", "END", "ELSE", "EXEC", "EXECUTE",
-        "CREATE", "DROP", "ALTER", "TRUNCATE", "WHILE", "RETURN", "PRINT", "USE", "COMMIT", "ROLLBACK"
+        public readonly Scope? Outer = outer;
+        public readonly List<Source> Sources = [];
+    }
+
+    Scope? scope;
+    readonly Dictionary<string, List<ColInfo>?> ctes = new(StringComparer.OrdinalIgnoreCase);
+    readonly Stack<Dictionary<string, Sql>> inlined = new();
+
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    public static string Q(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
+    static string Lit(string s) => "'" + s.Replace("'", "''") + "'";
+    static bool Same(string? a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+    public static SqlError NotServed(TSqlFragment f) => new(50000, $"The stand-in SQL Server does not serve {f.GetType().Name} ('{Head(f)}').");
+    static string Head(TSqlFragment f) => string.Concat(Enumerable.Range(f.FirstTokenIndex, Math.Min(6, f.LastTokenIndex - f.FirstTokenIndex + 1)).Select(i => f.ScriptTokenStream[i].Text)).Trim();
+
+    public string Text(TSqlFragment f) => script.Substring(f.StartOffset, f.FragmentLength);
+
+    /// <summary>A data type as written, e.g. NUMERIC(18,0), VARCHAR(MAX).</summary>
+    public static string TypeName(DataTypeReference t) => t switch
+    {
+        SqlDataTypeReference s => s.SqlDataTypeOption.ToString().ToUpperInvariant() + (s.Parameters.Count == 0 ? "" : "(" + string.Join(",", s.Parameters.Select(p => p.Value)) + ")"),
+        _ => t.Name.BaseIdentifier.Value.ToUpperInvariant()
     };
-    static readonly string[] Joins = ["JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER"];
-    const string Now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')";
 
-    public static string Sql(IEnumerable<Tok> t) => string.Join(" ", t);
-    static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c is '_' or '$' or '#';
+    // ---- statements ----
 
-    /// <summary>Tokens of a batch; comments dropped, N'…' read as '…', [x] and "x" as quoted names, dbo. dropped.</summary>
-    public static List<Tok> Lex(string s)
+    /// <summary>A query with its WITH clause; its columns.</summary>
+    public (string Sql, List<ColInfo>? Cols) Select(QueryExpression q, WithCtesAndXmlNamespaces? with)
     {
-        var t = new List<Tok>();
-        char At(int i) => i < s.Length ? s[i] : '\0';
-        for (int i = 0; i < s.Length;)
+        var w = With(with);
+        var (s, cols) = Query(q);
+        return (w + s, cols);
+    }
+
+    string With(WithCtesAndXmlNamespaces? with)
+    {
+        if (with == null) return "";
+        var parts = new List<string>();
+        foreach (var cte in with.CommonTableExpressions)
         {
-            char c = s[i];
-            int st = i;
-            if (char.IsWhiteSpace(c)) { i++; continue; }
-            if (c == '-' && At(i + 1) == '-') { while (i < s.Length && s[i] != '\n') i++; continue; }
-            if (c == '/' && At(i + 1) == '*') { int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = e < 0 ? s.Length : e + 2; continue; }
-            if (c is '\'' or '[' or '"' || c is 'N' or 'n' && At(i + 1) == '\'')
+            var name = cte.ExpressionName.Value;
+            ctes[name] = null;
+            var (s, cols) = Query(cte.QueryExpression);
+            if (cte.Columns.Count > 0) cols = cte.Columns.Select((c, i) => new ColInfo(c.Value, cols?.ElementAtOrDefault(i)?.Type)).ToList();
+            ctes[name] = cols;
+            parts.Add(Q(name) + (cte.Columns.Count > 0 ? "(" + string.Join(", ", cte.Columns.Select(c => Q(c.Value))) + ")" : "") + " AS (" + s + ")");
+        }
+        return "WITH RECURSIVE " + string.Join(", ", parts) + " ";
+    }
+
+    public string Insert(InsertStatement st, out string target)
+    {
+        var spec = st.InsertSpecification;
+        var w = With(st.WithCtesAndXmlNamespaces);
+        var t = spec.Target as NamedTableReference ?? throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
+        target = catalog.Table(t.SchemaObject).Sql;
+        var cols = spec.Columns.Count == 0 ? "" : " (" + string.Join(", ", spec.Columns.Select(c => Q(c.MultiPartIdentifier.Identifiers[^1].Value))) + ")";
+        var src = spec.InsertSource switch
+        {
+            ValuesInsertSource { IsDefaultValues: true } => " DEFAULT VALUES",
+            ValuesInsertSource v => " VALUES " + string.Join(", ", v.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select(e => Expr(e).S)) + ")")),
+            SelectInsertSource s => " " + Query(s.Select).Sql,
+            _ => throw NotServed(spec.InsertSource)
+        };
+        return w + "INSERT INTO " + target + cols + src;
+    }
+
+    /// <summary>UPDATE a SET … FROM T a JOIN U b ON … WHERE … → UPDATE T AS a SET … FROM U AS b WHERE (on) AND (where).</summary>
+    public string Update(UpdateStatement st)
+    {
+        var spec = st.UpdateSpecification;
+        var w = With(st.WithCtesAndXmlNamespaces);
+        Push();
+        try
+        {
+            var (target, others, conds) = Target(spec.Target, spec.FromClause);
+            var sets = spec.SetClauses.Select(c => c is AssignmentSetClause a && a.Column != null
+                ? Q(a.Column.MultiPartIdentifier.Identifiers[^1].Value) + " = " + Expr(a.NewValue).S : throw NotServed(c)).ToList();
+            if (spec.WhereClause != null) conds.Add(Cond(spec.WhereClause.SearchCondition));
+            return w + "UPDATE " + target + " SET " + string.Join(", ", sets) + (others.Count > 0 ? " FROM " + string.Join(", ", others) : "")
+                + (conds.Count > 0 ? " WHERE " + string.Join(" AND ", conds.Select(c => "(" + c + ")")) : "");
+        }
+        finally { Pop(); }
+    }
+
+    /// <summary>DELETE a FROM T a … WHERE … → DELETE FROM T WHERE rowid IN (SELECT a.rowid FROM T a … WHERE …).</summary>
+    public string Delete(DeleteStatement st)
+    {
+        var spec = st.DeleteSpecification;
+        var w = With(st.WithCtesAndXmlNamespaces);
+        Push();
+        try
+        {
+            var named = spec.Target as NamedTableReference ?? throw NotServed(spec.Target);
+            if (spec.FromClause == null)
             {
-                if (c is 'N' or 'n') c = s[++i];
-                char close = c == '[' ? ']' : c;
-                var sb = new StringBuilder();
-                for (i++; i < s.Length; i++)
+                var sql = Table(named);
+                return w + "DELETE FROM " + sql + (spec.WhereClause != null ? " WHERE " + Cond(spec.WhereClause.SearchCondition) : "");
+            }
+            var alias = named.SchemaObject.BaseIdentifier.Value;
+            var from = string.Join(", ", spec.FromClause.TableReferences.Select(Table));
+            var src = scope!.Sources.FirstOrDefault(s => Same(s.Alias, alias)) ?? throw new SqlError(208, $"Invalid object name '{alias}'.");
+            var table = Find(spec.FromClause.TableReferences, alias) ?? throw new SqlError(208, $"Invalid object name '{alias}'.");
+            return w + "DELETE FROM " + catalog.Table(table.SchemaObject).Sql + " WHERE rowid IN (SELECT " + Q(src.Alias) + ".rowid FROM " + from
+                + (spec.WhereClause != null ? " WHERE " + Cond(spec.WhereClause.SearchCondition) : "") + ")";
+        }
+        finally { Pop(); }
+    }
+
+    static NamedTableReference? Find(IEnumerable<TableReference> refs, string alias)
+    {
+        foreach (var r in refs)
+        {
+            var hit = r switch
+            {
+                NamedTableReference n when Same(n.Alias?.Value ?? n.SchemaObject.BaseIdentifier.Value, alias) => n,
+                JoinTableReference j => Find([j.FirstTableReference, j.SecondTableReference], alias),
+                JoinParenthesisTableReference p => Find([p.Join], alias),
+                _ => null
+            };
+            if (hit != null) return hit;
+        }
+        return null;
+    }
+
+    (string Target, List<string> Others, List<string> Conds) Target(TableReference targetRef, FromClause? from)
+    {
+        var named = targetRef as NamedTableReference ?? throw NotServed(targetRef);
+        if (from == null) return (Table(named), [], []);
+        var alias = named.SchemaObject.BaseIdentifier.Value;
+        var items = new List<(TableReference T, BooleanExpression? On)>();
+        void Flatten(TableReference r, BooleanExpression? on)
+        {
+            if (r is QualifiedJoin q) { Flatten(q.FirstTableReference, on); Flatten(q.SecondTableReference, q.SearchCondition); }
+            else if (r is UnqualifiedJoin { UnqualifiedJoinType: UnqualifiedJoinType.CrossJoin } u) { Flatten(u.FirstTableReference, on); Flatten(u.SecondTableReference, null); }
+            else items.Add((r, on));
+        }
+        foreach (var r in from.TableReferences) Flatten(r, null);
+        int ti = items.FindIndex(x => x.T is NamedTableReference n && Same(n.Alias?.Value ?? n.SchemaObject.BaseIdentifier.Value, alias));
+        var target = Table(ti < 0 ? named : items[ti].T);
+        var others = items.Where((_, i) => i != ti).Select(x => Table(x.T)).ToList();
+        var conds = items.Where(x => x.On != null).Select(x => Cond(x.On!)).ToList();
+        return (target, others, conds);
+    }
+
+    /// <summary>CREATE TABLE → SQLite: IDENTITY → INTEGER PRIMARY KEY AUTOINCREMENT, text compared without case, lengths checked;
+    /// then the triggers that keep its date columns in the stand-in's date text.</summary>
+    public List<string> CreateTable(SchemaObjectName tableName, List<ColInfo> cols, IList<ColumnDefinition>? columns = null, IEnumerable<UniqueConstraintDefinition>? keys = null)
+    {
+        var table = catalog.Table(tableName).Sql;
+        var name = tableName.BaseIdentifier.Value;
+        var defs = new List<string>();
+        var dates = new List<ColInfo>();
+        for (int i = 0; i < cols.Count; i++)
+        {
+            var c = columns?[i];
+            var (col, type) = (cols[i].Name, cols[i].Type);
+            var (b, len, _) = Tsql.Type(type);
+            if (c?.IdentityOptions != null) { defs.Add(Q(col) + " INTEGER PRIMARY KEY AUTOINCREMENT"); continue; }
+            var d = Q(col) + (type == null ? "" : " " + type.Replace("(MAX)", "(-1)"));
+            foreach (var k in c?.Constraints ?? [])
+                d += k switch
                 {
-                    if (s[i] != close) { sb.Append(s[i]); continue; }
-                    if (At(i + 1) != close) break;
-                    sb.Append(close);
-                    i++;
+                    NullableConstraintDefinition n => n.Nullable ? "" : " NOT NULL",
+                    UniqueConstraintDefinition u => u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE",
+                    _ => ""
+                };
+            if (c?.DefaultConstraint != null) d += " DEFAULT (" + Expr(c.DefaultConstraint.Expression).S + ")";
+            bool text = Tsql.IsText(type);
+            if (text) d += c?.Collation?.Value is { } co && (co.Contains("_CS", StringComparison.OrdinalIgnoreCase) || co.Contains("_BIN", StringComparison.OrdinalIgnoreCase)) ? " COLLATE BINARY" : " COLLATE NOCASE";
+            if ((text || b is "BINARY" or "VARBINARY") && len > 0)
+                d += $" CONSTRAINT {Q($"trunc {name}.{col}")} CHECK (length({Q(col)}) <= {len})";
+            if (Tsql.IsDate(type)) dates.Add(cols[i]);
+            defs.Add(d);
+        }
+        foreach (var u in keys ?? [])
+            defs.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(x => Q(x.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
+        var r = new List<string> { "CREATE TABLE " + table + " (" + string.Join(", ", defs) + ")" };
+        if (dates.Count == 0) return r;
+        int dot = table.LastIndexOf(".\"", StringComparison.Ordinal);
+        var (schema, bare) = dot > 0 ? (table[..(dot + 1)], table[(dot + 1)..]) : ("", table);
+        var set = string.Join(", ", dates.Select(d => $"{Q(d.Name)} = tsql_cast({Q(d.Name)}, {Lit(d.Type!)}, NULL, 0, NULL)"));
+        foreach (var when in new[] { "INSERT", "UPDATE OF " + string.Join(", ", dates.Select(d => Q(d.Name))) })
+            r.Add($"CREATE TRIGGER {schema}{Q("dates " + name + " " + when[..6])} AFTER {when} ON {bare} BEGIN UPDATE {bare} SET {set} WHERE rowid = NEW.rowid; END");
+        return r;
+    }
+
+    // ---- queries ----
+
+    void Push() => scope = new Scope(scope);
+    void Pop() => scope = scope!.Outer;
+
+    public (string Sql, List<ColInfo>? Cols) Query(QueryExpression q)
+    {
+        switch (q)
+        {
+            case QuerySpecification s:
+                return Spec(s);
+            case QueryParenthesisExpression p:
+                var (ps, pc) = Query(p.QueryExpression);
+                return ("SELECT * FROM (" + ps + ")" + Order(p.OrderByClause, p.OffsetClause), pc);
+            case BinaryQueryExpression b:
+                var (a, ac) = Member(b.FirstQueryExpression);
+                var (c, cc) = Member(b.SecondQueryExpression);
+                var op = b.BinaryQueryExpressionType switch
+                {
+                    BinaryQueryExpressionType.Union => b.All ? " UNION ALL " : " UNION ",
+                    BinaryQueryExpressionType.Except => " EXCEPT ",
+                    _ => " INTERSECT "
+                };
+                var cols = ac?.Select((x, i) => x with { Type = Wider(x.Type, cc?.ElementAtOrDefault(i)?.Type) }).ToList();
+                return (a + op + c + Order(b.OrderByClause, b.OffsetClause), cols);
+            default:
+                throw NotServed(q);
+        }
+    }
+
+    (string, List<ColInfo>?) Member(QueryExpression q)
+    {
+        var (s, c) = Query(q);
+        return q is QuerySpecification { TopRowFilter: null, OrderByClause: null, OffsetClause: null } or BinaryQueryExpression ? (s, c) : ("SELECT * FROM (" + s + ")", c);
+    }
+
+    string Order(OrderByClause? o, OffsetClause? off) =>
+        (o == null ? "" : " ORDER BY " + string.Join(", ", o.OrderByElements.Select(e => Expr(e.Expression).S + (e.SortOrder == SortOrder.Descending ? " DESC" : ""))))
+        + (off == null ? "" : " LIMIT " + (off.FetchExpression != null ? Expr(off.FetchExpression).S : "-1") + " OFFSET " + Expr(off.OffsetExpression).S);
+
+    (string, List<ColInfo>?) Spec(QuerySpecification qs)
+    {
+        Push();
+        try
+        {
+            var from = qs.FromClause == null ? "" : " FROM " + string.Join(", ", qs.FromClause.TableReferences.Select(Table));
+            var items = new List<string>();
+            List<ColInfo>? cols = [];
+            foreach (var e in qs.SelectElements)
+                switch (e)
+                {
+                    case SelectScalarExpression s:
+                        var x = Expr(s.Expression);
+                        var name = s.ColumnName?.Value ?? (s.Expression is ColumnReferenceExpression c && c.MultiPartIdentifier != null ? c.MultiPartIdentifier.Identifiers[^1].Value : "");
+                        items.Add(x.S + " AS " + Q(name));
+                        cols?.Add(new(name, x.T));
+                        break;
+                    case SelectSetVariable v:
+                        items.Add(Expr(v.Expression).S + " AS " + Q(v.Variable.Name));
+                        cols?.Add(new(v.Variable.Name, catalog.VarType(v.Variable.Name)));
+                        break;
+                    case SelectStarExpression star:
+                        var qual = star.Qualifier?.Identifiers[^1].Value;
+                        foreach (var src in scope!.Sources.Where(src => qual == null || Same(src.Alias, qual)))
+                        {
+                            if (src.Apply) items.AddRange(src.Cols!.Select((col, i) => $"json_extract({Q(src.Alias)}.value, '$[{i}]') AS {Q(col.Name)}"));
+                            else items.Add(Q(src.Alias) + ".*");
+                            if (src.Cols == null) cols = null; else cols?.AddRange(src.Cols);
+                        }
+                        break;
+                    default:
+                        throw NotServed(e);
                 }
-                i++;
-                t.Add(new(c == '\'' ? K.Str : K.Quoted, sb.ToString(), st, i));
-                continue;
-            }
-            if (char.IsDigit(c) || c == '.' && char.IsDigit(At(i + 1)))
+            var sql = "SELECT " + (qs.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", items) + from
+                + (qs.WhereClause != null ? " WHERE " + Cond(qs.WhereClause.SearchCondition) : "")
+                + (qs.GroupByClause != null ? " GROUP BY " + string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g =>
+                    g is ExpressionGroupingSpecification eg ? Expr(eg.Expression).S : throw NotServed(g))) : "")
+                + (qs.HavingClause != null ? " HAVING " + Cond(qs.HavingClause.SearchCondition) : "")
+                + Order(qs.OrderByClause, qs.OffsetClause)
+                + (qs.TopRowFilter != null && qs.OffsetClause == null ? " LIMIT " + Expr(qs.TopRowFilter.Expression).S : "");
+            return (sql, cols);
+        }
+        finally { Pop(); }
+    }
+
+    void Add(string alias, List<ColInfo>? cols, bool apply = false) => scope!.Sources.Add(new(alias, cols, apply));
+
+    string Table(TableReference t)
+    {
+        switch (t)
+        {
+            case NamedTableReference n:
+                var o = n.SchemaObject;
+                var alias = n.Alias?.Value ?? o.BaseIdentifier.Value;
+                if (o.SchemaIdentifier == null && ctes.TryGetValue(o.BaseIdentifier.Value, out var cc))
+                {
+                    Add(alias, cc);
+                    return Q(o.BaseIdentifier.Value) + " AS " + Q(alias);
+                }
+                if (Same(o.SchemaIdentifier?.Value, "sys"))
+                {
+                    Add(alias, null);
+                    return catalog.SysView(o.DatabaseIdentifier?.Value, o.BaseIdentifier.Value.ToLowerInvariant()) + " AS " + Q(alias);
+                }
+                var (sql, cols) = catalog.Table(o);
+                Add(alias, cols);
+                return sql + " AS " + Q(alias);
+            case QualifiedJoin j:
+                var left = Table(j.FirstTableReference);
+                var right = Table(j.SecondTableReference);
+                var kind = j.QualifiedJoinType switch
+                {
+                    QualifiedJoinType.LeftOuter => " LEFT JOIN ", QualifiedJoinType.RightOuter => " RIGHT JOIN ",
+                    QualifiedJoinType.FullOuter => " FULL JOIN ", _ => " JOIN "
+                };
+                return left + kind + right + " ON " + Cond(j.SearchCondition);
+            case UnqualifiedJoin u when u.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
+                return Table(u.FirstTableReference) + " CROSS JOIN " + Table(u.SecondTableReference);
+            case UnqualifiedJoin u:
+                // APPLY: the right side, correlated with the left, is gathered per left row into a JSON array that json_each unrolls.
+                var l = Table(u.FirstTableReference);
+                var (sub, subCols, subAlias) = Derived(u.SecondTableReference);
+                if (subCols == null) throw NotServed(u.SecondTableReference);
+                var gather = $"SELECT json_group_array(json_array({string.Join(", ", subCols.Select((_, i) => "\"c" + i + "\""))})) FROM (WITH \"a\"({string.Join(", ", subCols.Select((_, i) => "\"c" + i + "\""))}) AS ({sub}) SELECT * FROM \"a\")";
+                Add(subAlias, subCols, true);
+                return l + (u.UnqualifiedJoinType == UnqualifiedJoinType.OuterApply ? " LEFT JOIN " : " JOIN ") + $"json_each(({gather})) AS {Q(subAlias)}"
+                    + (u.UnqualifiedJoinType == UnqualifiedJoinType.OuterApply ? " ON 1" : "");
+            case QueryDerivedTable or InlineDerivedTable:
+                var (s, dc, da) = Derived(t);
+                Add(da, dc);
+                return "(" + s + ") AS " + Q(da);
+            case JoinParenthesisTableReference p:
+                return "(" + Table(p.Join) + ")";
+            case VariableTableReference:
+                throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
+            default:
+                throw NotServed(t);
+        }
+    }
+
+    /// <summary>A derived table (a query or VALUES) with its column names applied, its columns and its alias.</summary>
+    (string Sql, List<ColInfo>? Cols, string Alias) Derived(TableReference t)
+    {
+        switch (t)
+        {
+            case QueryDerivedTable d:
+                var (s, cols) = Query(d.QueryExpression);
+                if (d.Columns.Count == 0) return (s, cols, d.Alias.Value);
+                var named = d.Columns.Select((c, i) => new ColInfo(c.Value, cols?.ElementAtOrDefault(i)?.Type)).ToList();
+                return ($"WITH \"d\"({string.Join(", ", named.Select(c => Q(c.Name)))}) AS ({s}) SELECT * FROM \"d\"", named, d.Alias.Value);
+            case InlineDerivedTable v:
+                var rows = v.RowValues.Select(r => r.ColumnValues.Select(Expr).ToList()).ToList();
+                var vc = v.Columns.Select((c, i) => new ColInfo(c.Value, rows.Select(r => r[i].T).Aggregate((a, b) => Wider(a, b)))).ToList();
+                return ($"WITH \"v\"({string.Join(", ", vc.Select(c => Q(c.Name)))}) AS (VALUES {string.Join(", ", rows.Select(r => "(" + string.Join(", ", r.Select(x => x.S)) + ")"))}) SELECT * FROM \"v\"",
+                    vc, v.Alias.Value);
+            default:
+                throw NotServed(t);
+        }
+    }
+
+    // ---- expressions ----
+
+    /// <summary>Of two T-SQL types, the one SQL Server's precedence gives a CASE, UNION or ISNULL.</summary>
+    static string? Wider(string? a, string? b)
+    {
+        if (a == null || b == null) return a ?? b;
+        string[] order = ["DATETIME", "DATETIME2", "SMALLDATETIME", "DATE", "FLOAT", "REAL", "DECIMAL", "NUMERIC", "MONEY", "SMALLMONEY", "BIGINT", "INT", "SMALLINT", "TINYINT", "BIT"];
+        int ia = Array.IndexOf(order, Tsql.Type(a).Base), ib = Array.IndexOf(order, Tsql.Type(b).Base);
+        if (ia < 0 && ib < 0) return Tsql.Type(a).A == -1 || Tsql.Type(b).A is { } lb && Tsql.Type(a).A is { } la && lb > la ? b : a;
+        if (ia < 0 || ib < 0) return ia < 0 ? b : a;
+        return ia <= ib ? a : b;
+    }
+
+    Sql Column(ColumnReferenceExpression c)
+    {
+        if (c.ColumnType == ColumnType.Wildcard) return new("*", null);
+        var ids = c.MultiPartIdentifier.Identifiers;
+        var col = ids[^1].Value;
+        var qual = ids.Count > 1 ? ids[^2].Value : null;
+        for (var s = scope; s != null; s = s.Outer)
+            foreach (var src in s.Sources)
             {
-                while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '.')) i++;
-                t.Add(new(K.Num, s[st..i], st, i));
-                continue;
+                int i = src.Cols?.FindIndex(x => Same(x.Name, col)) ?? -1;
+                if (qual == null ? i < 0 : !Same(src.Alias, qual)) continue;
+                var type = i >= 0 ? src.Cols![i].Type : null;
+                if (src.Apply && i >= 0) return new($"json_extract({Q(src.Alias)}.value, '$[{i}]')", type);
+                return new((qual == null ? "" : Q(src.Alias) + ".") + Q(col), type);
             }
-            if (c == '@' || IsWordChar(c))
-            {
-                for (i++; i < s.Length && (IsWordChar(s[i]) || s[i] == '@');) i++;
-                t.Add(new(c == '@' ? K.Var : K.Word, s[st..i], st, i));
-                continue;
-            }
-            i += i + 1 < s.Length && s.Substring(i, 2) is "<=" or ">=" or "<>" or "!=" ? 2 : 1;
-            t.Add(new(K.Op, s[st..i], st, i));
-        }
-        for (int i = t.Count - 2; i >= 0; i--)
-            if (t[i].IsName && t[i].Text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && t[i + 1].Is("."))
-                t.RemoveRange(i, 2);
-        return t;
+        return new((qual == null ? "" : Q(qual) + ".") + Q(col), null);
     }
 
-    public static int Close(List<Tok> t, int open)
+    public Sql Expr(ScalarExpression e)
     {
-        for (int i = open, depth = 0; i < t.Count; i++)
-            if (t[i].Is("(")) depth++;
-            else if (t[i].Is(")") && --depth == 0) return i;
-        throw new SqlError(102, "Incorrect syntax near '('.");
-    }
-
-    /// <summary>First token equal to word at paren depth 0, from index from; -1 if none.</summary>
-    public static int Find(List<Tok> t, int from, params string[] words)
-    {
-        for (int i = Math.Max(from, 0), depth = 0; i < t.Count; i++)
-            if (t[i].Is("(")) depth++;
-            else if (t[i].Is(")")) depth--;
-            else if (depth == 0 && words.Any(t[i].Is)) return i;
-        return -1;
-    }
-
-    public static List<List<Tok>> SplitCommas(List<Tok> t)
-    {
-        var r = new List<List<Tok>> { new() };
-        int depth = 0;
-        foreach (var k in t)
+        switch (e)
         {
-            if (k.Is("(")) depth++;
-            else if (k.Is(")")) depth--;
-            if (depth == 0 && k.Is(",")) r.Add([]);
-            else r[^1].Add(k);
+            case ColumnReferenceExpression c: return Column(c);
+            case IntegerLiteral i: return new(i.Value, long.Parse(i.Value, Inv) is >= int.MinValue and <= int.MaxValue ? "INT" : "BIGINT");
+            case NumericLiteral n: return new(n.Value, $"NUMERIC({n.Value.Count(char.IsDigit)},{(n.Value.Contains('.') ? n.Value.Length - n.Value.IndexOf('.') - 1 : 0)})");
+            case RealLiteral r: return new(r.Value, "FLOAT");
+            case MoneyLiteral m: return new(m.Value.TrimStart('$'), "MONEY");
+            case StringLiteral s: return new(Lit(s.Value), (s.IsNational ? "NVARCHAR(" : "VARCHAR(") + Math.Max(s.Value.Length, 1) + ")");
+            case NullLiteral: return new("NULL", null);
+            case BinaryLiteral b: return new("X'" + b.Value[2..] + "'", "VARBINARY");
+            case VariableReference v:
+                foreach (var frame in inlined) if (frame.TryGetValue(v.Name, out var arg)) return arg with { S = "(" + arg.S + ")" };
+                return new(v.Name, catalog.VarType(v.Name));
+            case GlobalVariableExpression g: return Value(catalog.Global(g.Name), g.Name.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase) ? "NUMERIC(38,0)" : "INT");
+            case ParenthesisExpression p: var x = Expr(p.Expression); return x with { S = "(" + x.S + ")" };
+            case UnaryExpression u:
+                var o = Expr(u.Expression);
+                return o with { S = (u.UnaryExpressionType switch { UnaryExpressionType.Negative => "-", UnaryExpressionType.BitwiseNot => "~", _ => "" }) + o.S };
+            case BinaryExpression b: return Binary(b);
+            case CastCall c: return Cast(c.Parameter, c.DataType, null, false);
+            case TryCastCall c: return Cast(c.Parameter, c.DataType, null, true);
+            case ConvertCall c: return Cast(c.Parameter, c.DataType, c.Style, false);
+            case TryConvertCall c: return Cast(c.Parameter, c.DataType, c.Style, true);
+            case SearchedCaseExpression sc:
+                var whens = sc.WhenClauses.Select(w => (Cond(w.WhenExpression), Expr(w.ThenExpression))).ToList();
+                return Case(null, whens, sc.ElseExpression);
+            case SimpleCaseExpression sc:
+                var input = Expr(sc.InputExpression).S;
+                return Case(input, sc.WhenClauses.Select(w => (Expr(w.WhenExpression).S, Expr(w.ThenExpression))).ToList(), sc.ElseExpression);
+            case IIfCall iif: return Case(null, [(Cond(iif.Predicate), Expr(iif.ThenExpression))], iif.ElseExpression);
+            case CoalesceExpression co:
+                var args = co.Expressions.Select(Expr).ToList();
+                return new("coalesce(" + string.Join(", ", args.Select(a => a.S)) + ")", args.Select(a => a.T).Aggregate(Wider));
+            case NullIfExpression ni: var a1 = Expr(ni.FirstExpression); return new($"nullif({a1.S}, {Expr(ni.SecondExpression).S})", a1.T);
+            case ScalarSubquery sq: var (qs, qc) = Query(sq.QueryExpression); return new("(" + qs + ")", qc?.FirstOrDefault()?.Type);
+            case LeftFunctionCall lf: return new($"substr({Expr(lf.Parameters[0]).S}, 1, {Expr(lf.Parameters[1]).S})", Varchar(lf.Parameters[0]));
+            case RightFunctionCall rf: return new($"tsql_right({Expr(rf.Parameters[0]).S}, {Expr(rf.Parameters[1]).S})", Varchar(rf.Parameters[0]));
+            case ParameterlessCall { ParameterlessCallType: ParameterlessCallType.CurrentTimestamp }: return new("tsql_now()", "DATETIME");
+            case FunctionCall f: return Function(f);
+            default: throw NotServed(e);
         }
-        return r;
     }
 
-    public static Block Parse(List<Tok> t)
+    static Sql Value(object? v, string type) => v switch
     {
-        int p = 0;
-        return Nodes(t, ref p, false);
+        null => new("NULL", type),
+        string s => new(Lit(s), type),
+        double d => new(d.ToString("R", Inv), type),
+        _ => new(Convert.ToString(v, Inv)!, type)
+    };
+
+    string? Varchar(ScalarExpression e) => Expr(e).T is { } t && Tsql.IsText(t) ? t : "VARCHAR(8000)";
+
+    Sql Case(string? input, List<(string When, Sql Then)> whens, ScalarExpression? @else)
+    {
+        var el = @else == null ? (Sql?)null : Expr(@else);
+        var type = whens.Select(w => w.Then.T).Append(el?.T).Aggregate(Wider);
+        return new("CASE" + (input == null ? "" : " " + input) + string.Concat(whens.Select(w => $" WHEN {w.When} THEN {w.Then.S}")) + (el == null ? "" : " ELSE " + el.Value.S) + " END", type);
     }
 
-    /// <summary>Statements up to the end, or up to the END of a BEGIN … END block.</summary>
-    static Block Nodes(List<Tok> t, ref int p, bool block)
+    Sql Cast(ScalarExpression p, DataTypeReference dt, ScalarExpression? style, bool isTry)
     {
-        var r = new List<Node>();
-        while (p < t.Count && !(block && t[p].Is("END")))
-            if (t[p].Is(";")) p++;
-            else r.Add(One(t, ref p));
-        p++;
-        return new Block(r);
+        var x = Expr(p);
+        var type = TypeName(dt);
+        return new($"tsql_cast({x.S}, {Lit(type)}, {(style == null ? "NULL" : Expr(style).S)}, {(isTry ? 1 : 0)}, {(x.T == null ? "NULL" : Lit(x.T))})", type);
     }
 
-    static Node One(List<Tok> t, ref int p)
+    /// <summary>The value as T-SQL text: decimals keep their scale, dates their form.</summary>
+    static string AsText(Sql x) => Tsql.IsNumber(x.T) && !Tsql.IsWhole(x.T) || Tsql.IsDate(x.T) ? $"tsql_cast({x.S}, 'VARCHAR(8000)', NULL, 0, {Lit(x.T!)})" : x.S;
+
+    Sql Binary(BinaryExpression b)
     {
-        if (t[p].Is("BEGIN") && !(p + 1 < t.Count && (t[p + 1].Is("TRAN") || t[p + 1].Is("TRANSACTION"))))
+        var (x, y) = (Expr(b.FirstExpression), Expr(b.SecondExpression));
+        var type = Wider(x.T, y.T);
+        switch (b.BinaryExpressionType)
         {
-            p++;
-            return Nodes(t, ref p, true);
+            case BinaryExpressionType.Add when Tsql.IsText(x.T) && Tsql.IsText(y.T):
+                var (lx, ly) = (Tsql.Type(x.T).A, Tsql.Type(y.T).A);
+                return new($"({x.S} || {y.S})", (Tsql.Type(x.T).Base.StartsWith('N') || Tsql.Type(y.T).Base.StartsWith('N') ? "NVARCHAR(" : "VARCHAR(") + (lx == -1 || ly == -1 ? "MAX" : Math.Min((lx ?? 30) + (ly ?? 30), 8000)) + ")");
+            case BinaryExpressionType.Add or BinaryExpressionType.Subtract when Tsql.IsDate(x.T) && Tsql.IsNumber(y.T):
+                return new($"tsql_dateadd('DAY', {(b.BinaryExpressionType == BinaryExpressionType.Add ? "" : "-")}({y.S}), {x.S})", x.T);
+            case BinaryExpressionType.Add when Tsql.IsNumber(x.T) && Tsql.IsNumber(y.T):
+                return new($"({x.S} + {y.S})", type);
+            case BinaryExpressionType.Add:
+                return new($"tsql_add({x.S}, {y.S})", Tsql.IsText(x.T) && Tsql.IsText(y.T) || x.T == null || y.T == null ? (x.T ?? y.T) : type);
+            case BinaryExpressionType.Divide when !Tsql.IsWhole(x.T) || !Tsql.IsWhole(y.T):
+                // A decimal held as an SQLite integer still divides as a decimal, as SQL Server's numeric does.
+                return new($"(CAST({x.S} AS REAL) / {y.S})", type);
+            default:
+                var op = b.BinaryExpressionType switch
+                {
+                    BinaryExpressionType.Subtract => "-", BinaryExpressionType.Multiply => "*", BinaryExpressionType.Divide => "/",
+                    BinaryExpressionType.Modulo => "%", BinaryExpressionType.BitwiseAnd => "&", BinaryExpressionType.BitwiseOr => "|", _ => throw NotServed(b)
+                };
+                return new($"({x.S} {op} {y.S})", type);
         }
-        if (t[p].Is("IF"))
+    }
+
+    Sql Function(FunctionCall f)
+    {
+        var name = f.FunctionName.Value.ToUpperInvariant();
+        var ps = f.Parameters;
+        if (f.CallTarget != null || catalog.Function(name) != null)
         {
-            int e = End(t, p + 1, "");
-            var cond = t[(p + 1)..e];
-            p = e;
-            if (p >= t.Count) throw new SqlError(102, "Incorrect syntax near the end of IF.");
-            var then = One(t, ref p);
-            int q = p;
-            while (q < t.Count && t[q].Is(";")) q++;
-            if (q >= t.Count || !t[q].Is("ELSE")) return new If(cond, then, null);
-            p = q + 1;
-            return new If(cond, then, One(t, ref p));
+            var fn = catalog.Function(name) ?? throw new SqlError(4121, $"Cannot find either column \"dbo\" or the user-defined function or aggregate \"dbo.{f.FunctionName.Value}\", or the name is ambiguous.");
+            inlined.Push(fn.Params.Select((p, i) => (p.VariableName.Value, Expr(ps[i]))).ToDictionary(p => p.Item1, p => p.Item2, StringComparer.OrdinalIgnoreCase));
+            try { var body = Expr(fn.Body); return new($"tsql_cast({body.S}, {Lit(fn.Type)}, NULL, 0, {(body.T == null ? "NULL" : Lit(body.T))})", fn.Type); }
+            finally { inlined.Pop(); }
         }
-        int end = End(t, p + 1, t[p].Text.ToUpperInvariant());
-        var s = new Stmt(t[p..end]);
-        p = end;
-        return s;
-    }
-
-    /// <summary>Where the statement begun by verb (or an IF condition, verb "") ends: at ';' or at the next statement's first word.</summary>
-    static int End(List<Tok> t, int i, string verb)
-    {
-        int depth = 0, cases = 0;
-        bool setSeen = false, bodySeen = false;
-        for (; i < t.Count; i++)
+        Sql Arg(int i) => Expr(ps[i]);
+        string Args() => string.Join(", ", ps.Select(p => Expr(p).S));
+        string Part() => Lit(((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
+        string Over() => f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(p => Expr(p).S)) : "")
+            + (f.OverClause.OrderByClause != null ? Order(f.OverClause.OrderByClause, null) : "") + ")";
+        return name switch
         {
-            var k = t[i];
-            if (k.Is("(")) depth++;
-            else if (k.Is(")")) depth--;
-            else if (depth > 0 || k.Kind != K.Word && !k.Is(";")) continue;
-            else if (k.Is(";")) return i;
-            else if (k.Is("CASE")) cases++;
-            else if (k.Is("END") && cases > 0) cases--;
-            else if (k.Is("VALUES")) bodySeen = true;
-            else if (Starters.Contains(k.Text) && !(k.Is("ELSE") && cases > 0))
-            {
-                var prev = t[i - 1];
-                if (k.Is("SELECT") && (verb == "INSERT" && !bodySeen || new[] { "UNION", "ALL", "EXCEPT", "INTERSECT" }.Any(prev.Is))) { bodySeen = true; continue; }
-                if (k.Is("SET") && verb == "UPDATE" && !setSeen) { setSeen = true; continue; }
-                if (prev.Is("ON") || k.Is("IF") && prev.Is("TABLE")) continue;
-                return i;
-            }
-        }
-        return i;
-    }
-
-    /// <summary>The declared T-SQL types of a SELECT's columns where the select list says them (CAST, CONVERT, COUNT, SCOPE_IDENTITY); null if it has a *.</summary>
-    public static string?[]? Hints(List<Tok> t)
-    {
-        int i = 1;
-        if (i < t.Count && (t[i].Is("DISTINCT") || t[i].Is("ALL"))) i++;
-        if (i < t.Count && t[i].Is("TOP")) i += t[i + 1].Is("(") ? Close(t, i + 1) - i + 1 : 2;
-        int end = Find(t, i, "FROM", "WHERE", "GROUP", "ORDER", "UNION", "INTO", "HAVING", "EXCEPT", "INTERSECT");
-        var items = SplitCommas(t[i..(end < 0 ? t.Count : end)]);
-        var r = new string?[items.Count];
-        for (int n = 0; n < items.Count; n++)
-        {
-            var it = items[n];
-            if (it.Count == 0 || it[^1].Is("*")) return null;
-            var head = it[0];
-            if (it.Count < 3 || !it[1].Is("(")) continue;
-            int close = Close(it, 1);
-            if (close < it.Count - 3 || close == it.Count - 3 && !it[^2].Is("AS") || close == it.Count - 2 && !it[^1].IsName) continue;
-            if (head.Is("SCOPE_IDENTITY")) r[n] = "NUMERIC(38,0)";
-            else if (head.Is("COUNT")) r[n] = "INT";
-            else if (head.Is("CONVERT")) r[n] = Concat(it[2..Find(it, 2, ",")]);
-            else if (head.Is("CAST")) r[n] = Concat(it[(LastAs(it, 1, close) + 1)..close]);
-        }
-        return r;
-    }
-
-    static string Concat(IEnumerable<Tok> t) => string.Concat(t.Select(x => x.Text));
-
-    static int LastAs(List<Tok> t, int open, int close)
-    {
-        for (int i = close - 1, depth = 0; i > open; i--)
-            if (t[i].Is(")")) depth++;
-            else if (t[i].Is("(")) depth--;
-            else if (depth == 0 && t[i].Is("AS")) return i;
-        throw new SqlError(102, "Incorrect syntax near 'CAST'.");
-    }
-
-    static string SqliteType(string tsql)
-    {
-        var b = new string(tsql.TakeWhile(char.IsLetter).ToArray()).ToUpperInvariant();
-        return b switch
-        {
-            "INT" or "INTEGER" or "BIGINT" or "SMALLINT" or "TINYINT" or "BIT" => "INTEGER",
-            "NUMERIC" or "DECIMAL" or "MONEY" or "SMALLMONEY" => "NUMERIC",
-            "FLOAT" or "REAL" => "REAL",
-            "VARBINARY" or "BINARY" or "IMAGE" => "BLOB",
-            _ => "TEXT"
+            "ISNULL" => new($"ifnull({Arg(0).S}, {Arg(1).S})", Arg(0).T ?? Arg(1).T),
+            "GETDATE" or "SYSDATETIME" or "CURRENT_TIMESTAMP" => new("tsql_now()", "DATETIME"),
+            "NEWID" => new("tsql_newid()", "UNIQUEIDENTIFIER"),
+            "LEN" => new($"length(rtrim({AsText(Arg(0))}))", "INT"),
+            "SUBSTRING" => new($"substr({Args()})", Varchar(ps[0])),
+            "LTRIM" or "RTRIM" or "UPPER" or "LOWER" or "REVERSE" => new($"{name.ToLowerInvariant()}({AsText(Arg(0))})", Varchar(ps[0])),
+            "TRIM" => new($"trim({AsText(Arg(0))})", Varchar(ps[0])),
+            "REPLACE" => new($"replace({AsText(Arg(0))}, {Arg(1).S}, {Arg(2).S})", Varchar(ps[0])),
+            "CHARINDEX" => new($"tsql_charindex({Args()})", "INT"),
+            "REPLICATE" => new($"tsql_replicate({Args()})", "VARCHAR(8000)"),
+            "SPACE" => new($"tsql_replicate(' ', {Arg(0).S})", "VARCHAR(8000)"),
+            "CONCAT" => new("tsql_concat(" + string.Join(", ", ps.Select(p => AsText(Expr(p)))) + ")", "VARCHAR(8000)"),
+            "DATEDIFF" => new($"tsql_datediff({Part()}, {Arg(1).S}, {Arg(2).S})", "INT"),
+            "DATEADD" => new($"tsql_dateadd({Part()}, {Arg(1).S}, {Arg(2).S})", Arg(2).T ?? "DATETIME"),
+            "DATEPART" => new($"tsql_datepart({Part()}, {Arg(1).S})", "INT"),
+            "YEAR" or "MONTH" or "DAY" => new($"tsql_datepart('{name}', {Arg(0).S})", "INT"),
+            "ABS" or "SIGN" => new($"{name.ToLowerInvariant()}({Arg(0).S})", Arg(0).T),
+            "ROUND" => new($"round({Arg(0).S}, {Arg(1).S})", Arg(0).T),
+            "COUNT" => new($"count({(f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "")}{Args()}){Over()}", "INT"),
+            "COUNT_BIG" => new($"count({Args()}){Over()}", "BIGINT"),
+            "SUM" => new($"sum({Args()}){Over()}", Tsql.IsWhole(Arg(0).T) ? "INT" : Arg(0).T is { } st && Tsql.Type(st).Base is "DECIMAL" or "NUMERIC" ? $"NUMERIC(38,{Tsql.Type(st).B ?? 0})" : Arg(0).T),
+            "MAX" or "MIN" or "AVG" => new($"{name.ToLowerInvariant()}({(f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "")}{Args()}){Over()}", Arg(0).T),
+            "ROW_NUMBER" or "RANK" or "DENSE_RANK" => new($"{name.ToLowerInvariant()}(){Over()}", "BIGINT"),
+            "OBJECT_ID" => Value(catalog.ObjectId(((StringLiteral)ps[0]).Value, ps.Count > 1 ? ((StringLiteral)ps[1]).Value : null), "INT"),
+            "SCOPE_IDENTITY" => Value(catalog.Global("@@IDENTITY"), "NUMERIC(38,0)"),
+            _ => throw new SqlError(195, $"'{f.FunctionName.Value}' is not a recognized built-in function name.")
         };
     }
 
-    /// <summary>Rewrites functions, TOP, OBJECT_ID and sys views to SQLite; sysView(db, view) gives an inline view's SQL.</summary>
-    public static List<Tok> Fix(List<Tok> t, Func<string?, string, string> sysView)
+    // ---- conditions ----
+
+    public string Cond(BooleanExpression b)
     {
-        var r = new List<Tok>();
-        var limits = new Dictionary<int, string>();
-        for (int i = 0; i <= t.Count; i++)
+        switch (b)
         {
-            if (limits.Remove(i, out var lim)) r.Add(new(K.Raw, "LIMIT " + lim));
-            if (i == t.Count) break;
-            var k = t[i];
-            bool call = i + 1 < t.Count && t[i + 1].Is("(");
-            if (k.Is("TOP") && i > 0 && (t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT")))
-            {
-                int next = t[i + 1].Is("(") ? Close(t, i + 1) + 1 : i + 2;
-                int at = i;
-                for (int depth = 0; at < t.Count; at++)
+            case BooleanComparisonExpression c:
+                var (x, y) = Compared(Expr(c.FirstExpression), Expr(c.SecondExpression));
+                var op = c.ComparisonType switch
                 {
-                    if (t[at].Is("(")) depth++;
-                    else if (t[at].Is(")") && --depth < 0) break;
-                    if (depth == 0 && (t[at].Is(";") || t[at].Is("UNION") || t[at].Is("EXCEPT") || t[at].Is("INTERSECT"))) break;
-                }
-                limits[at] = Sql(Fix(t[(i + 1)..next], sysView));
-                i = next - 1;
-            }
-            else if (k.IsName && i + 4 < t.Count && t[i + 1].Is(".") && t[i + 2].Text.Equals("sys", StringComparison.OrdinalIgnoreCase) && t[i + 3].Is("."))
-            {
-                r.Add(new(K.Raw, sysView(k.Text, t[i + 4].Text.ToLowerInvariant())));
-                i += 4;
-            }
-            else if (k.Text.Equals("sys", StringComparison.OrdinalIgnoreCase) && k.IsName && i + 2 < t.Count && t[i + 1].Is(".") && (i == 0 || !t[i - 1].Is(".")))
-            {
-                r.Add(new(K.Raw, sysView(null, t[i + 2].Text.ToLowerInvariant())));
-                i += 2;
-            }
-            else if (!call || k.Kind != K.Word) r.Add(k);
-            else if (k.Is("ISNULL")) r.Add(k with { Text = "IFNULL" });
-            else if (k.Is("GETDATE") || k.Is("SCOPE_IDENTITY"))
-            {
-                r.Add(k.Is("SCOPE_IDENTITY") ? new(K.Var, "@__identity") : new(K.Raw, Now));
-                i = Close(t, i + 1);
-            }
-            else if (k.Is("YEAR"))
-            {
-                int close = Close(t, i + 1);
-                r.Add(new(K.Raw, $"CAST(strftime('%Y', {Sql(Fix(t[(i + 2)..close], sysView))}) AS INTEGER)"));
-                i = close;
-            }
-            else if (k.Is("CONVERT") || k.Is("CAST"))
-            {
-                int close = Close(t, i + 1), sep = k.Is("CAST") ? LastAs(t, i + 1, close) : Find(t, i + 2, ",");
-                var (type, expr) = k.Is("CAST") ? (t[(sep + 1)..close], t[(i + 2)..sep]) : (t[(i + 2)..sep], SplitCommas(t[(sep + 1)..close])[0]);
-                var cast = $"CAST({Sql(Fix(expr, sysView))} AS {SqliteType(Concat(type))})";
-                // SQL Server's INT is 32-bit: int4 raises its overflow error (248) where SQLite's INTEGER would not.
-                r.Add(new(K.Raw, Concat(type).Trim().Equals("INT", StringComparison.OrdinalIgnoreCase) ? $"int4({cast})" : cast));
-                i = close;
-            }
-            else if (k.Is("OBJECT_ID"))
-            {
-                int close = Close(t, i + 1);
-                var args = t[(i + 2)..close].Where(x => x.Kind == K.Str).Select(x => x.Text).ToList();
-                var name = args.Count > 0 ? args[0].Split('.')[^1].Trim('[', ']', '"') : "";
-                var type = args.Count > 1 ? args[1].Trim().ToUpperInvariant() : "";
-                var kinds = type == "U" ? "'table'" : type == "V" ? "'view'" : "'table','view'";
-                r.Add(new(K.Raw, $"(SELECT rowid FROM sqlite_master WHERE type IN ({kinds}) AND name = '{name.Replace("'", "''")}' COLLATE NOCASE)"));
-                i = close;
-            }
-            else r.Add(k);
+                    BooleanComparisonType.Equals => "=", BooleanComparisonType.GreaterThan => ">", BooleanComparisonType.LessThan => "<",
+                    BooleanComparisonType.GreaterThanOrEqualTo or BooleanComparisonType.NotLessThan => ">=",
+                    BooleanComparisonType.LessThanOrEqualTo or BooleanComparisonType.NotGreaterThan => "<=", _ => "<>"
+                };
+                return $"{x} {op} {y}";
+            case BooleanBinaryExpression bb:
+                return $"{Cond(bb.FirstExpression)} {(bb.BinaryExpressionType == BooleanBinaryExpressionType.And ? "AND" : "OR")} {Cond(bb.SecondExpression)}";
+            case BooleanNotExpression n: return "NOT " + Cond(n.Expression);
+            case BooleanParenthesisExpression p: return "(" + Cond(p.Expression) + ")";
+            case BooleanIsNullExpression n: return Expr(n.Expression).S + (n.IsNot ? " IS NOT NULL" : " IS NULL");
+            case InPredicate i:
+                var v = Expr(i.Expression);
+                var list = i.Subquery != null ? Query(i.Subquery.QueryExpression).Sql : string.Join(", ", i.Values.Select(e => Compared(v, Expr(e)).Item2));
+                return $"{v.S}{(i.NotDefined ? " NOT" : "")} IN ({list})";
+            case LikePredicate l:
+                var like = $"tsql_like({AsText(Expr(l.FirstExpression))}, {Expr(l.SecondExpression).S}, {(l.EscapeExpression == null ? "NULL" : Expr(l.EscapeExpression).S)})";
+                return l.NotDefined ? $"NOT {like}" : like;
+            case ExistsPredicate ex: return "EXISTS (" + Query(ex.Subquery.QueryExpression).Sql + ")";
+            case BooleanTernaryExpression t:
+                var (a, lo) = Compared(Expr(t.FirstExpression), Expr(t.SecondExpression));
+                var hi = Compared(Expr(t.FirstExpression), Expr(t.ThirdExpression)).Item2;
+                return $"{a}{(t.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT" : "")} BETWEEN {lo} AND {hi}";
+            default: throw NotServed(b);
         }
-        return r;
     }
 
-    /// <summary>A FROM list's items: source tokens, name, alias and the ON condition of a JOIN.</summary>
-    static List<(List<Tok> Src, string Name, string? Alias, List<Tok>? On)> FromItems(List<Tok> t)
+    /// <summary>Two sides of a comparison with SQL Server's implicit conversion: text meets a number as a number, and a date as a date.</summary>
+    static (string, string) Compared(Sql x, Sql y)
     {
-        var items = new List<(List<Tok>, string, string?, List<Tok>?)>();
-        for (int i = 0; i < t.Count;)
-        {
-            while (i < t.Count && (t[i].Is(",") || Joins.Any(t[i].Is))) i++;
-            if (i >= t.Count) break;
-            int s = i;
-            if (t[i].Is("(")) i = Close(t, i) + 1;
-            else for (i++; i + 1 < t.Count && t[i].Is(".");) i += 2;
-            var src = t[s..i];
-            if (i < t.Count && t[i].Is("AS")) i++;
-            string? alias = i < t.Count && t[i].IsName && !t[i].Is("ON") && !Joins.Any(t[i].Is) ? t[i++].Text : null;
-            List<Tok>? on = null;
-            if (i < t.Count && t[i].Is("ON"))
-            {
-                int e = Find(t, i + 1, [",", .. Joins]);
-                if (e < 0) e = t.Count;
-                on = t[(i + 1)..e];
-                i = e;
-            }
-            items.Add((src, src[^1].Text, alias, on));
-        }
-        return items;
-    }
-
-    static bool Same(string a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
-    static List<Tok> Raw(string s) => [new(K.Raw, s)];
-
-    /// <summary>UPDATE a SET … FROM T a JOIN U b ON … WHERE … → UPDATE T AS a SET … FROM U b WHERE (on) AND (where).</summary>
-    public static List<Tok> UpdateFrom(List<Tok> t)
-    {
-        int set = Find(t, 1, "SET"), from = Find(t, set, "FROM");
-        if (set < 0 || from < 0) return t;
-        int where = Find(t, from, "WHERE");
-        if (where < 0) where = t.Count;
-        var target = t[set - 1].Text;
-        var items = FromItems(t[(from + 1)..where]);
-        int ti = items.FindIndex(x => Same(target, x.Alias ?? x.Name));
-        if (ti < 0) ti = items.FindIndex(x => Same(target, x.Name));
-        if (ti < 0) throw new SqlError(208, $"Invalid object name '{target}'.");
-        var r = new List<Tok>(t[..1]);
-        r.AddRange(items[ti].Src);
-        if (items[ti].Alias != null) r.AddRange([new(K.Raw, "AS"), new(K.Quoted, items[ti].Alias!)]);
-        r.Add(t[set]);
-        foreach (var (a, n) in SplitCommas(t[(set + 1)..from]).Select((a, n) => (a, n)))
-        {
-            if (n > 0) r.Add(new(K.Op, ","));
-            r.AddRange(a.Count > 3 && a[1].Is(".") && a[3].Is("=") ? a[2..] : a);
-        }
-        var others = items.Where((_, n) => n != ti).ToList();
-        for (int n = 0; n < others.Count; n++)
-        {
-            r.AddRange(Raw(n == 0 ? "FROM" : ","));
-            r.AddRange(others[n].Src);
-            if (others[n].Alias != null) r.Add(new(K.Quoted, others[n].Alias!));
-        }
-        var conds = items.Where(x => x.On != null).Select(x => x.On!).ToList();
-        if (where < t.Count) conds.Add(t[(where + 1)..]);
-        for (int n = 0; n < conds.Count; n++)
-        {
-            r.AddRange(Raw(n == 0 ? "WHERE (" : "AND ("));
-            r.AddRange(conds[n].Where(x => !x.Is(";")));
-            r.AddRange(Raw(")"));
-        }
-        return r;
-    }
-
-    /// <summary>DELETE a FROM T a … WHERE … → DELETE FROM T WHERE rowid IN (SELECT a.rowid FROM T a … WHERE …); DELETE T → DELETE FROM T.</summary>
-    public static List<Tok> DeleteFrom(List<Tok> t)
-    {
-        int from = Find(t, 2, "FROM");
-        if (t.Count > 1 && t[1].Is("FROM") || from < 0)
-            return t.Count > 1 && t[1].Is("FROM") ? t : [t[0], new(K.Raw, "FROM"), .. t[1..]];
-        var alias = t[from - 1].Text;
-        int where = Find(t, from, "WHERE");
-        var item = FromItems(t[(from + 1)..(where < 0 ? t.Count : where)]).FirstOrDefault(x => Same(alias, x.Alias ?? x.Name));
-        if (item.Src == null) throw new SqlError(208, $"Invalid object name '{alias}'.");
-        return [t[0], new(K.Raw, "FROM"), .. item.Src, new(K.Raw, "WHERE rowid IN (SELECT"), new(K.Quoted, alias), new(K.Raw, ". rowid FROM"), .. t[(from + 1)..].Where(x => !x.Is(";")), new(K.Raw, ")")];
-    }
-
-    /// <summary>SELECT @a = x, @b = y FROM … → the variables and SELECT x, y FROM ….</summary>
-    public static (List<string> Vars, List<Tok> Select) SelectInto(List<Tok> t)
-    {
-        int end = Find(t, 1, "FROM", "WHERE", "GROUP", "ORDER", "UNION");
-        if (end < 0) end = t.Count;
-        var vars = new List<string>();
-        var r = new List<Tok> { t[0] };
-        foreach (var item in SplitCommas(t[1..end]))
-        {
-            if (item.Count < 3 || item[0].Kind != K.Var || !item[1].Is("=")) throw new SqlError(141, "A SELECT statement that assigns a value to a variable must not be combined with data-retrieval operations.");
-            if (vars.Count > 0) r.Add(new(K.Op, ","));
-            vars.Add(item[0].Text);
-            r.AddRange(item[2..]);
-        }
-        r.AddRange(t[end..]);
-        return (vars, r);
-    }
-
-    /// <summary>CREATE TABLE in T-SQL → SQLite: IDENTITY → INTEGER PRIMARY KEY AUTOINCREMENT, text compared without case, lengths checked.</summary>
-    public static List<Tok> CreateTable(List<Tok> t)
-    {
-        int open = t.FindIndex(2, x => x.Is("(")), close = Close(t, open);
-        var table = t[open - 1].Text;
-        var defs = SplitCommas(t[(open + 1)..close]);
-        var identity = defs.FirstOrDefault(d => d.Any(x => x.Is("IDENTITY")))?[0].Text;
-        var r = new List<Tok>(t[..(open + 1)]);
-        foreach (var d0 in defs)
-        {
-            var d = d0.Where(x => !x.Is("CLUSTERED") && !x.Is("NONCLUSTERED") && !x.Is("ROWGUIDCOL")).ToList();
-            int w = Find(d, 1, "WITH");
-            if (w > 0 && w + 1 < d.Count && d[w + 1].Is("(")) d.RemoveRange(w, Close(d, w + 1) - w + 1);
-            if (d.Count == 0 || d[0].Is("INDEX")) continue;
-            if (new[] { "CONSTRAINT", "PRIMARY", "UNIQUE", "FOREIGN", "CHECK" }.Any(d[0].Is))
-            {
-                int on = Find(d, 1, "ON");
-                if (on > 0 && !d.Take(on).Any(x => x.Is("REFERENCES"))) d.RemoveRange(on, d.Count - on);
-                int pk = Find(d, 0, "PRIMARY");
-                var keys = pk < 0 ? [] : d[(pk + 2)..].Where(x => x.IsName && !x.Is("ASC") && !x.Is("DESC")).ToList();
-                if (keys.Count != 1 || !Same(keys[0].Text, identity)) r.AddRange([.. d, new(K.Op, ",")]);
-                continue;
-            }
-            int ts = 2;
-            if (ts < d.Count && d[ts].Is("(")) ts = Close(d, ts) + 1;
-            var type = d[1..ts].Select(x => x.Is("MAX") ? x with { Kind = K.Num, Text = "-1" } : x).ToList();
-            var rest = d[ts..];
-            int id = rest.FindIndex(x => x.Is("IDENTITY"));
-            if (id >= 0)
-            {
-                rest.RemoveRange(id, id + 1 < rest.Count && rest[id + 1].Is("(") ? Close(rest, id + 1) + 1 - id : 1);
-                int pk = rest.FindIndex(x => x.Is("PRIMARY"));
-                if (pk >= 0) rest.RemoveRange(pk, 2);
-                r.AddRange([d[0], new(K.Raw, "INTEGER PRIMARY KEY AUTOINCREMENT"), .. rest, new(K.Op, ",")]);
-                continue;
-            }
-            int col = rest.FindIndex(x => x.Is("COLLATE"));
-            if (col >= 0) rest[col + 1] = new(K.Word, rest[col + 1].Text.Contains("_CS", StringComparison.OrdinalIgnoreCase) || rest[col + 1].Text.Contains("_BIN", StringComparison.OrdinalIgnoreCase) ? "BINARY" : "NOCASE");
-            var b = d[1].Text.ToUpperInvariant();
-            bool text = b is "CHAR" or "VARCHAR" or "NCHAR" or "NVARCHAR" or "TEXT" or "NTEXT" or "SYSNAME";
-            r.AddRange([d[0], .. type, .. rest]);
-            if (text && col < 0) r.AddRange(Raw("COLLATE NOCASE"));
-            if ((text || b is "BINARY" or "VARBINARY") && type.Count == 4 && int.TryParse(type[2].Text, out var len) && len > 0)
-                r.AddRange([new(K.Raw, "CONSTRAINT"), new(K.Quoted, $"trunc {table}.{d[0].Text}"), new(K.Raw, "CHECK (length("), new(K.Quoted, d[0].Text), new(K.Raw, $") <= {len})")]);
-            r.Add(new(K.Op, ","));
-        }
-        r[^1] = new(K.Op, ")");
-        return r;
+        static string To(Sql s, string type) => $"tsql_cast({s.S}, {Lit(type)}, NULL, 0, {(s.T == null ? "NULL" : Lit(s.T))})";
+        if (Tsql.IsDate(x.T) && !Tsql.IsDate(y.T) && y.T != null) return (x.S, To(y, x.T!));
+        if (Tsql.IsDate(y.T) && !Tsql.IsDate(x.T) && x.T != null) return (To(x, y.T!), y.S);
+        if (Tsql.IsDate(x.T) && Tsql.IsDate(y.T) && Tsql.Type(x.T).Base != Tsql.Type(y.T).Base) return (To(x, "DATETIME"), To(y, "DATETIME"));
+        if (Tsql.IsNumber(x.T) && Tsql.IsText(y.T)) return (x.S, To(y, "FLOAT"));
+        if (Tsql.IsNumber(y.T) && Tsql.IsText(x.T)) return (To(x, "FLOAT"), y.S);
+        return (x.S, y.S);
     }
 }

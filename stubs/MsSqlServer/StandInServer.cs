@@ -1,12 +1,14 @@
 // Stand-in for Microsoft SQL Server, for tests and local runs; not a SQL Server.
 // The listener and one session per connection: login, batches, sp_executesql, transactions and typed results,
-// each database kept in an SQLite file <data folder>/<name>.db.
+// each database kept in an SQLite file <data folder>/<name>.db. Batches are parsed by ScriptDom and run statement by
+// statement: variables, IF/WHILE, cursors, #temp tables, procedures and functions a seed defines; queries through SqlText.
 using System.Data;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace MsSqlServer;
 
@@ -38,7 +40,14 @@ public sealed class StandInServer : IDisposable
     /// <summary>The host ERP's procedures called so far (AP_…, JL_…), as "name arguments".</summary>
     public IReadOnlyList<string> ProcedureCalls { get { lock (calls) return [.. calls]; } }
 
-    internal void Record(string call) { lock (calls) calls.Add(call); }
+    /// <summary>Told of each procedure call as it is recorded (the console when started by hand).</summary>
+    public Action<string>? Recorded { get; set; }
+
+    internal void Record(string call)
+    {
+        lock (calls) calls.Add(call);
+        Recorded?.Invoke(call);
+    }
 
     void Accept()
     {
@@ -85,7 +94,7 @@ public sealed class StandInServer : IDisposable
 }
 
 /// <summary>One client connection.</summary>
-sealed class Session(StandInServer server, Stream stream)
+sealed class Session(StandInServer server, Stream stream) : ICatalog
 {
     readonly TdsPipe io = new(stream);
     SqliteConnection? con;
@@ -94,6 +103,11 @@ sealed class Session(StandInServer server, Stream stream)
     long txId;
     object? identity;
     Dictionary<string, object?> vars = new(StringComparer.OrdinalIgnoreCase);
+    Dictionary<string, string?> types = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<string, (SelectStatement Select, List<object?[]> Rows, int At)> cursors = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<string, (string Text, TSqlStatement Statement)> modules = new(StringComparer.OrdinalIgnoreCase);
+    List<object?[]>? capture;
+    long fetchStatus = -1;
     TdsWriter o = new();
     (ushort Status, ushort Cmd, long Count)? pending;
     bool rpc;
@@ -160,7 +174,7 @@ sealed class Session(StandInServer server, Stream stream)
             Mode = readOnly && !memory ? SqliteOpenMode.ReadOnly : SqliteOpenMode.ReadWriteCreate
         }.ToString());
         c.Open();
-        c.CreateFunction<long?, long?>("int4", v => v is < int.MinValue or > int.MaxValue ? throw new OverflowException($"int4 overflow: {v}") : v);
+        Tsql.Register(c);
         if (!memory && !readOnly)
         {
             using var cmd = c.CreateCommand();
@@ -175,10 +189,14 @@ sealed class Session(StandInServer server, Stream stream)
         pending = null;
         rpc = false;
         vars = new(StringComparer.OrdinalIgnoreCase);
+        types = new(StringComparer.OrdinalIgnoreCase);
+        Tsql.Failed = null;
         if ((status & 0x18) != 0)
         {
             if ((status & 0x08) != 0 && tx != null) { tx.Dispose(); tx = null; }
             identity = null;
+            cursors.Clear();
+            foreach (var row in Read("SELECT name FROM temp.sqlite_master WHERE type = 'table'").Rows) NonQuery("DROP TABLE temp." + SqlText.Q((string)row[0]!));
             o.EnvBytes(18, [], []);
         }
         try
@@ -199,7 +217,7 @@ sealed class Session(StandInServer server, Stream stream)
         }
         catch (Exception e)
         {
-            var err = e as SqlError ?? (e is SqliteException se ? Map(se) : new SqlError(50000, e.Message));
+            var err = e as SqlError ?? (e is SqliteException se ? Tsql.Failed ?? Map(se) : new SqlError(50000, e.Message));
             Flush(true);
             o.Message(true, err.Number, err.Class, err.Message);
             o.Done(rpc ? (byte)0xFE : (byte)0xFD, 2, 0, 0);
@@ -250,92 +268,229 @@ sealed class Session(StandInServer server, Stream stream)
             Call(name, string.Join(", ", ps.Select(p => $"{p.Name}={p.Value ?? "NULL"}")));
             return;
         }
-        // A string holding a plain integer binds as that integer, so that it compares with numbers as SQL Server's
-        // implicit conversion does ('1' IN (1, 2)); SQLite still stores it as text in a text column.
+        var declared = Regex.Matches(ps.Count > 1 ? ps[1].Value as string ?? "" : "", @"(@\w+)\s+(\w+(?:\s*\([^)]*\))?)")
+            .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.ToUpperInvariant(), StringComparer.OrdinalIgnoreCase);
         foreach (var p in ps.Skip(2))
-            vars[p.Name] = p.Value is string s && long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var whole)
-                && whole.ToString(CultureInfo.InvariantCulture) == s ? whole : p.Value;
+        {
+            vars[p.Name] = p.Value;
+            types[p.Name] = declared.GetValueOrDefault(p.Name);
+        }
         Batch(ps[0].Value as string ?? "");
     }
 
     void Batch(string sql)
     {
+        var script = (TSqlScript)new TSql160Parser(true).Parse(new StringReader(sql), out var errors);
+        if (errors.Count > 0) throw new SqlError(102, errors[0].Message);
+        var outer = src;
         src = sql;
-        Exec(SqlText.Parse(SqlText.Lex(sql)));
-    }
-
-    void Exec(Node node)
-    {
-        switch (node)
+        try
         {
-            case Block b:
-                foreach (var n in b.Body) Exec(n);
-                break;
-            case If f:
-                if (System.Convert.ToInt64(Scalar([new(K.Raw, "CASE WHEN"), .. f.Cond, new(K.Raw, "THEN 1 ELSE 0 END")])) == 1) Exec(f.Then);
-                else if (f.Else != null) Exec(f.Else);
-                break;
-            case Stmt s:
-                Statement(s.T);
-                break;
+            foreach (var st in script.Batches.SelectMany(b => b.Statements)) Exec(st);
         }
+        catch (Signal s) when (s.Kind == "RETURN") { }
+        finally { src = outer; }
     }
 
-    void Statement(List<Tok> t)
+    /// <summary>RETURN, BREAK and CONTINUE leave the statements they stand in.</summary>
+    sealed class Signal(string kind) : Exception(kind)
     {
-        var verb = t[0].Kind == K.Word ? t[0].Text.ToUpperInvariant() : "";
-        switch (verb)
+        public readonly string Kind = kind;
+    }
+
+    SqlText T() => new(this, src);
+
+    void Exec(TSqlStatement st)
+    {
+        switch (st)
         {
-            case "DECLARE":
-                foreach (var item in SqlText.SplitCommas(t[1..]))
+            case BeginEndBlockStatement b:
+                foreach (var s in b.StatementList.Statements) Exec(s);
+                break;
+            case IfStatement f:
+                if (Truth(f.Predicate)) Exec(f.ThenStatement);
+                else if (f.ElseStatement != null) Exec(f.ElseStatement);
+                break;
+            case WhileStatement w:
+                while (Truth(w.Predicate))
+                    try { Exec(w.Statement); }
+                    catch (Signal s) when (s.Kind is "BREAK" or "CONTINUE") { if (s.Kind == "BREAK") break; }
+                break;
+            case BreakStatement: throw new Signal("BREAK");
+            case ContinueStatement: throw new Signal("CONTINUE");
+            case ReturnStatement: throw new Signal("RETURN");
+            case PrintStatement or SetOnOffStatement or PredicateSetStatement or CreateSchemaStatement:
+                break;
+            case DeclareVariableStatement d:
+                foreach (var v in d.Declarations)
                 {
-                    if (item.Count < 2 || item[0].Kind != K.Var) throw new SqlError(102, "Incorrect syntax near 'DECLARE'.");
-                    if (item.Skip(1).Take(2).Any(x => x.Is("TABLE"))) throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
-                    int eq = item.FindIndex(x => x.Is("="));
-                    vars[item[0].Text] = eq > 0 ? Scalar(item[(eq + 1)..]) : null;
+                    var type = SqlText.TypeName(v.DataType);
+                    if (Tsql.IsText(type) && Tsql.Type(type).A == null) type += "(1)";
+                    types[v.VariableName.Value] = type;
+                    vars[v.VariableName.Value] = v.Value == null ? null : Assign(Scalar(v.Value), type);
                 }
                 break;
-            case "SET":
-                if (t.Count > 2 && t[1].Kind == K.Var && t[2].Is("=")) vars[t[1].Text] = Scalar(t[3..]);
+            case DeclareTableVariableStatement:
+                throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
+            case SetVariableStatement sv when sv.AssignmentKind == AssignmentKind.Equals && sv.Expression != null:
+                vars[sv.Variable.Name] = Assign(Scalar(sv.Expression), VarType(sv.Variable.Name));
                 break;
-            case "SELECT" when t.Count > 2 && t[1].Kind == K.Var && t[2].Is("="):
-                var (names, select) = SqlText.SelectInto(t);
-                var rows = Read(Fix(select)).Rows;
+            case SelectStatement s when s.Into != null:
+                var (query, cols) = T().Select(s.QueryExpression, s.WithCtesAndXmlNamespaces);
+                if (cols == null || cols.Any(c => c.Name == "")) throw new SqlError(1038, "An object or column name is missing or empty.");
+                foreach (var sql in T().CreateTable(s.Into, cols)) NonQuery(sql);
+                Done(0x10, 0xC1, NonQuery($"INSERT INTO {Table(s.Into).Sql} {query}"));
+                break;
+            case SelectStatement s when s.QueryExpression is QuerySpecification qs && qs.SelectElements.Any(e => e is SelectSetVariable):
+                var (assign, _) = T().Select(s.QueryExpression, s.WithCtesAndXmlNamespaces);
+                var (names, _, rows) = Read(assign);
                 if (rows.Count > 0)
-                    for (int i = 0; i < names.Count; i++) vars[names[i]] = rows[^1][i];
+                    for (int i = 0; i < names.Length; i++) vars[names[i]] = Assign(rows[^1][i], VarType(names[i]));
                 break;
-            case "SELECT":
-                Select(t);
+            case SelectStatement s:
+                var (select, info) = T().Select(s.QueryExpression, s.WithCtesAndXmlNamespaces);
+                Select(select, info);
                 break;
-            case "INSERT" or "UPDATE" or "DELETE":
-                Dml(verb, t);
+            case InsertStatement { InsertSpecification.InsertSource: ExecuteInsertSource e } i:
+                var target = Table(((NamedTableReference)i.InsertSpecification.Target).SchemaObject).Sql;
+                var captured = capture;
+                capture = [];
+                List<object?[]> got;
+                try { Execute(e.Execute); }
+                finally { (got, capture) = (capture, captured); }
+                var list = i.InsertSpecification.Columns.Count == 0 ? "" : "(" + string.Join(", ", i.InsertSpecification.Columns.Select(c => SqlText.Q(c.MultiPartIdentifier.Identifiers[^1].Value))) + ") ";
+                foreach (var row in got)
+                {
+                    using var cmd = Command($"INSERT INTO {target} {list}VALUES ({string.Join(", ", row.Select((_, k) => "@__v" + k))})");
+                    for (int k = 0; k < row.Length; k++) cmd.Parameters.AddWithValue("@__v" + k, row[k] ?? DBNull.Value);
+                    cmd.ExecuteNonQuery();
+                }
+                Done(0x10, 0xC3, got.Count);
                 break;
-            case "CREATE" when t.Count > 2 && t[1].Is("DATABASE"):
-                if (server.Database(t[2].Text) != null) throw new SqlError(1801, $"Database '{t[2].Text}' already exists. Choose a different database name.");
-                Open(Path.Combine(server.Folder, t[2].Text + ".db"), false).Dispose();
+            case InsertStatement i:
+                var sqlInsert = T().Insert(i, out var into);
+                int n = NonQuery(sqlInsert);
+                identity = n > 0 && Read($"SELECT sql LIKE '%AUTOINCREMENT%' FROM {Schema(into)}sqlite_master WHERE type = 'table' AND name = {Bare(into)}").Rows is [[1L]]
+                    ? Read("SELECT last_insert_rowid()").Rows[0][0] : null;
+                Done(0x10, 0xC3, n);
+                break;
+            case UpdateStatement u:
+                Done(0x10, 0xC5, NonQuery(T().Update(u)));
+                break;
+            case DeleteStatement d:
+                Done(0x10, 0xC4, NonQuery(T().Delete(d)));
+                break;
+            case TruncateTableStatement t:
+                NonQuery("DELETE FROM " + Table(t.TableName).Sql);
                 Done(0, 0, 0);
                 break;
-            case "CREATE" when t.Count > 2 && t[1].Is("TABLE"):
-                NonQuery(Fix(SqlText.CreateTable(t)));
+            case CreateDatabaseStatement c:
+                var dbName = c.DatabaseName.Value;
+                if (server.Database(dbName) != null) throw new SqlError(1801, $"Database '{dbName}' already exists. Choose a different database name.");
+                Open(Path.Combine(server.Folder, dbName + ".db"), false).Dispose();
                 Done(0, 0, 0);
                 break;
-            case "EXEC" or "EXECUTE":
-                int at = t.Count > 2 && t[1].Kind == K.Var && t[2].Is("=") ? 3 : 1, end = at + 1;
-                while (end + 1 < t.Count && t[end].Is(".")) end += 2;
-                Call(string.Concat(t[at..end].Select(x => x.Text)), end < t.Count ? src[t[end].Pos..t[^1].End] : "");
-                if (at == 3) vars[t[1].Text] = 0L;
+            case CreateTableStatement c:
+                var defs = c.Definition.ColumnDefinitions;
+                foreach (var sql in T().CreateTable(c.SchemaObjectName, defs.Select(x => new ColInfo(x.ColumnIdentifier.Value, x.DataType == null ? null : SqlText.TypeName(x.DataType))).ToList(),
+                             defs, c.Definition.TableConstraints.OfType<UniqueConstraintDefinition>()))
+                    NonQuery(sql);
                 Done(0, 0, 0);
                 break;
-            case "" or "BEGIN" or "COMMIT" or "ROLLBACK" or "WHILE" or "USE" or "RETURN":
-                throw new SqlError(50000, $"The stand-in SQL Server does not serve '{SqlText.Sql(t.Take(3))} …'.");
+            case CreateViewStatement v:
+                NonQuery($"CREATE VIEW {Table(v.SchemaObjectName).Sql} AS {T().Select(v.SelectStatement.QueryExpression, v.SelectStatement.WithCtesAndXmlNamespaces).Sql}");
+                Done(0, 0, 0);
+                break;
+            case CreateIndexStatement:
+                Done(0, 0, 0);
+                break;
+            case DropTableStatement d:
+                foreach (var o in d.Objects)
+                {
+                    var (sql, existing) = Table(o);
+                    if (existing == null && !d.IsIfExists) throw new SqlError(3701, $"Cannot drop the table '{o.BaseIdentifier.Value}', because it does not exist or you do not have permission.");
+                    NonQuery("DROP TABLE IF EXISTS " + sql);
+                }
+                Done(0, 0, 0);
+                break;
+            case CreateProcedureStatement or CreateFunctionStatement:
+                NonQuery("CREATE TABLE IF NOT EXISTS \"__modules\" (name TEXT PRIMARY KEY COLLATE NOCASE, text TEXT)");
+                using (var cmd = Command("INSERT INTO \"__modules\" (name, text) VALUES (@__name, @__text)"))
+                {
+                    cmd.Parameters.AddWithValue("@__name", (st as CreateProcedureStatement)?.ProcedureReference.Name.BaseIdentifier.Value ?? ((CreateFunctionStatement)st).Name.BaseIdentifier.Value);
+                    cmd.Parameters.AddWithValue("@__text", src.Substring(st.StartOffset, st.FragmentLength));
+                    try { cmd.ExecuteNonQuery(); }
+                    catch (SqliteException) { throw new SqlError(2714, "There is already an object with that name in the database."); }
+                }
+                Done(0, 0, 0);
+                break;
+            case ExecuteStatement e:
+                Execute(e.ExecuteSpecification);
+                Done(0, 0, 0);
+                break;
+            case DeclareCursorStatement c:
+                cursors[c.Name.Value] = (c.CursorDefinition.Select, [], 0);
+                break;
+            case OpenCursorStatement o:
+                var cur = Cursor(o.Cursor);
+                var (cq, _) = T().Select(cur.Select.QueryExpression, cur.Select.WithCtesAndXmlNamespaces);
+                cursors[o.Cursor.Name.Value] = (cur.Select, Read(cq).Rows, 0);
+                break;
+            case FetchCursorStatement f:
+                var c0 = Cursor(f.Cursor);
+                fetchStatus = c0.At < c0.Rows.Count ? 0 : -1;
+                if (fetchStatus == 0)
+                {
+                    for (int k = 0; k < f.IntoVariables.Count; k++) vars[f.IntoVariables[k].Name] = Assign(c0.Rows[c0.At][k], VarType(f.IntoVariables[k].Name));
+                    cursors[f.Cursor.Name.Value] = c0 with { At = c0.At + 1 };
+                }
+                break;
+            case CloseCursorStatement c:
+                Cursor(c.Cursor);
+                break;
+            case DeallocateCursorStatement c:
+                Cursor(c.Cursor);
+                cursors.Remove(c.Cursor.Name.Value);
+                break;
             default:
-                NonQuery(Fix(t));
-                Done(0, 0, 0);
-                break;
+                throw SqlText.NotServed(st);
         }
     }
 
-    /// <summary>A procedure call: the host ERP's own (AP_…, JL_…) are recorded and answer status 0; any other is unknown.</summary>
+    (SelectStatement Select, List<object?[]> Rows, int At) Cursor(CursorId id) =>
+        cursors.TryGetValue(id.Name.Value, out var c) ? c : throw new SqlError(16916, $"A cursor with the name '{id.Name.Value}' does not exist.");
+
+    /// <summary>EXEC: a procedure a seed defined runs with its arguments; the host ERP's own (AP_…, JL_…) are recorded and answer status 0.</summary>
+    void Execute(ExecuteSpecification spec)
+    {
+        var proc = (spec.ExecutableEntity as ExecutableProcedureReference)?.ProcedureReference?.ProcedureReference?.Name ?? throw SqlText.NotServed(spec);
+        var args = spec.ExecutableEntity.Parameters.Select(p => (Name: p.Variable?.Name, Value: Scalar(p.ParameterValue))).ToList();
+        if (spec.Variable != null) vars[spec.Variable.Name] = 0L;
+        var module = Module(proc.BaseIdentifier.Value);
+        if (module is not CreateProcedureStatement body)
+        {
+            Call(proc.BaseIdentifier.Value, string.Join(", ", args.Select(a => (a.Name == null ? "" : a.Name + "=") + (a.Value is string s ? "'" + s + "'" : a.Value ?? "NULL"))));
+            return;
+        }
+        var (outerVars, outerTypes, outerSrc) = (vars, types, src);
+        (vars, types, src) = (new(StringComparer.OrdinalIgnoreCase), new(StringComparer.OrdinalIgnoreCase), modules[proc.BaseIdentifier.Value].Text);
+        try
+        {
+            for (int i = 0; i < body.Parameters.Count; i++)
+            {
+                var p = body.Parameters[i];
+                var type = SqlText.TypeName(p.DataType);
+                var arg = args.FindIndex(a => string.Equals(a.Name, p.VariableName.Value, StringComparison.OrdinalIgnoreCase));
+                types[p.VariableName.Value] = type;
+                vars[p.VariableName.Value] = Assign(arg >= 0 ? args[arg].Value : i < args.Count && args[i].Name == null ? args[i].Value : p.Value == null ? null : Scalar(p.Value), type);
+            }
+            foreach (var s in body.StatementList.Statements) Exec(s);
+        }
+        catch (Signal s) when (s.Kind == "RETURN") { }
+        finally { (vars, types, src) = (outerVars, outerTypes, outerSrc); }
+    }
+
+    /// <summary>A procedure call that no seed defined: the host ERP's own (AP_…, JL_…) are recorded and answer status 0; any other is unknown.</summary>
     void Call(string name, string args)
     {
         var proc = name.Split('.')[^1].Trim('[', ']');
@@ -344,37 +499,129 @@ sealed class Session(StandInServer server, Stream stream)
         server.Record((proc + " " + args.Trim()).Trim());
     }
 
-    List<Tok> Fix(List<Tok> t) => SqlText.Fix(t, SysView);
+    /// <summary>A procedure or function a seed defined in this database (CREATE PROCEDURE / FUNCTION), parsed.</summary>
+    TSqlStatement? Module(string name)
+    {
+        if (Read("SELECT 1 FROM sqlite_master WHERE name = '__modules'").Rows.Count == 0) return null;
+        using var cmd = Command("SELECT text FROM \"__modules\" WHERE name = @__name");
+        cmd.Parameters.AddWithValue("@__name", name);
+        if (cmd.ExecuteScalar() is not string text) return null;
+        if (!modules.TryGetValue(name, out var m) || m.Text != text)
+        {
+            var script = (TSqlScript)new TSql160Parser(true).Parse(new StringReader(text), out _);
+            modules[name] = m = (text, script.Batches[0].Statements[0]);
+        }
+        return m.Statement;
+    }
 
-    SqliteCommand Command(List<Tok> t, SqliteConnection? other = null)
+    public (List<ProcedureParameter> Params, ScalarExpression Body, string Type)? Function(string name)
+    {
+        if (Module(name) is not CreateFunctionStatement { ReturnType: ScalarFunctionReturnType r } f) return null;
+        var ret = f.StatementList.Statements.SelectMany(s => s is BeginEndBlockStatement b ? b.StatementList.Statements : [s]).OfType<ReturnStatement>().FirstOrDefault();
+        return ret?.Expression == null ? throw SqlText.NotServed(f) : ([.. f.Parameters], ret.Expression, SqlText.TypeName(r.DataType));
+    }
+
+    public string? VarType(string name) => types.GetValueOrDefault(name) ?? (vars.TryGetValue(name, out var v) ? v switch
+    {
+        long => "BIGINT", double => "FLOAT", string => "NVARCHAR(4000)", byte[] => "VARBINARY(MAX)", _ => null
+    } : null);
+
+    public object? Global(string name) => name.ToUpperInvariant() switch
+    {
+        "@@FETCH_STATUS" => fetchStatus,
+        "@@IDENTITY" => identity,
+        "@@VERSION" => "Stand-in SQL Server (not a SQL Server)",
+        _ => throw new SqlError(137, $"Must declare the scalar variable \"{name}\".")
+    };
+
+    /// <summary>A table or view as SQLite names it: dbo. dropped, another schema kept in the name ("CDN.Bazy"),
+    /// #temp tables in SQLite's per-connection temp schema, another database's tables through ATTACH.</summary>
+    public (string Sql, List<ColInfo>? Cols) Table(SchemaObjectName n)
+    {
+        var name = n.SchemaIdentifier == null || n.SchemaIdentifier.Value.Equals("dbo", StringComparison.OrdinalIgnoreCase)
+            ? n.BaseIdentifier.Value : n.SchemaIdentifier.Value + "." + n.BaseIdentifier.Value;
+        var schema = name.StartsWith('#') ? "temp" : n.DatabaseIdentifier?.Value is { } other && !other.Equals(db, StringComparison.OrdinalIgnoreCase) ? Attach(other) : "main";
+        using var cmd = Command("SELECT name, type FROM pragma_table_info(@__t, @__s)");
+        cmd.Parameters.AddWithValue("@__t", name);
+        cmd.Parameters.AddWithValue("@__s", schema);
+        using var rd = cmd.ExecuteReader();
+        var cols = new List<ColInfo>();
+        while (rd.Read()) cols.Add(new(rd.GetString(0), rd.GetString(1) is var t && t != "" ? t.Replace("(-1)", "(MAX)") : null));
+        return ((schema == "main" ? "" : SqlText.Q(schema) + ".") + SqlText.Q(name), cols.Count == 0 ? null : cols);
+    }
+
+    static string Schema(string table) => table.LastIndexOf(".\"", StringComparison.Ordinal) is var dot && dot > 0 ? table[..(dot + 1)] : "";
+    static string Bare(string table) => "'" + table[(Schema(table).Length + 1)..^1].Replace("\"\"", "\"").Replace("'", "''") + "'";
+
+    /// <summary>Another database of this server, attached under its own name.</summary>
+    string Attach(string name)
+    {
+        var d = server.Database(name) ?? throw new SqlError(911, $"Database '{name}' does not exist. Make sure that the name is entered correctly.");
+        if (Read($"SELECT 1 FROM pragma_database_list WHERE name = '{d.Name.Replace("'", "''")}'").Rows.Count == 0)
+            NonQuery($"ATTACH DATABASE '{d.Path.Replace("'", "''")}' AS {SqlText.Q(d.Name)}");
+        return d.Name;
+    }
+
+    public long? ObjectId(string name, string? type)
+    {
+        var bare = name.Split('.')[^1].Trim('[', ']', '"');
+        var kinds = type?.Trim().ToUpperInvariant() switch { "U" => "'table'", "V" => "'view'", _ => "'table','view'" };
+        return Read($"SELECT rowid FROM {(bare.StartsWith('#') ? "temp." : "")}sqlite_master WHERE type IN ({kinds}) AND name = '{bare.Replace("'", "''")}' COLLATE NOCASE").Rows
+            .Select(r => (long?)r[0]).FirstOrDefault() ?? (type is null or "P" or "FN" && Module(bare) != null ? 0 : null);
+    }
+
+    /// <summary>A value assigned to a variable of the given type, converted as SQL Server converts it.</summary>
+    static object? Assign(object? v, string? type) => type == null ? v : Tsql.Cast(v, type, null, false, null);
+
+    bool Truth(BooleanExpression b) => Read("SELECT CASE WHEN " + T().Cond(b) + " THEN 1 ELSE 0 END").Rows[0][0] is 1L;
+
+    object? Scalar(ScalarExpression e)
+    {
+        var rows = Read("SELECT " + T().Expr(e).S).Rows;
+        return rows.Count > 0 ? rows[0][0] : null;
+    }
+
+    SqliteCommand Command(string sql, SqliteConnection? other = null)
     {
         var cmd = (other ?? con!).CreateCommand();
         cmd.Transaction = other == null ? tx : null;
-        cmd.CommandText = SqlText.Sql(t);
-        foreach (var name in SqlText.Lex(cmd.CommandText).Where(x => x.Kind == K.Var).Select(x => x.Text).Distinct())
+        cmd.CommandText = sql;
+        foreach (var name in Variables(sql))
         {
-            var value = name == "@__identity" ? identity
-                : vars.TryGetValue(name, out var v) ? v : throw new SqlError(137, $"Must declare the scalar variable \"{name}\".");
-            cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+            if (!vars.TryGetValue(name, out var value)) throw new SqlError(137, $"Must declare the scalar variable \"{name}\".");
+            cmd.Parameters.AddWithValue(name, value switch { null => DBNull.Value, decimal d => Tds.Number(d), bool b => b ? 1L : 0L, _ => value });
         }
         return cmd;
     }
 
-    void NonQuery(List<Tok> t)
+    /// <summary>The @variables an SQL text names outside its quoted strings and names.</summary>
+    static HashSet<string> Variables(string sql)
     {
-        using var cmd = Command(t);
-        cmd.ExecuteNonQuery();
+        var r = new HashSet<string>();
+        for (int i = 0; i < sql.Length; i++)
+        {
+            char c = sql[i];
+            if (c is '\'' or '"') i = sql.IndexOf(c, i + 1) is var e && e < 0 ? sql.Length : e;
+            else if (c == '@' && i + 1 < sql.Length && (char.IsLetter(sql[i + 1]) || sql[i + 1] == '_'))
+            {
+                int s = i;
+                for (i++; i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] is '_' or '@' or '$' or '#');) i++;
+                if (!sql[s..i].StartsWith("@__")) r.Add(sql[s..i]);
+                i--;
+            }
+        }
+        return r;
     }
 
-    object? Scalar(List<Tok> expr)
+    int NonQuery(string sql)
     {
-        var rows = Read(Fix([new(K.Raw, "SELECT"), .. expr])).Rows;
-        return rows.Count > 0 ? rows[0][0] : null;
+        using var cmd = Command(sql);
+        return Math.Max(cmd.ExecuteNonQuery(), 0);
     }
 
-    (string[] Names, (string? Table, string? Column)[] Bases, List<object?[]> Rows) Read(List<Tok> t, SqliteConnection? other = null)
+    (string[] Names, (string? Table, string? Column)[] Bases, List<object?[]> Rows) Read(string sql, SqliteConnection? other = null)
     {
-        using var cmd = Command(t, other);
+        using var cmd = Command(sql, other);
         using var rd = cmd.ExecuteReader();
         var names = Enumerable.Range(0, rd.FieldCount).Select(rd.GetName).ToArray();
         var bases = rd.GetSchemaTable().Rows.Cast<DataRow>().Select(r => (r["BaseTableName"] as string, r["BaseColumnName"] as string)).ToArray();
@@ -388,18 +635,18 @@ sealed class Session(StandInServer server, Stream stream)
         return (names, bases, rows);
     }
 
-    void Select(List<Tok> t)
+    /// <summary>A result set to the client (or to INSERT … EXEC), typed as the query's T-SQL says where it says it.</summary>
+    void Select(string sql, List<ColInfo>? info)
     {
-        var hints = SqlText.Hints(t);
-        var (names, bases, rows) = Read(Fix(t));
-        if (hints?.Length != names.Length) hints = null;
+        var (names, bases, rows) = Read(sql);
+        if (capture != null) { capture.AddRange(rows); return; }
+        if (info?.Count != names.Length) info = null;
         var declared = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
         var cols = new List<Col>();
         for (int i = 0; i < names.Length; i++)
         {
-            var name = Regex.IsMatch(names[i], @"[()@+\-*/']|^\d") ? "" : names[i];
-            var col = ColumnOf(name, hints?[i] ?? (bases[i] is (string table, string column) ? Declared(table, column, declared) : null));
-            if (col == null || !rows.All(r => Convert(col, r[i], out _))) col = Infer(name, rows.Select(r => r[i]));
+            var col = ColumnOf(names[i], info?[i].Type ?? (bases[i] is (string table, string column) ? Declared(table, column, declared) : null));
+            if (col == null || !rows.All(r => Convert(col, r[i], out _))) col = Infer(names[i], rows.Select(r => r[i]));
             foreach (var r in rows) Convert(col, r[i], out r[i]);
             if (rows.Any(r => r[i] is string s && s.Length > 4000 || r[i] is byte[] b && b.Length > 8000)) col = col with { Max = true };
             cols.Add(col);
@@ -410,40 +657,27 @@ sealed class Session(StandInServer server, Stream stream)
         Done(0x10, 0xC1, rows.Count);
     }
 
-    void Dml(string verb, List<Tok> t)
-    {
-        var s = verb == "UPDATE" ? SqlText.UpdateFrom(t) : verb == "DELETE" ? SqlText.DeleteFrom(t) : t;
-        if (verb == "INSERT" && !t[1].Is("INTO")) s = [t[0], new(K.Raw, "INTO"), .. t[1..]];
-        if (verb == "INSERT" && s[2].Kind == K.Var) throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
-        int n;
-        using (var cmd = Command(Fix(s))) n = Math.Max(cmd.ExecuteNonQuery(), 0);
-        if (verb == "INSERT")
-            identity = n > 0 && Scalar([new(K.Raw, $"EXISTS (SELECT 1 FROM sqlite_master WHERE type = 'table' AND name = '{s[2].Text.Replace("'", "''")}' COLLATE NOCASE AND sql LIKE '%AUTOINCREMENT%')")]) is 1L
-                ? Scalar([new(K.Raw, "last_insert_rowid()")]) : null;
-        Done(0x10, (ushort)(verb == "INSERT" ? 0xC3 : verb == "DELETE" ? 0xC4 : 0xC5), n);
-    }
-
     string? Declared(string table, string column, Dictionary<string, Dictionary<string, string>> cache)
     {
         if (!cache.TryGetValue(table, out var types))
         {
-            var rows = Read([new(K.Raw, $"SELECT name, type FROM pragma_table_info('{table.Replace("'", "''")}')")]).Rows;
+            var rows = Read($"SELECT name, type FROM pragma_table_info('{table.Replace("'", "''")}')").Rows;
             cache[table] = types = rows.ToDictionary(r => (string)r[0]!, r => (string)r[1]!, StringComparer.OrdinalIgnoreCase);
         }
         return types.GetValueOrDefault(column);
     }
 
     /// <summary>The inline view that stands for sys.databases, or [db].sys.tables / sys.columns.</summary>
-    string SysView(string? name, string view)
+    public string SysView(string? name, string view)
     {
         if (view == "databases")
             return View(["name", "database_id", "state", "state_desc"],
                 StandInServer.SystemDatabases.Concat(server.Databases()).Select((n, i) => new object[] { n, i + 1L, 0L, "ONLINE" }));
         if (view is not ("tables" or "columns")) throw new SqlError(208, $"Invalid object name 'sys.{view}'.");
-        const string sql = "SELECT m.rowid, m.name, p.cid + 1, p.name, p.\"notnull\" FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'";
+        const string sql = "SELECT m.rowid, m.name, p.cid + 1, p.name, p.\"notnull\" FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' AND m.name <> '__modules'";
         (string Path, string Name)? d = name == null ? null : server.Database(name) ?? throw new SqlError(911, $"Database '{name}' does not exist.");
         using var other = d == null || d.Value.Name == db ? null : Open(d.Value.Path, true);
-        var rows = Read([new(K.Raw, sql)], other).Rows;
+        var rows = Read(sql, other).Rows;
         return view == "tables"
             ? View(["name", "object_id", "schema_id", "type", "type_desc", "is_ms_shipped"],
                 rows.DistinctBy(r => r[0]).Select(r => new object[] { r[1]!, r[0]!, 1L, "U", "USER_TABLE", 0L }))
@@ -525,7 +759,8 @@ sealed class Session(StandInServer server, Stream stream)
     static readonly (string Pattern, int Number, string Message)[] Errors =
     [
         (@"^no such table: (?:main\.)?(.+)$", 208, "Invalid object name '$1'."),
-        (@"^int4 overflow: (.+)$", 248, "The conversion of the varchar value '$1' overflowed an int column."),
+        (@"^table (.+) has \d+ columns but \d+ values were supplied", 213, "Column name or number of supplied values does not match table definition."),
+        (@"^no such function: (.+)$", 195, "'$1' is not a recognized built-in function name."),
         (@"^no such column: (?:.*\.)?(.+)$", 207, "Invalid column name '$1'."),
         (@"^NOT NULL constraint failed: (\w+)\.(\w+)", 515, "Cannot insert the value NULL into column '$2', table '{db}.dbo.$1'; column does not allow nulls. INSERT fails."),
         (@"^CHECK constraint failed: trunc (\w+)\.(\w+)", 2628, "String or binary data would be truncated in table '{db}.dbo.$1', column '$2'."),
