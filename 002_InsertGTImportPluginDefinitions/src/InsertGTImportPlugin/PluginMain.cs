@@ -39,7 +39,6 @@ namespace InsertGTImportPlugin
             new InterFirmaPozycja(),
             new DefinicjaNumeracji(),
             new AdresyFirmy(),
-            new FormaPlatnosci(),
             new KasyFirmy(),
             new RachunekFirmy(),
             new Pracownik(),

@@ -3,7 +3,7 @@ using Shared.DataStructures;
 using Shared.PluginCore.Helpers;
 using Shared.PluginCore.TableDefinition;
 
-namespace InsertGTImportPlugin.Definitions.Kontrahent.Firma
+namespace OptimaImportPlugin.Definitions.Kontrahent.Firma
 {
     /// <summary>
     /// Maps payment forms one to one from CDN.FormyPlatnosci, with ID_FIRMY and ID_PLATNIKA fixed
