@@ -403,7 +403,8 @@ sealed class SqlText(ICatalog catalog, string script)
                 if (qual == null ? i < 0 : !Same(src.Alias, qual)) continue;
                 var type = i >= 0 ? src.Cols![i].Type : null;
                 if (src.Apply && i >= 0) return new($"json_extract({Q(src.Alias)}.value, '$[{i}]')", type);
-                return new((qual == null ? "" : Q(src.Alias) + ".") + Q(col), type);
+                // Qualified as SQL Server binds it: an ON clause sees only the tables joined so far.
+                return new(Q(src.Alias) + "." + Q(col), type);
             }
         return new((qual == null ? "" : Q(qual) + ".") + Q(col), null);
     }
@@ -521,7 +522,7 @@ sealed class SqlText(ICatalog catalog, string script)
         }
         Sql Arg(int i) => Expr(ps[i]);
         string Args() => string.Join(", ", ps.Select(p => Expr(p).S));
-        string Part() => Lit(((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
+        string Part() => Lit(ps[0] is IdentifierLiteral id ? id.Value : ((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
         string Over() => f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(p => Expr(p).S)) : "")
             + (f.OverClause.OrderByClause != null ? Order(f.OverClause.OrderByClause, null) : "") + ")";
         return name switch

@@ -76,6 +76,8 @@ static class Tsql
     static object? Conv(object v, string type, int? style, string? from)
     {
         var (b, a, s) = Type(type);
+        // An empty string is 0 to the whole numbers, bit and float, and 1900-01-01 to the dates.
+        if (v is string blank && blank.Trim() == "" && (IsWhole(type) || IsDate(type) || b is "FLOAT" or "REAL")) v = 0L;
         switch (b)
         {
             case "INT" or "BIGINT" or "SMALLINT" or "TINYINT":
@@ -107,7 +109,7 @@ static class Tsql
                 return v is string f ? double.TryParse(f.Trim(), NumberStyles.Float, Inv, out var g) ? g : throw new SqlError(8114, "Error converting data type varchar to float.")
                     : System.Convert.ToDouble(v, Inv);
             case "DATE" or "DATETIME" or "DATETIME2" or "SMALLDATETIME":
-                if (b == "DATE" && v is long or double) throw new SqlError(529, "Explicit conversion from data type int to date is not allowed.");
+                if (b == "DATE" && v is long or double && !(v is 0L)) throw new SqlError(529, "Explicit conversion from data type int to date is not allowed.");
                 var at = Date(v, IsDate(from) ? null : style) ?? throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
                 return b == "DATE" ? at.ToString("yyyy-MM-dd", Inv) : at.ToString(Tds.DateFormat, Inv);
             case "CHAR" or "VARCHAR" or "NCHAR" or "NVARCHAR" or "TEXT" or "NTEXT" or "SYSNAME":
