@@ -67,7 +67,8 @@ internal static class MsSqlSource
         {
             var result = import.Import(table);
             Assert.True(result.IsSuccess, table.Name + ": " + string.Join(" | ", staging.TableLogs(table.Name)));
-            Assert.True(save.SaveImportedRows(table).IsSuccess);
+            var saved = save.SaveImportedRows(table);
+            Assert.True(saved.IsSuccess, table.Name + ": " + (saved.IsFailure ? saved.Error : ""));
             Assert.True(save.SaveTable(table).IsSuccess);
             table.Rows.Clear();
         }
