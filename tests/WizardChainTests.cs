@@ -1,9 +1,13 @@
 using CsvImportPlugin;
 using Shared.Enums;
+using SyvaNix.Definitions;
+using SyvaNix.Enums;
 using SyvaNix.Services;
 using SyvaNix.Services.Validators;
 using SyvaNix.Services.Wizard;
 using SyvaNix.Tests.Support;
+using SyvaNix.ViewModels.WizardSteps;
+using SyvaNix.ViewModels.WizardSteps.Models;
 using Xunit;
 
 namespace SyvaNix.Tests;
@@ -56,6 +60,51 @@ public class WizardChainTests
         var reloaded = service.LoadTableRows(kontrahent).Value[1];
         Assert.Equal(RowStatus.Valid, reloaded.RowStatus);
         Assert.Empty(reloaded.RowStatusReasons);
+    }
+
+    [Fact]
+    public void ResumedFileMigrationComesBackAtItsStepWithItsTablesStatuses()
+    {
+        using var staging = new StagingContext();
+        var context = staging.Context;
+        var plugin = new PluginMain();
+        staging.SelectPlugin(plugin, StagingContext.CsvSource());
+        var ticked = StagingContext.CsvTables.Select(t => t.Table).ToArray();
+        // The file step: its folder chosen, every table without a file un-ticked; Next saves the config.
+        var fileStep = new FileConfigViewModel(context.LogService, context.Tables, new TableDataService(context));
+        fileStep.SetPlugin(plugin);
+        fileStep.BaseFolder = StagingContext.CsvSource().BaseFolder!;
+        foreach (var row in fileStep.Files.Where(f => !ticked.Contains(f.TableName)))
+            row.IsToImport = false;
+        var config = fileStep.ValidateAndGetConfig()!;
+        Assert.True(context.SqliteService.SaveFileConnectionConfig(config).IsSuccess);
+        context.ImportContext.ConnectionConfig = config;
+        // The un-ticked tables saved Disabled, the others loaded and verified; the run stops at verification.
+        foreach (var table in context.Tables.Where(t => !ticked.Contains(t.Name)))
+        {
+            table.TableStatus = TableStatus.Disabled;
+            Assert.True(new WizardSaveService(context).SaveTable(table).IsSuccess);
+        }
+        staging.ImportAndVerify(ticked);
+        Assert.True(context.SqliteService.SaveStep(WizardStep.DataVerification).IsSuccess);
+
+        // The resume as WizardViewModel.LoadStepState runs it (that view model builds WPF views): the
+        // saved file config put on the file step's rows as ApplyFileConfigToViewModel does, the
+        // source checked as ValidateStepConnections does, the statuses loaded.
+        var saved = context.SqliteService.LoadFileConnectionConfig(ConnectionType.FileCsv).Value;
+        var resumed = new FileConfigViewModel(context.LogService, context.Tables, new TableDataService(context));
+        resumed.SetPlugin(plugin);
+        resumed.BaseFolder = saved.BaseFolder!;
+        resumed.Files.Clear();
+        foreach (var (table, file) in saved.TableFiles!)
+            resumed.Files.Add(new FileConfigItemViewModel { TableName = table, FileName = file });
+        var tables = TableDataRegistry.RegisterDefinitions();
+
+        Assert.Equal(WizardStep.DataVerification, context.SqliteService.LoadStep().Value);
+        Assert.True(resumed.Validate(showMessageBox: false));
+        Assert.True(context.SqliteService.LoadTableStatuses(tables).IsSuccess);
+        Assert.Equal(["FIRMA Verified", "KASY_FIRMY Verified", "MAGAZYN Verified", "KONTRAHENT WithWarnings"],
+            tables.Where(t => t.TableStatus != TableStatus.Disabled).OrderBy(t => t.Position).Select(t => $"{t.Name} {t.TableStatus}"));
     }
 
     [Fact]

@@ -248,7 +248,9 @@ namespace SyvaNix.ViewModels.WizardSteps
         private BaseFileConnectionConfig GetConfig()
         {
             var tableFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var csvFile in Files)
+            // Only the rows ticked for import are stored, so a resumed run rebuilds just those and
+            // checks no file for a table the user left out.
+            foreach (var csvFile in Files.Where(f => f.IsToImport))
             {
                 // The full FileName string, including any comma-separated parts, is stored under
                 // the table name. Because the dictionary ignores case, a later row whose name
