@@ -6,6 +6,7 @@ using SyvaNix.Services;
 using SyvaNix.Services.Validators;
 using SyvaNix.Services.Wizard;
 using SyvaNix.Tests.Support;
+using SyvaNix.ViewModels.TablePreview;
 using SyvaNix.ViewModels.WizardSteps;
 using SyvaNix.ViewModels.WizardSteps.Models;
 using Xunit;
@@ -105,6 +106,28 @@ public class WizardChainTests
         Assert.True(context.SqliteService.LoadTableStatuses(tables).IsSuccess);
         Assert.Equal(["FIRMA Verified", "KASY_FIRMY Verified", "MAGAZYN Verified", "KONTRAHENT WithWarnings"],
             tables.Where(t => t.TableStatus != TableStatus.Disabled).OrderBy(t => t.Position).Select(t => $"{t.Name} {t.TableStatus}"));
+    }
+
+    [Fact]
+    public void PreviewEditsOfADecimalTypedWithACommaAndOfANumericWithAScaleAreSaved()
+    {
+        using var staging = new StagingContext();
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
+        staging.ImportAndVerify("KONTRAHENT");
+        var kontrahent = staging.Table("KONTRAHENT");
+        var service = new TableDataService(staging.Context);
+        var row = service.LoadTableRows(kontrahent).Value[0];
+
+        // The preview row as TablePreviewViewModel.LoadRows builds it (that view model needs WPF's
+        // CollectionViewSource), edited in the grid, then saved as its Save does.
+        var item = new TablePreviewItemViewModel(kontrahent.StructureColumns.Select((c, i) => (c.Key, Value: row[i])).ToDictionary(c => c.Key, c => c.Value),
+            kontrahent.StructureColumns.ToDictionary(c => c.Key, c => c.Value), row.RowStatus, null, null, 1);
+        item["LIMIT_KUPIECKI"] = "12,5";
+        item["DOMYSLNY_RABAT"] = "5.5";
+        Assert.True(staging.Context.SqliteService.UpdateRows(kontrahent, [item.Values]).IsSuccess);
+
+        var saved = service.LoadTableRows(kontrahent).Value[0];
+        Assert.Equal([12.5, 5.5], new[] { "LIMIT_KUPIECKI", "DOMYSLNY_RABAT" }.Select(c => Convert.ToDouble(kontrahent.Value(saved, c))));
     }
 
     [Fact]

@@ -56,7 +56,7 @@ namespace SyvaNix.ViewModels.TablePreview
             {
                 // Values that fail the type check are dropped silently and the cell keeps its old
                 // value.
-                if (!IsValidType(columnName, value))
+                if (!IsValidType(columnName, ref value))
                     return;
 
                 // Setting the same value again does not mark the row as edited.
@@ -116,7 +116,7 @@ namespace SyvaNix.ViewModels.TablePreview
             _rowStatus == RowStatus.Exported ||
             _rowStatus == RowStatus.ExportedWithWarning;
 
-        private bool IsValidType(string columnName, object? value)
+        private bool IsValidType(string columnName, ref object? value)
         {
             // Columns without a type definition accept any value.
             if (!_columnTypes.TryGetValue(columnName, out var typeDef))
@@ -131,20 +131,24 @@ namespace SyvaNix.ViewModels.TablePreview
             {
                 case ColumnDataType.SmallInt:
                 case ColumnDataType.Integer:
-                case ColumnDataType.Numeric:
-                    // All three integer kinds are checked with int, so a Numeric outside the Int32
-                    // range is rejected.
+                case ColumnDataType.Numeric when !(typeDef.Scale > 0):
+                    // The integer kinds and a Numeric without a scale are checked with int, so a
+                    // Numeric outside the Int32 range is rejected.
                     return int.TryParse(stringValue, out _);
 
                 case ColumnDataType.Decimal:
+                case ColumnDataType.Numeric:
                     // Comma becomes dot before parsing with the invariant culture, so "12,5" and
-                    // "12.5" both pass.
+                    // "12.5" both pass; the parsed number is what gets stored.
                     stringValue = stringValue.Replace(',', '.');
-                    return decimal.TryParse(
+                    if (!decimal.TryParse(
                         stringValue,
                         NumberStyles.Any,
                         CultureInfo.InvariantCulture,
-                        out _);
+                        out var number))
+                        return false;
+                    value = number;
+                    return true;
 
                 case ColumnDataType.Bit:
                     return bool.TryParse(stringValue, out _);
