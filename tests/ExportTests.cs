@@ -133,6 +133,36 @@ public class ExportTests
     }
 
     [Fact]
+    public async Task RetryAfterARejectedOrderLineSendsOnlyThatLine()
+    {
+        using var staging = new StagingContext();
+        using var target = new TargetDatabase();
+        // A target whose OPIS is narrower than the definition: "Gwoździe ocynkowane" does not fit.
+        target.CreateTable(staging.Table("POZYCJA_ZAMOWIENIA"), ("OPIS", "NVARCHAR(10)"));
+        staging.UseTarget(target);
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(("POZYCJA_ZAMOWIENIA", "POZYCJA_ZAMOWIENIA.csv")));
+        // The order and its two articles (POLE10 = source id), exported earlier as 7, 21 and 22.
+        var exported = (int)RowStatus.Exported;
+        Assert.True(staging.Context.SqliteService.ExecuteQuery(
+            $"INSERT INTO ZAMOWIENIE (idExport, ID_ZAMOWIENIA, ID_MAGAZYNU, RowStatus) VALUES (7, '1', '1', {exported});"
+            + "INSERT INTO ARTYKUL (idExport, ID_MAGAZYNU, POLE10, DATA_ZM_CZ, AKTYWNY_DLA_SYS_ZEW, INDEKS_PRODUCENTA, PODLEGA_PP, RowStatus)"
+            + $" VALUES (21, 1, '1', 0, 1, '', 0, {exported}), (22, 1, '2', 0, 1, '', 0, {exported});").IsSuccess);
+        staging.ImportAndVerify("POZYCJA_ZAMOWIENIA");
+        await staging.Export();
+        var lines = staging.Table("POZYCJA_ZAMOWIENIA");
+        var service = new TableDataService(staging.Context);
+
+        // The rejected line corrected in the preview; the export step run again.
+        var rejected = service.LoadTableRows(lines).Value[1];
+        Assert.Equal(RowStatus.ExportedError, rejected.RowStatus);
+        Assert.True(staging.Context.SqliteService.UpdateRows(lines, [new Dictionary<string, object> { ["idLocal"] = rejected[0], ["OPIS"] = "Gwoździe" }]).IsSuccess);
+        await staging.Export();
+
+        Assert.Equal(["1;7;21;Śruby", "2;7;22;Gwoździe"], target.Rows("SELECT ID_POZYCJI_ZAMOWIENIA, ID_ZAMOWIENIA, ID_ARTYKULU, OPIS FROM POZYCJA_ZAMOWIENIA ORDER BY ID_POZYCJI_ZAMOWIENIA"));
+        Assert.Equal(TableStatus.Exported, staging.Context.SqliteService.LoadAllTableStatuses().Value["POZYCJA_ZAMOWIENIA"]);
+    }
+
+    [Fact]
     public async Task NewCompanysDefaultWarehouseIsOneOfItsOwn()
     {
         using var staging = new StagingContext();

@@ -167,7 +167,7 @@ public class PozycjaZamowienia
                        POZYCJA_ZAMOWIENIA.POLE10
                 FROM POZYCJA_ZAMOWIENIA
                 JOIN ZAMOWIENIE ON POZYCJA_ZAMOWIENIA.ID_ZAMOWIENIA = ZAMOWIENIE.ID_ZAMOWIENIA
-                JOIN ARTYKUL ON POZYCJA_ZAMOWIENIA.ID_ARTYKULU = ARTYKUL.POLE10 AND ZAMOWIENIE.ID_MAGAZYNU = ARTYKUL.ID_MAGAZYNU;")
+                JOIN ARTYKUL ON POZYCJA_ZAMOWIENIA.ID_ARTYKULU = ARTYKUL.POLE10 AND ZAMOWIENIE.ID_MAGAZYNU = ARTYKUL.ID_MAGAZYNU")
         };
         
         // The returned TableData has both its structure and its export batch filled; callers get a
