@@ -101,8 +101,6 @@ public class FormaPlatnosciDataGenerator : IDataGenerator
                     insertCmd.Parameters.AddWithValue("@LINKI_PLATNOSCI", MapDbNull(row, "LINKI_PLATNOSCI"));
                     insertCmd.Parameters.AddWithValue("@MA_NR_TRANSAKCJI", MapDbNull(row, "MA_NR_TRANSAKCJI"));
                     insertCmd.Parameters.AddWithValue("@AKTYWNA", MapDbNull(row, "AKTYWNA"));
-                    // ID_FIRMY is copied as stored locally, without mapping through
-                    // FIRMA.idExport.
                     insertCmd.Parameters.AddWithValue("@ID_FIRMY", MapDbNull(row, "ID_FIRMY"));
                     insertCmd.Parameters.AddWithValue("@ID_PLATNIKA", MapDbNull(row, "ID_PLATNIKA"));
 
@@ -122,7 +120,13 @@ public class FormaPlatnosciDataGenerator : IDataGenerator
 
     private List<Dictionary<string, object>> GetFormyPlatnosciFromSqlite(ExportContext context)
     {
-        const string query = "SELECT * FROM FORMA_PLATNOSCI;";
+        // ID_FIRMY is taken from FIRMA.idExport, so the company id is the SQL Server one: the
+        // mapped column comes last and overwrites the stored one in the row. A company id 0 marks
+        // the forms shared by all companies and stays 0.
+        const string query = @"SELECT FORMA_PLATNOSCI.*,
+                CASE WHEN FORMA_PLATNOSCI.ID_FIRMY = 0 THEN 0 ELSE FIRMA.idExport END AS ID_FIRMY
+            FROM FORMA_PLATNOSCI
+            LEFT JOIN FIRMA ON FIRMA.ID_FIRMY = FORMA_PLATNOSCI.ID_FIRMY;";
         return QueryExecutor.ExecuteSqliteQuery(context, query).Value;
 
     }
