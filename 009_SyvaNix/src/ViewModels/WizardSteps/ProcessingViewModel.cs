@@ -226,8 +226,8 @@ namespace SyvaNix.ViewModels.WizardSteps
             }
         }
         /// <summary>
-        /// Use this or LoadTableStatusesToMemory, not both; each one adds items to _tableItems, and
-        /// calling both would break the index alignment with _tables.
+        /// This and LoadTableStatusesToMemory each rebuild _tableItems from _tables, so the index
+        /// alignment holds whichever runs last, however often.
         /// </summary>
         public bool LoadTables()
         {
@@ -237,6 +237,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 _integrationContext.LogService.AddImportLog(LogLevel.Info, "Brak tabel do migracji");
                 return false;
             }
+            _tableItems.Clear();
             // Zapisujemy tabele do migracji do sqlite
             foreach (var table in _tables)
             {
@@ -281,6 +282,7 @@ namespace SyvaNix.ViewModels.WizardSteps
                 return false;
             }
 
+            _tableItems.Clear();
             // dodajemy do kolekcji wyświetlanej na liście
             foreach (var table in _tables)
             {
