@@ -618,6 +618,9 @@ namespace SyvaNix.ViewModels.WizardSteps
         {
             IsBusy = true;
             ProgressCaption = "Czyszczenie bazy po migracji";
+            // The finalisation timer left running by the last table would show the spinner again
+            // after the cleanup has hidden it.
+            _finalizationExportTimer.Stop();
             ShowExportSpinner = true;
 
             var exportService = new WizardExportService(_integrationContext);
@@ -647,6 +650,7 @@ namespace SyvaNix.ViewModels.WizardSteps
             {
                 ProgressCaption = "Migracja danych zakończona, niepowodzenie w finalizacji";
             }
+            ShowExportSpinner = false;
             IsBusy = false;
             return resultClean.IsSuccess && resultSaveExportInfo.IsSuccess;
         }
