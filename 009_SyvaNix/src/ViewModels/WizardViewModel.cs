@@ -390,8 +390,7 @@ public class WizardViewModel : ViewModelBase
                 CurrentView = new MsSqlConfigView { DataContext = _targetConfigVm };
                 break;
             case WizardStep.Parameters:
-                // Loading with null rebuilds the parameter list each time this step is shown. A
-                // failure jumps to Finish via FinishCriticalError, but the parameters view is
+                // A failure jumps to Finish via FinishCriticalError, but the parameters view is
                 // still assigned afterwards and then replaced, because setting CurrentStep
                 // rebuilds the view.
                 Result result = _parametersVm.LoadParameters(null);
@@ -471,6 +470,11 @@ public class WizardViewModel : ViewModelBase
                         IsBusy = false;
                         return;
                     }
+                    // Another server or database offers other parameter choices (Optima: another
+                    // company), so the parameters are built again for it.
+                    if (_integrationContext.ImportContext.ConnectionConfig is MsSqlConnectionConfig previousConfig
+                        && (previousConfig.Server != importConfig.Server || previousConfig.Database != importConfig.Database))
+                        _parametersVm.ResetParameters();
                     _integrationContext.ImportContext.ConnectionConfig = importConfig;
                 }
                 else
