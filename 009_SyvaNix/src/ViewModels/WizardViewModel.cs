@@ -390,13 +390,13 @@ public class WizardViewModel : ViewModelBase
                 CurrentView = new MsSqlConfigView { DataContext = _targetConfigVm };
                 break;
             case WizardStep.Parameters:
-                // A failure jumps to Finish via FinishCriticalError, but the parameters view is
-                // still assigned afterwards and then replaced, because setting CurrentStep
-                // rebuilds the view.
+                // A failure jumps to Finish via FinishCriticalError, which shows the Finish view, so
+                // the parameters view is not assigned then.
                 Result result = _parametersVm.LoadParameters(null);
                 if (result.IsFailure)
                     FinishCriticalError($"Ładowanie parametrów zakończyło się błędem. Prawdodpobnie wybrano złą bazę.");
-                CurrentView = new ParametersView { DataContext = _parametersVm };
+                else
+                    CurrentView = new ParametersView { DataContext = _parametersVm };
                 break;
             case WizardStep.DataLoad:
                 CurrentView = new ProcessingView { DataContext = _processingVm };
