@@ -330,24 +330,21 @@ public class MsSqlConfigViewModel : ViewModelBase
     
     private async Task<bool> ValidateTargetDatabaseAsync(MsSqlConnectionConfig config, CancellationToken cancellationToken)
     {
-        // Dots are removed from both the required and the stored version before an integer
-        // comparison. For example, "1.2.3" becomes 123. This only orders versions correctly when
-        // both strings have the same segment layout.
-        string requiredVersion = Resources.AppInfo_Constants_RalsavelMagVersion.Replace(".", "");
+        // The stored version is read and compared with the required one segment by segment, so
+        // 2027.1.5 is newer than 2026.1.151683 and 2025.12.999999 is older.
         const string validationQuery =
-            "SELECT TOP(1) 1 AS OK FROM WAPRODBSTATE WHERE PRGKOD = 3 AND CONVERT(BIGINT, REPLACE(PRGWER,'.','')) >= @requiredVersion;";
+            "SELECT PRGWER FROM WAPRODBSTATE WHERE PRGKOD = 3;";
 
         try
         {
             await using var connection = await MsSqlConnectionService.OpenConnectionAsync(config, cancellationToken).ConfigureAwait(true);
             await using var cmd = connection.CreateCommand();
             cmd.CommandText = validationQuery;
-            // Convert.ToInt64 throws on a non-numeric resource value. The general catch below
-            // turns that into a validation error.
-            cmd.Parameters.AddWithValue("@requiredVersion", Convert.ToInt64(requiredVersion));
             var result = await cmd.ExecuteScalarAsync(cancellationToken).ConfigureAwait(true);
 
-            if (result is not null and not DBNull)
+            // Version.Parse throws on a malformed resource value. The general catch below turns
+            // that into a validation error.
+            if (Version.TryParse(result as string, out var version) && version >= Version.Parse(Resources.AppInfo_Constants_RalsavelMagVersion))
             {
                 _error = string.Empty;
                 return true;
