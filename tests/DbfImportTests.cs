@@ -51,9 +51,9 @@ public class DbfImportTests
         var artykul = staging.Execute("ARTYKUL");
 
         Assert.Equal("Firma Testowa", firma.Value(Assert.Single(firma.Rows), "NAZWA"));
-        // LP is renumbered from 1 and each warehouse gets a numbered symbol.
+        // LP is renumbered from 1 and each warehouse gets a numbered symbol, cut whole to SYMBOL's 10.
         Assert.Equal([1m, 2m], magazyn.Rows.Select(r => magazyn.Value(r, "ID_MAGAZYNU")));
-        Assert.Equal(["1_Główny", "2_Hurtownia"], magazyn.Rows.Select(r => magazyn.Value(r, "SYMBOL")));
+        Assert.Equal(["1_Główny", "2_Hurtowni"], magazyn.Rows.Select(r => magazyn.Value(r, "SYMBOL")));
         // An empty NR_KP falls back to NR_KW.
         Assert.Equal(["Kasa sklep", "Kasa zapasowa"], kasy.Rows.Select(r => kasy.Value(r, "NAZWA")));
         // Three articles from two files, once per warehouse, with ids running over all copies.

@@ -67,11 +67,10 @@ namespace SmallBusinessCyvatixImportPlugin.Definitions.Magazyn
             int symbolIdx = columnIndex["SYMBOL"];
             var original = row[nameMagIdx]?.ToString() ?? string.Empty;
             int maxLen = ReaderDbfHelper.GetMaxLength(columnDefinitions, "SYMBOL");
-            var truncated = ReaderDbfHelper.TruncateToLength(original, maxLen);
             // The 1-based row number prefix keeps symbols distinct even when names repeat. For
-            // example, row index 0 with the name "Main" gives "1_Main". The name is cut to the
-            // SYMBOL length limit before the prefix is added.
-            row[symbolIdx] = $"{rowIndex + 1}_{truncated}";
+            // example, row index 0 with the name "Main" gives "1_Main". The whole symbol, prefix
+            // included, is cut to the SYMBOL length limit.
+            row[symbolIdx] = ReaderDbfHelper.TruncateToLength($"{rowIndex + 1}_{original}", maxLen);
         }
 
         /// <summary>

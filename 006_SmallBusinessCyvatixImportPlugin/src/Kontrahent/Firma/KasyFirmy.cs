@@ -74,11 +74,9 @@ namespace SmallBusinessCyvatixImportPlugin.Definitions.Kontrahent.Firma
             string symbolBase = row[typeIndex]?.ToString() ?? string.Empty;
 
             int maxLength = ReaderDbfHelper.GetMaxLength(columnDefinitions, "SYMBOL");
-            // Only the TYP value is cut to the SYMBOL length; the row-number prefix is added after
-            // the cut.
-            string trimmed = ReaderDbfHelper.TruncateToLength(symbolBase, maxLength);
-            // The number is one-based, so the first row with TYP "KP" becomes "1_KP".
-            row[typeIndex] = $"{rowIndex + 1}_{trimmed}";
+            // The number is one-based, so the first row with TYP "KP" becomes "1_KP". The whole
+            // symbol, prefix included, is cut to the SYMBOL length.
+            row[typeIndex] = ReaderDbfHelper.TruncateToLength($"{rowIndex + 1}_{symbolBase}", maxLength);
         }
 
         /// <summary>
