@@ -473,12 +473,13 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqlitePluginService_SavePlugin_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqlitePluginService_SavePlugin_Error, plugin?.Name, ex.Message));
             }
         }
 
         public Result<IPlugin> LoadPlugin()
         {
+            string pluginAssemblyName = string.Empty;
             try
             {
                 using (var connection = SqliteConnectionService.OpenConnection(_connectionString))
@@ -488,7 +489,6 @@ namespace SyvaNix.Services.Sqlite
                         cmd.CommandText = @"SELECT Value FROM Settings WHERE Key = 'PluginName';";
                         using (var reader = cmd.ExecuteReader())
                         {
-                            string pluginAssemblyName = string.Empty;
                             if (reader.Read())
                             {
                                 pluginAssemblyName = reader.GetString(0);
@@ -548,7 +548,7 @@ namespace SyvaNix.Services.Sqlite
                             // The folder exists but no loaded assembly had the saved name.
                             if (pluginInstance == null)
                             {
-                                return Result.Failure<IPlugin>(string.Format(Properties.Resources.SqlitePluginService_LoadPlugin_NotFound, pluginAssemblyName));
+                                return Result.Failure<IPlugin>(string.Format(Properties.Resources.SqlitePluginService_LoadPlugin_NotFound, pluginAssemblyName, pluginsDir));
                             }
 
                             return Result.Success(pluginInstance);
@@ -558,7 +558,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<IPlugin>(Properties.Resources.SqlitePluginService_LoadPlugin_Error + ex.Message);
+                return Result.Failure<IPlugin>(string.Format(Properties.Resources.SqlitePluginService_LoadPlugin_Error, pluginAssemblyName, ex.Message));
             }
         }
     }

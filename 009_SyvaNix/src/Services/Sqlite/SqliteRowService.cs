@@ -649,9 +649,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                // Unlike the other methods, the message is appended to the resource text rather
-                // than formatted into it.
-                return Result.Failure(Properties.Resources.SqliteRowService_SaveRowValidators_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteRowService_SaveRowValidators_Error, ex.Message));
             }
         }
 
@@ -685,7 +683,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteRowService_SaveRowExportErrors_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteRowService_SaveRowExportErrors_Error, ex.Message));
             }
         }
 
@@ -738,7 +736,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<List<List<object?>>>(Properties.Resources.SqliteRowService_LoadTableRows_Error + ex.Message);
+                return Result.Failure<List<List<object?>>>(string.Format(Properties.Resources.SqliteRowService_LoadTableRows_Error, tableName, ex.Message));
             }
         }
 
@@ -773,7 +771,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<Dictionary<RowStatus, int>>(Properties.Resources.SqliteRowService_GetRowCountGroupedByStatus_Error + ex.Message);
+                return Result.Failure<Dictionary<RowStatus, int>>(string.Format(Properties.Resources.SqliteRowService_GetRowCountGroupedByStatus_Error, ex.Message));
             }
         }
 
@@ -798,7 +796,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<List<Dictionary<string, object?>>>(Properties.Resources.SqliteRowService_GetExportRows_Error + ex.Message);
+                return Result.Failure<List<Dictionary<string, object?>>>(string.Format(Properties.Resources.SqliteRowService_GetExportRows_Error, tableName, ex.Message));
             }
         }
 
@@ -921,7 +919,7 @@ namespace SyvaNix.Services.Sqlite
             catch (Exception ex)
             {
                 return Result.Failure<List<Dictionary<string, object?>>>(
-                    string.Format(Properties.Resources.SqliteRowService_ExecuteQuery_Error, ex.Message)
+                    string.Format(Properties.Resources.SqliteRowService_ExecuteQuery_Error, query, ex.Message)
                 );
             }
         }

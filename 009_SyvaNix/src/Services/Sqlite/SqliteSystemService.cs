@@ -37,7 +37,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_ExecuteVacuum_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_ExecuteVacuum_Error, ex.Message));
             }
         }
         /// <summary>
@@ -60,7 +60,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_EnsureSettingsTableExists_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_EnsureSettingsTableExists_Error, ex.Message));
             }
         }
 
@@ -87,7 +87,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_EnsureTableStatusesTableExists_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_EnsureTableStatusesTableExists_Error, ex.Message));
             }
         }
 
@@ -144,7 +144,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_SaveTableStatuses_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_SaveTableStatuses_Error, ex.Message));
             }
         }
 
@@ -191,7 +191,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_LoadTableStatuses_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_LoadTableStatuses_Error, ex.Message));
             }
         }
 
@@ -226,7 +226,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_SaveTableStatus_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_SaveTableStatus_Error, ex.Message));
             }
         }
 
@@ -246,7 +246,7 @@ namespace SyvaNix.Services.Sqlite
                 // a stored status that fails to parse.
                 if (result is null)
                 {
-                    return Result.Failure<TableStatus>(Properties.Resources.SqliteSystemService_LoadTableStatus_Missing);
+                    return Result.Failure<TableStatus>(string.Format(Properties.Resources.SqliteSystemService_LoadTableStatus_Missing, tableName));
                 }
 
                 if (Enum.TryParse<TableStatus>(result.ToString(), out var status))
@@ -258,7 +258,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<TableStatus>(Properties.Resources.SqliteSystemService_LoadTableStatus_Error + ex.Message);
+                return Result.Failure<TableStatus>(string.Format(Properties.Resources.SqliteSystemService_LoadTableStatus_Error, ex.Message));
             }
         }
 
@@ -295,7 +295,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<Dictionary<string, TableStatus>>(Properties.Resources.SqliteSystemService_LoadAllTableStatuses_Error + ex.Message);
+                return Result.Failure<Dictionary<string, TableStatus>>(string.Format(Properties.Resources.SqliteSystemService_LoadAllTableStatuses_Error, ex.Message));
             }
         }
 
@@ -328,7 +328,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteService_CreateRowValidatorsTable_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteService_CreateRowValidatorsTable_Error, ex.Message));
             }
         }
 
@@ -349,7 +349,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteRowService_DeleteRowValidatorsForTable_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteRowService_DeleteRowValidatorsForTable_Error, tableName, ex.Message));
             }
         }
 
@@ -380,7 +380,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteService_CreateRowExportErrorsTable_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteService_CreateRowExportErrorsTable_Error, ex.Message));
             }
         }
 
@@ -401,7 +401,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteRowService_DeleteRowExportErrorsForTable_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteRowService_DeleteRowExportErrorsForTable_Error, tableName, ex.Message));
             }
         }
 
@@ -436,7 +436,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteRowService_SaveParameter_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteRowService_SaveParameter_Error, key, ex.Message));
             }
         }
 
@@ -457,13 +457,13 @@ namespace SyvaNix.Services.Sqlite
                 // present with a NULL value counts as missing.
                 if (result is null || result == DBNull.Value)
                 {
-                    return Result.Failure<string>(Properties.Resources.SqliteSystemService_LoadParameter_Missing + storageKey);
+                    return Result.Failure<string>(string.Format(Properties.Resources.SqliteSystemService_LoadParameter_Missing, storageKey));
                 }
                 return Result.Success(result.ToString()!);
             }
             catch (Exception ex)
             {
-                return Result.Failure<string>(Properties.Resources.SqliteSystemService_LoadParameter_Error + ex.Message);
+                return Result.Failure<string>(string.Format(Properties.Resources.SqliteSystemService_LoadParameter_Error, ex.Message));
             }
         }
 
@@ -666,7 +666,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(Properties.Resources.SqliteSystemService_SaveStep_Error + ex.Message);
+                return Result.Failure(string.Format(Properties.Resources.SqliteSystemService_SaveStep_Error, ex.Message));
             }
         }
 
@@ -685,7 +685,7 @@ namespace SyvaNix.Services.Sqlite
                 var result = command.ExecuteScalar();
                 if (result is null || result == DBNull.Value)
                 {
-                    return Result.Failure<WizardStep>(Properties.Resources.SqliteSystemService_LoadStep_Missing);
+                    return Result.Failure<WizardStep>(string.Format(Properties.Resources.SqliteSystemService_LoadStep_Missing, key));
                 }
                 // Convert.ToInt32 accepts the stored text form. The cast does not check that the
                 // number is a defined WizardStep.
@@ -693,7 +693,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure<WizardStep>(Properties.Resources.SqliteSystemService_LoadStep_Error + ex.Message);
+                return Result.Failure<WizardStep>(string.Format(Properties.Resources.SqliteSystemService_LoadStep_Error, ex.Message));
             }
         }
     }

@@ -132,7 +132,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(string.Format(Resources.SqliteTableService_CreateTableFromModel_Error, table.Name) + ex.Message);
+                return Result.Failure(string.Format(Resources.SqliteTableService_CreateTableFromModel_Error, table.Name, ex.Message));
             }
         }
 
@@ -197,7 +197,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(string.Format(Resources.SqliteTableService_DropTable_Error, tableName) + ex.Message);
+                return Result.Failure(string.Format(Resources.SqliteTableService_DropTable_Error, tableName, ex.Message));
             }
         }
 
@@ -219,7 +219,7 @@ namespace SyvaNix.Services.Sqlite
             }
             catch (Exception ex)
             {
-                return Result.Failure(string.Format(Resources.SqliteTableService_ClearTable_Error, tableName) + ex.Message);
+                return Result.Failure(string.Format(Resources.SqliteTableService_ClearTable_Error, tableName, ex.Message));
             }
         }
 
