@@ -534,7 +534,7 @@ sealed class SqlText(ICatalog catalog, string script)
             "LTRIM" or "RTRIM" or "UPPER" or "LOWER" or "REVERSE" => new($"{name.ToLowerInvariant()}({AsText(Arg(0))})", Varchar(ps[0])),
             "TRIM" => new($"trim({AsText(Arg(0))})", Varchar(ps[0])),
             "REPLACE" => new($"replace({AsText(Arg(0))}, {Arg(1).S}, {Arg(2).S})", Varchar(ps[0])),
-            "CHARINDEX" => new($"tsql_charindex({Args()})", "INT"),
+            "CHARINDEX" => new($"tsql_charindex({Args()}{(ps.Count == 2 ? ", 1" : "")})", "INT"),
             "REPLICATE" => new($"tsql_replicate({Args()})", "VARCHAR(8000)"),
             "SPACE" => new($"tsql_replicate(' ', {Arg(0).S})", "VARCHAR(8000)"),
             "CONCAT" => new("tsql_concat(" + string.Join(", ", ps.Select(p => AsText(Expr(p)))) + ")", "VARCHAR(8000)"),
