@@ -235,10 +235,9 @@ public class PluginMain : MsSqlImportPluginBase
         var firma = 0;
         var cleanupQueries = new List<ExportQueryCommand>();
         
-        // TOP 1 without ORDER BY takes an arbitrary row when the source has several companies. If
-        // there are no rows the loop body never runs, so firma stays 0 and the exception below is
-        // never thrown.
-        var selectFirmaSQL = @$"SELECT TOP 1 ID AS ID_FIRMY FROM SSCOMMON.STCOMPANYDATA";
+        // The current company, as every definition reads it. If there are no rows the loop body
+        // never runs, so firma stays 0 and the exception below is never thrown.
+        var selectFirmaSQL = @$"SELECT TOP 1 ID AS ID_FIRMY FROM SSCOMMON.STCOMPANYDATA WHERE ENDDATE = '9999-12-31 00:00:00.000'";
         using (var firmReader = Shared.Connections.MsSql.MsSqlConnectionService
                    .ExecuteQuery((Shared.Connections.MsSql.MsSqlConnectionConfig)context.ConnectionConfig, selectFirmaSQL, context.Parameters))
         {
