@@ -521,7 +521,8 @@ sealed class SqlText(ICatalog catalog, string script)
         }
         Sql Arg(int i) => Expr(ps[i]);
         string Args() => string.Join(", ", ps.Select(p => Expr(p).S));
-        string Part() => Lit(((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
+        // The date part: a name (dd, month), or a literal where ScriptDom reads it so (DAY).
+        string Part() => Lit(ps[0] is Literal l ? l.Value : ((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
         string Over() => f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(p => Expr(p).S)) : "")
             + (f.OverClause.OrderByClause != null ? Order(f.OverClause.OrderByClause, null) : "") + ")";
         return name switch
