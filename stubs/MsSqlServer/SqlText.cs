@@ -23,6 +23,8 @@ interface ICatalog
     long? ObjectId(string name, string? type);
     /// <summary>A scalar function a seed defined: its parameters and the expression it returns.</summary>
     (List<ProcedureParameter> Params, ScalarExpression Body, string Type)? Function(string name);
+    /// <summary>A recursive CTE's rows, worked out level by level: the query that reads them.</summary>
+    string Recursive(string name, List<string> cols, string prior, string anchor, string step);
 }
 
 sealed class SqlText(ICatalog catalog, string script)
@@ -36,6 +38,7 @@ sealed class SqlText(ICatalog catalog, string script)
 
     Scope? scope;
     readonly Dictionary<string, List<ColInfo>?> ctes = new(StringComparer.OrdinalIgnoreCase);
+    readonly HashSet<string> used = new(StringComparer.OrdinalIgnoreCase);
     readonly Stack<Dictionary<string, Sql>> inlined = new();
 
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -72,9 +75,13 @@ sealed class SqlText(ICatalog catalog, string script)
         {
             var name = cte.ExpressionName.Value;
             ctes[name] = null;
+            used.Remove(name);
             var (s, cols) = Query(cte.QueryExpression);
             if (cte.Columns.Count > 0) cols = cte.Columns.Select((c, i) => new ColInfo(c.Value, cols?.ElementAtOrDefault(i)?.Type)).ToList();
             ctes[name] = cols;
+            // A recursive CTE runs as SQL Server runs it, its member once per level (SQLite's recursion takes no window functions).
+            if (used.Contains(name) && cte.QueryExpression is BinaryQueryExpression b && cols != null)
+                s = catalog.Recursive(name, cols.Select(c => c.Name).ToList(), string.Join(", ", parts), Query(b.FirstQueryExpression).Sql, Query(b.SecondQueryExpression).Sql);
             parts.Add(Q(name) + (cte.Columns.Count > 0 ? "(" + string.Join(", ", cte.Columns.Select(c => Q(c.Value))) + ")" : "") + " AS (" + s + ")");
         }
         return "WITH RECURSIVE " + string.Join(", ", parts) + " ";
@@ -313,6 +320,7 @@ sealed class SqlText(ICatalog catalog, string script)
                 var alias = n.Alias?.Value ?? o.BaseIdentifier.Value;
                 if (o.SchemaIdentifier == null && ctes.TryGetValue(o.BaseIdentifier.Value, out var cc))
                 {
+                    used.Add(o.BaseIdentifier.Value);
                     Add(alias, cc);
                     return Q(o.BaseIdentifier.Value) + " AS " + Q(alias);
                 }

@@ -521,6 +521,20 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
         return ret?.Expression == null ? throw SqlText.NotServed(f) : ([.. f.Parameters], ret.Expression, SqlText.TypeName(r.DataType));
     }
 
+    /// <summary>A recursive CTE as SQL Server runs it: the anchor's rows, then the recursive member on the last level's rows
+    /// until it gives none (at most 100 levels), kept in a temp table.</summary>
+    public string Recursive(string name, List<string> cols, string prior, string anchor, string step)
+    {
+        var (t, list) = ("temp." + SqlText.Q("cte " + name), string.Join(", ", cols.Select(SqlText.Q)));
+        var with = prior == "" ? "WITH RECURSIVE " : "WITH RECURSIVE " + prior + ", ";
+        NonQuery($"DROP TABLE IF EXISTS {t}");
+        NonQuery($"CREATE TABLE {t} ({list}, \"__level\")");
+        NonQuery($"INSERT INTO {t} SELECT *, 0 FROM ({(prior == "" ? "" : with[..^2] + " ")}{anchor})");
+        for (int level = 0; NonQuery($"INSERT INTO {t} SELECT *, {level + 1} FROM ({with}{SqlText.Q(name)}({list}) AS (SELECT {list} FROM {t} WHERE \"__level\" = {level}) {step})") > 0; level++)
+            if (level == 100) throw new SqlError(530, "The statement terminated. The maximum recursion 100 has been exhausted before statement completion.");
+        return $"SELECT {list} FROM {t}";
+    }
+
     public string? VarType(string name) => types.GetValueOrDefault(name) ?? (vars.TryGetValue(name, out var v) ? v switch
     {
         long => "BIGINT", double => "FLOAT", string => "NVARCHAR(4000)", byte[] => "VARBINARY(MAX)", _ => null
