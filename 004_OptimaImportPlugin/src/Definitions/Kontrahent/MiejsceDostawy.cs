@@ -19,7 +19,8 @@ namespace OptimaImportPlugin.Definitions.Kontrahent
         /// Addresses without a postal code are left out. ID_MIEJSCA_DOSTAWY numbers the rows in
         /// contractor-id order, starting at 1. FIRMA is the first name line, or the contractor's
         /// code when that line is empty. SYM_KRAJU defaults to 'PL', and an empty town, phone or
-        /// e-mail becomes ''. The GUID is new on every run.
+        /// e-mail becomes ''. ID_FIRMY_MIEJSCA is 0, as the staging column takes no NULL. The GUID
+        /// is new on every run.
         /// </summary>
         public string SelectSql => $@"
                 DECLARE @CustomersTransactionsFromlDate DATE = TRY_CAST(ISNULL(TRY_CONVERT(DATE, TRY_CAST('$CustomersTransactionsFromlDate' AS DATE), 104), '1900-01-01') AS DATE);
@@ -39,7 +40,7 @@ namespace OptimaImportPlugin.Definitions.Kontrahent
                     CAST(LTRIM(RTRIM(ISNULL(Knt_Email, ''))) AS VARCHAR(50)) AS EMAIL,
                     CAST('' AS VARCHAR(500)) AS OPIS,
                     CAST(0 AS INT) AS TYP_ADRESU,
-                    CAST(NULL AS NUMERIC(18,0)) AS ID_FIRMY_MIEJSCA,
+                    CAST(0 AS NUMERIC(18,0)) AS ID_FIRMY_MIEJSCA,
                     CAST('' AS VARCHAR(30)) AS KOD_OPERATORA,
                     CAST('' AS VARCHAR(20)) AS KOD_PUNKTU,
                     CAST(0 AS TINYINT) AS ARCHIWALNE,

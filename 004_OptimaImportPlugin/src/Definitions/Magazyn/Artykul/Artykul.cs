@@ -27,7 +27,8 @@ namespace OptimaImportPlugin.Definitions.Magazyn.Artykul
         /// number Twr_TwCNumer. The unit ids are numbered as in JEDNOSTKA, where the base units
         /// Twr_JM come first in name order, so the base unit of the card is found by its name; the
         /// card has one base unit, used for purchase and sale alike. VAT flag 1 is 'ZW' and 4 is
-        /// 'NP'; any other flag gives the rate.
+        /// 'NP'; any other flag gives the rate. A card without a catalogue number gives
+        /// INDEKS_PRODUCENTA '', as the staging column takes no NULL.
         /// </summary>
         public string SelectSql => @"
                 DECLARE @ArticlesTransactionsFromDate DATE = TRY_CAST(ISNULL(TRY_CONVERT(DATE, TRY_CAST('$ArticlesTransactionsFromDate' AS DATE), 104), '1900-01-01') AS DATE);
@@ -187,7 +188,7 @@ namespace OptimaImportPlugin.Definitions.Magazyn.Artykul
                     CAST(0 AS NUMERIC(18,0)) AS ID_DOSTAWCY_PREFEROWANEGO,
                     CAST(0 AS TINYINT) AS DOSTEPNY_W_AUKCJACH,
                     CAST(Twr_Nazwa AS VARCHAR(230)) AS NAZWA_CALA,
-                    CAST(Twr_NumerKat AS VARCHAR(230)) AS INDEKS_PRODUCENTA,
+                    CAST(ISNULL(Twr_NumerKat, '') AS VARCHAR(230)) AS INDEKS_PRODUCENTA,
                     CAST(0 AS TINYINT) AS TYP_OPLATY,
                     CAST(0 AS TINYINT) AS ROZCHODY_ROZBIJAJ_PO_DOSTAWACH,
                     CAST(0 AS TINYINT) AS PODLEGA_PP,
