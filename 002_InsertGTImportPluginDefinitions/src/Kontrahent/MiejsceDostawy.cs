@@ -196,8 +196,8 @@ public class MiejsceDostawy : ISqlTableDefinition
     /// </summary>
     public TableData MapRow(SqlDataReader reader, TableData tableData)
     {
-        // ID_FIRMY_MIEJSCA is always NULL in the query, so the decimal read has to accept a null
-        // value.
+        // ID_FIRMY_MIEJSCA is always 0 in the query (no company of its own), as the staging column
+        // takes no NULL.
         tableData.CreateRow()
         .AddColumn("ID_MIEJSCA_DOSTAWY", ReaderHelper.GetDecimal(reader, "ID_MIEJSCA_DOSTAWY"))
         .AddColumn("ID_KONTRAHENTA", ReaderHelper.GetDecimal(reader, "ID_KONTRAHENTA"))
