@@ -27,7 +27,7 @@ interface ICatalog
     string Recursive(string name, List<string> cols, string prior, string anchor, string step);
 }
 
-sealed class SqlText(ICatalog catalog, string script)
+sealed class SqlText(ICatalog catalog)
 {
     sealed record Source(string Alias, List<ColInfo>? Cols, bool Apply);
     sealed class Scope(Scope? outer)
@@ -47,8 +47,6 @@ sealed class SqlText(ICatalog catalog, string script)
     static bool Same(string? a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     public static SqlError NotServed(TSqlFragment f) => new(50000, $"The stand-in SQL Server does not serve {f.GetType().Name} ('{Head(f)}').");
     static string Head(TSqlFragment f) => string.Concat(Enumerable.Range(f.FirstTokenIndex, Math.Min(6, f.LastTokenIndex - f.FirstTokenIndex + 1)).Select(i => f.ScriptTokenStream[i].Text)).Trim();
-
-    public string Text(TSqlFragment f) => script.Substring(f.StartOffset, f.FragmentLength);
 
     /// <summary>A data type as written, e.g. NUMERIC(18,0), VARCHAR(MAX).</summary>
     public static string TypeName(DataTypeReference t) => t switch

@@ -298,7 +298,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
         public readonly string Kind = kind;
     }
 
-    SqlText T() => new(this, src);
+    SqlText T() => new(this);
 
     void Exec(TSqlStatement st)
     {
