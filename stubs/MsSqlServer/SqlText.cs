@@ -519,7 +519,8 @@ sealed class SqlText(ICatalog catalog)
     {
         var name = f.FunctionName.Value.ToUpperInvariant();
         var ps = f.Parameters;
-        if (f.CallTarget != null || catalog.Function(name) != null)
+        // A scalar function of the database is called with its schema (dbo.fn…), so only such a call is looked up.
+        if (f.CallTarget != null)
         {
             var fn = catalog.Function(name) ?? throw new SqlError(4121, $"Cannot find either column \"dbo\" or the user-defined function or aggregate \"dbo.{f.FunctionName.Value}\", or the name is ambiguous.");
             inlined.Push(fn.Params.Select((p, i) => (p.VariableName.Value, Expr(ps[i]))).ToDictionary(p => p.Item1, p => p.Item2, StringComparer.OrdinalIgnoreCase));
