@@ -21,7 +21,6 @@ public class SymfoniaImportTests
         staging.SelectPlugin(plugin, server.Seed("SYMFONIA", "Symfonia.sql"));
         var parameters = new ParametersViewModel(staging.Context);
         Assert.True(parameters.LoadParameters().IsSuccess);
-        parameters.Parameters.Single(p => p.ParameterId == "$TransferTradeDocumentsNumbering").Value = true;
         parameters.Parameters.Single(p => p.ParameterId == "$CustomersTransactionsFromlDate").Value = new DateTime(2026, 11, 1);
         parameters.SaveParameters();
 
@@ -30,6 +29,8 @@ public class SymfoniaImportTests
         var tables = staging.Context.Tables.Where(t => plugin.CheckExistTable(t.Name!)).ToList();
         Assert.Equal(36, tables.Count);
         Assert.All(tables, t => Assert.Equal(TableStatus.Loaded, t.TableStatus));
+        // The numbering switches left off: DEFINICJA_NUMERACJI has no rows, and the import goes on past it.
+        Assert.Empty(staging.Staged("DEFINICJA_NUMERACJI"));
         static decimal? Number(object? value) => value == null ? null : Convert.ToDecimal(value);
         var firma = Assert.Single(staging.Staged("FIRMA"));
         Assert.Equal((12m, "Żuraw Handel", "6772233444"), (Number(firma["ID_FIRMY"]), (string?)firma["NAZWA"], (string?)firma["NIP"]));

@@ -125,6 +125,21 @@ public class SqliteService
     /// <param name="table">TableData containing the rows to save.</param>
     public Result InsertRows(TableData table)
     {
+        var result = ClearRows(table);
+        if (result.IsFailure)
+        {
+            return result;
+        }
+
+        // Rows are saved only after every cleanup step has succeeded.
+        return _rowService.SaveTableRows(table);
+    }
+
+    /// <summary>
+    /// Clears the table's existing data, row validators and export errors.
+    /// </summary>
+    public Result ClearRows(TableData table)
+    {
         // Order matters: the data rows are cleared first, then the validators and export errors
         // tied to the table, so no stale messages point at rows that are gone. The first failure
         // stops the sequence and later steps do not run, so a failure partway can leave rows
@@ -141,14 +156,7 @@ public class SqliteService
             return result;
         }
 
-        result = this._systemService.DeleteRowExportErrorsForTable(table.Name);
-        if (result.IsFailure)
-        {
-            return result;
-        }
-
-        // Rows are saved only after every cleanup step has succeeded.
-        return _rowService.SaveTableRows(table);
+        return this._systemService.DeleteRowExportErrorsForTable(table.Name);
     }
 
     /// <summary>

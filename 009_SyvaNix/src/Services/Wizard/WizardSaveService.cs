@@ -19,11 +19,13 @@ public class WizardSaveService
     }
 
     /// <summary>
-    /// Replaces the staged rows of the table with table.Rows.
+    /// Replaces the staged rows of the table with table.Rows. A table imported with no rows has its
+    /// staged rows only cleared (InsertRows refuses an empty table), so it stays Loaded with none.
     /// </summary>
     public Result SaveImportedRows(TableData table)
     {
-        return LogFailure(table, _integrationContext.SqliteService.InsertRows(table));
+        var sqliteService = _integrationContext.SqliteService;
+        return LogFailure(table, table.Rows.Count == 0 ? sqliteService.ClearRows(table) : sqliteService.InsertRows(table));
     }
 
     public Result SaveTable(TableData table)
