@@ -45,11 +45,11 @@ public class NexoPluginTests
         // The contractor without a NIP is left out; the articles last seen on a document before the date chosen are left out, unless on an open order.
         Assert.Equal(["100;10;Długa 12, 3;Gdańsk;pomorskie", "101;10;Świętojańska 5;;pomorskie"], Rows("ADRESY_KONTRAHENTA", "ID_ADRESY_KONTRAHENTA", "ID_KONTRAHENTA", "ULICA_LOKAL", "POWIAT", "WOJEWODZTWO"));
         Assert.Equal(["1;1;Hurtownie spożywcze", "2;1;Odbiorcy detaliczni"], Rows("GRUPA_KONTRAHENTA", "ID_GRUPY", "ID_FIRMY", "NAZWA"));
-        Assert.Equal(["20.0;Symbol: MAK-500 | Nazwa towaru: Makaron świderki 500 g | Opis: Makaron z pszenicy durum | Uwagi: Pakować po 12", "22.0;Symbol: CUK-1KG | Nazwa towaru: Cukier biały 1 kg | Opis:  | Uwagi:"],
+        Assert.Equal(["20;Symbol: MAK-500 | Nazwa towaru: Makaron świderki 500 g | Opis: Makaron z pszenicy durum | Uwagi: Pakować po 12", "22;Symbol: CUK-1KG | Nazwa towaru: Cukier biały 1 kg | Opis:  | Uwagi:"],
             Rows("ARTYKUL_OPIS", "ID_ARTYKULU", "OPIS"));
-        Assert.Equal(["30.0;20;89504E470D0A1A0A;1_MAK-500"], Rows("ARTYKUL_BLOB", "ID_BLOBA", "INDEKS_KATALOGOWY", "ZDJECIE", "NAZWA"));
-        Assert.Equal(["20.0;PLN;4.99;6.14"], Rows("CENA_ARTYKULU", "ID_ARTYKULU", "SYM_WAL", "CENA_NETTO", "CENA_BRUTTO"));
-        Assert.Contains("4.0;20.0;opak.;;12", Rows("JEDNOSTKA", "ID_JEDNOSTKI", "ID_ARTYKULU", "SKROT", "PRZELICZNIK"));
-        Assert.Equal(["1.0;5901234123457", "1.0;5901234123464", "2.0;5901234123457", "2.0;5901234123464"], Rows("KOD_KRESKOWY", "ID_MAGAZYNU", "KOD_KRESKOWY").Order());
+        Assert.Equal(["30;20;89504E470D0A1A0A;1_MAK-500"], Rows("ARTYKUL_BLOB", "ID_BLOBA", "INDEKS_KATALOGOWY", "ZDJECIE", "NAZWA"));
+        Assert.Equal(["20;PLN;4.99;6.14"], Rows("CENA_ARTYKULU", "ID_ARTYKULU", "SYM_WAL", "CENA_NETTO", "CENA_BRUTTO"));
+        Assert.Contains("4;20;opak.;;12", Rows("JEDNOSTKA", "ID_JEDNOSTKI", "ID_ARTYKULU", "SKROT", "PRZELICZNIK"));
+        Assert.Equal(["1;5901234123457", "1;5901234123464", "2;5901234123457", "2;5901234123464"], Rows("KOD_KRESKOWY", "ID_MAGAZYNU", "KOD_KRESKOWY").Order());
     }
 }

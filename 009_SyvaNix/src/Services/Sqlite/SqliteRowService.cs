@@ -4,6 +4,7 @@ using Shared.DataStructures;
 using Shared.Enums;
 using Shared.Services.Validators;
 using System.Data;
+using System.Globalization;
 using System.Text;
 
 namespace SyvaNix.Services.Sqlite
@@ -154,7 +155,10 @@ namespace SyvaNix.Services.Sqlite
                         // count must not exceed the parameter count minus one. If "RowStatus"
                         // already appears among the structure columns, the loop fills its slot
                         // from the row and the line after overwrites it with row.RowStatus.
-                        cmd.Parameters[c].Value = row[c] ?? DBNull.Value;
+                        // Microsoft.Data.Sqlite writes a decimal as text with a forced decimal
+                        // point ('2.0'): it goes as the text a person reads ('2', '12.35'), which
+                        // the STRICT INTEGER and REAL columns still store as a number.
+                        cmd.Parameters[c].Value = row[c] is decimal d ? d.ToString("0.############################", CultureInfo.InvariantCulture) : row[c] ?? DBNull.Value;
                     }
                     // RowStatus as Int32
                     cmd.Parameters[columnNames.Count - 1].Value = row.RowStatus;
