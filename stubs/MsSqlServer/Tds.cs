@@ -310,7 +310,7 @@ static class Tds
     public static Encoding CodePage(byte[] collation) => Encoding.GetEncoding((collation[0] | collation[1] << 8) == 0x415 ? 1250 : 1252);
 
     /// <summary>A decimal as SQLite keeps it: an integer when whole, else a double.</summary>
-    public static object Number(decimal d) => d == decimal.Truncate(d) && d >= long.MinValue && d <= long.MaxValue ? (long)d : (double)d;
+    public static object Number(decimal d) => d == decimal.Truncate(d) && d >= long.MinValue && d <= long.MaxValue ? (long)d : (object)(double)d;
 
     /// <summary>PRELOGIN reply: version, encryption not supported, no instance, no MARS.</summary>
     public static byte[] PreLogin()
