@@ -89,7 +89,7 @@ sealed class SqlText(ICatalog catalog)
     {
         var spec = st.InsertSpecification;
         var w = With(st.WithCtesAndXmlNamespaces);
-        var t = spec.Target as NamedTableReference ?? throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
+        var t = Named(spec.Target);
         target = catalog.Table(t.SchemaObject).Sql;
         var cols = spec.Columns.Count == 0 ? "" : " (" + string.Join(", ", spec.Columns.Select(c => Q(c.MultiPartIdentifier.Identifiers[^1].Value))) + ")";
         var src = spec.InsertSource switch
@@ -128,7 +128,7 @@ sealed class SqlText(ICatalog catalog)
         Push();
         try
         {
-            var named = spec.Target as NamedTableReference ?? throw NotServed(spec.Target);
+            var named = Named(spec.Target);
             if (spec.FromClause == null)
             {
                 var sql = Table(named);
@@ -143,6 +143,10 @@ sealed class SqlText(ICatalog catalog)
         }
         finally { Pop(); }
     }
+
+    /// <summary>A table or a table variable (@T), which is the temp table of its name.</summary>
+    public static NamedTableReference Named(TableReference t) => t as NamedTableReference ?? (t is VariableTableReference v
+        ? new() { SchemaObject = new() { Identifiers = { new Identifier { Value = v.Variable.Name } } }, Alias = v.Alias } : throw NotServed(t));
 
     static NamedTableReference? Find(IEnumerable<TableReference> refs, string alias)
     {
@@ -162,7 +166,7 @@ sealed class SqlText(ICatalog catalog)
 
     (string Target, List<string> Others, List<string> Conds) Target(TableReference targetRef, FromClause? from)
     {
-        var named = targetRef as NamedTableReference ?? throw NotServed(targetRef);
+        var named = Named(targetRef);
         if (from == null) return (Table(named), [], []);
         var alias = named.SchemaObject.BaseIdentifier.Value;
         var items = new List<(TableReference T, BooleanExpression? On)>();
@@ -181,13 +185,13 @@ sealed class SqlText(ICatalog catalog)
     }
 
     /// <summary>CREATE TABLE → SQLite: IDENTITY → INTEGER PRIMARY KEY AUTOINCREMENT, text compared without case, lengths checked;
-    /// then the triggers that keep its date columns in the stand-in's date text.</summary>
+    /// then the triggers that keep its date columns in the stand-in's date text and its decimals at their scale, as SQL Server stores them.</summary>
     public List<string> CreateTable(SchemaObjectName tableName, List<ColInfo> cols, IList<ColumnDefinition>? columns = null, IEnumerable<UniqueConstraintDefinition>? keys = null)
     {
         var table = catalog.Table(tableName).Sql;
         var name = tableName.BaseIdentifier.Value;
         var defs = new List<string>();
-        var dates = new List<ColInfo>();
+        var kept = new List<ColInfo>();
         for (int i = 0; i < cols.Count; i++)
         {
             var c = columns?[i];
@@ -207,18 +211,18 @@ sealed class SqlText(ICatalog catalog)
             if (text) d += c?.Collation?.Value is { } co && (co.Contains("_CS", StringComparison.OrdinalIgnoreCase) || co.Contains("_BIN", StringComparison.OrdinalIgnoreCase)) ? " COLLATE BINARY" : " COLLATE NOCASE";
             if ((text || b is "BINARY" or "VARBINARY") && len > 0)
                 d += $" CONSTRAINT {Q($"trunc {name}.{col}")} CHECK (length({Q(col)}) <= {len})";
-            if (Tsql.IsDate(type)) dates.Add(cols[i]);
+            if (Tsql.IsDate(type) || b is "DECIMAL" or "NUMERIC" or "MONEY" or "SMALLMONEY") kept.Add(cols[i]);
             defs.Add(d);
         }
         foreach (var u in keys ?? [])
             defs.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(x => Q(x.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
         var r = new List<string> { "CREATE TABLE " + table + " (" + string.Join(", ", defs) + ")" };
-        if (dates.Count == 0) return r;
+        if (kept.Count == 0) return r;
         int dot = table.LastIndexOf(".\"", StringComparison.Ordinal);
         var (schema, bare) = dot > 0 ? (table[..(dot + 1)], table[(dot + 1)..]) : ("", table);
-        var set = string.Join(", ", dates.Select(d => $"{Q(d.Name)} = tsql_cast({Q(d.Name)}, {Lit(d.Type!)}, NULL, 0, NULL)"));
-        foreach (var when in new[] { "INSERT", "UPDATE OF " + string.Join(", ", dates.Select(d => Q(d.Name))) })
-            r.Add($"CREATE TRIGGER {schema}{Q("dates " + name + " " + when[..6])} AFTER {when} ON {bare} BEGIN UPDATE {bare} SET {set} WHERE rowid = NEW.rowid; END");
+        var set = string.Join(", ", kept.Select(d => $"{Q(d.Name)} = tsql_cast({Q(d.Name)}, {Lit(d.Type!)}, NULL, 0, NULL)"));
+        foreach (var when in new[] { "INSERT", "UPDATE OF " + string.Join(", ", kept.Select(d => Q(d.Name))) })
+            r.Add($"CREATE TRIGGER {schema}{Q("kept " + name + " " + when[..6])} AFTER {when} ON {bare} BEGIN UPDATE {bare} SET {set} WHERE rowid = NEW.rowid; END");
         return r;
     }
 
@@ -259,7 +263,7 @@ sealed class SqlText(ICatalog catalog)
     }
 
     string Order(OrderByClause? o, OffsetClause? off) =>
-        (o == null ? "" : " ORDER BY " + string.Join(", ", o.OrderByElements.Select(e => Expr(e.Expression).S + (e.SortOrder == SortOrder.Descending ? " DESC" : ""))))
+        (o == null ? "" : " ORDER BY " + string.Join(", ", o.OrderByElements.Select(e => Coll(Expr(e.Expression)) + (e.SortOrder == SortOrder.Descending ? " DESC" : ""))))
         + (off == null ? "" : " LIMIT " + (off.FetchExpression != null ? Expr(off.FetchExpression).S : "-1") + " OFFSET " + Expr(off.OffsetExpression).S);
 
     (string, List<ColInfo>?) Spec(QuerySpecification qs)
@@ -276,7 +280,7 @@ sealed class SqlText(ICatalog catalog)
                     case SelectScalarExpression s:
                         var x = Expr(s.Expression);
                         var name = s.ColumnName?.Value ?? (s.Expression is ColumnReferenceExpression c && c.MultiPartIdentifier != null ? c.MultiPartIdentifier.Identifiers[^1].Value : "");
-                        items.Add(x.S + " AS " + Q(name));
+                        items.Add(Coll(x) + " AS " + Q(name));
                         cols?.Add(new(name, x.T));
                         break;
                     case SelectSetVariable v:
@@ -298,7 +302,7 @@ sealed class SqlText(ICatalog catalog)
             var sql = "SELECT " + (qs.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", items) + from
                 + (qs.WhereClause != null ? " WHERE " + Cond(qs.WhereClause.SearchCondition) : "")
                 + (qs.GroupByClause != null ? " GROUP BY " + string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g =>
-                    g is ExpressionGroupingSpecification eg ? Expr(eg.Expression).S : throw NotServed(g))) : "")
+                    g is ExpressionGroupingSpecification eg ? Coll(Expr(eg.Expression)) : throw NotServed(g))) : "")
                 + (qs.HavingClause != null ? " HAVING " + Cond(qs.HavingClause.SearchCondition) : "")
                 + Order(qs.OrderByClause, qs.OffsetClause)
                 + (qs.TopRowFilter != null && qs.OffsetClause == null ? " LIMIT " + Expr(qs.TopRowFilter.Expression).S : "");
@@ -356,8 +360,8 @@ sealed class SqlText(ICatalog catalog)
                 return "(" + s + ") AS " + Q(da);
             case JoinParenthesisTableReference p:
                 return "(" + Table(p.Join) + ")";
-            case VariableTableReference:
-                throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
+            case VariableTableReference v:
+                return Table(Named(v));
             default:
                 throw NotServed(t);
         }
@@ -468,6 +472,9 @@ sealed class SqlText(ICatalog catalog)
         _ => new(Convert.ToString(v, Inv)!, type)
     };
 
+    /// <summary>Text compared, sorted or grouped in the collation the stand-in announces (NOCASE, see Tsql.Register).</summary>
+    static string Coll(Sql x) => Tsql.IsText(x.T) ? x.S + " COLLATE NOCASE" : x.S;
+
     string? Varchar(ScalarExpression e) => Expr(e).T is { } t && Tsql.IsText(t) ? t : "VARCHAR(8000)";
 
     Sql Case(string? input, List<(string When, Sql Then)> whens, ScalarExpression? @else)
@@ -530,7 +537,7 @@ sealed class SqlText(ICatalog catalog)
         Sql Arg(int i) => Expr(ps[i]);
         string Args() => string.Join(", ", ps.Select(p => Expr(p).S));
         string Part() => Lit(ps[0] is IdentifierLiteral id ? id.Value : ((ColumnReferenceExpression)ps[0]).MultiPartIdentifier.Identifiers[0].Value);
-        string Over() => f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(p => Expr(p).S)) : "")
+        string Over() => f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(p => Coll(Expr(p)))) : "")
             + (f.OverClause.OrderByClause != null ? Order(f.OverClause.OrderByClause, null) : "") + ")";
         return name switch
         {
@@ -541,7 +548,7 @@ sealed class SqlText(ICatalog catalog)
             "SUBSTRING" => new($"substr({Args()})", Varchar(ps[0])),
             "LTRIM" or "RTRIM" or "UPPER" or "LOWER" or "REVERSE" => new($"{name.ToLowerInvariant()}({AsText(Arg(0))})", Varchar(ps[0])),
             "TRIM" => new($"trim({AsText(Arg(0))})", Varchar(ps[0])),
-            "REPLACE" => new($"replace({AsText(Arg(0))}, {Arg(1).S}, {Arg(2).S})", Varchar(ps[0])),
+            "REPLACE" => new($"tsql_replace({AsText(Arg(0))}, {Arg(1).S}, {Arg(2).S})", Varchar(ps[0])),
             "CHARINDEX" => new($"tsql_charindex({Args()}{(ps.Count == 2 ? ", 1" : "")})", "INT"),
             "REPLICATE" => new($"tsql_replicate({Args()})", "VARCHAR(8000)"),
             "SPACE" => new($"tsql_replicate(' ', {Arg(0).S})", "VARCHAR(8000)"),
@@ -586,7 +593,7 @@ sealed class SqlText(ICatalog catalog)
             case InPredicate i:
                 var v = Expr(i.Expression);
                 var list = i.Subquery != null ? Query(i.Subquery.QueryExpression).Sql : string.Join(", ", i.Values.Select(e => Compared(v, Expr(e)).Item2));
-                return $"{v.S}{(i.NotDefined ? " NOT" : "")} IN ({list})";
+                return $"{Coll(v)}{(i.NotDefined ? " NOT" : "")} IN ({list})";
             case LikePredicate l:
                 var like = $"tsql_like({AsText(Expr(l.FirstExpression))}, {Expr(l.SecondExpression).S}, {(l.EscapeExpression == null ? "NULL" : Expr(l.EscapeExpression).S)})";
                 return l.NotDefined ? $"NOT {like}" : like;
@@ -599,7 +606,8 @@ sealed class SqlText(ICatalog catalog)
         }
     }
 
-    /// <summary>Two sides of a comparison with SQL Server's implicit conversion: text meets a number as a number, and a date as a date.</summary>
+    /// <summary>Two sides of a comparison with SQL Server's implicit conversion: text meets a number as a number, and a date as a date;
+    /// text meets text in the collation.</summary>
     static (string, string) Compared(Sql x, Sql y)
     {
         static string To(Sql s, string type) => $"tsql_cast({s.S}, {Lit(type)}, NULL, 0, {(s.T == null ? "NULL" : Lit(s.T))})";
@@ -608,6 +616,6 @@ sealed class SqlText(ICatalog catalog)
         if (Tsql.IsDate(x.T) && Tsql.IsDate(y.T) && Tsql.Type(x.T).Base != Tsql.Type(y.T).Base) return (To(x, "DATETIME"), To(y, "DATETIME"));
         if (Tsql.IsNumber(x.T) && Tsql.IsText(y.T)) return (x.S, To(y, "FLOAT"));
         if (Tsql.IsNumber(y.T) && Tsql.IsText(x.T)) return (To(x, "FLOAT"), y.S);
-        return (x.S, y.S);
+        return (Tsql.IsText(x.T) || Tsql.IsText(y.T) ? x.S + " COLLATE NOCASE" : x.S, y.S);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Microsoft SQL Server, for tests and local runs; not a SQL Server.
 // The listener and one session per connection: login, batches, sp_executesql, transactions and typed results,
 // each database kept in an SQLite file <data folder>/<name>.db. Batches are parsed by ScriptDom and run statement by
-// statement: variables, IF/WHILE, cursors, #temp tables, procedures and functions a seed defines; queries through SqlText.
+// statement: variables, IF/WHILE, cursors, #temp tables, table variables, procedures and functions a seed defines; queries through SqlText.
 using System.Data;
 using System.Globalization;
 using System.Net;
@@ -289,7 +289,11 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
             foreach (var st in script.Batches.SelectMany(b => b.Statements)) Exec(st);
         }
         catch (Signal s) when (s.Kind == "RETURN") { }
-        finally { src = outer; }
+        finally
+        {
+            src = outer;
+            DropTableVariables();
+        }
     }
 
     /// <summary>RETURN, BREAK and CONTINUE leave the statements they stand in.</summary>
@@ -302,6 +306,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
 
     void Exec(TSqlStatement st)
     {
+        Tsql.Now = null;
         switch (st)
         {
             case BeginEndBlockStatement b:
@@ -330,10 +335,14 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
                     vars[v.VariableName.Value] = v.Value == null ? null : Assign(Scalar(v.Value), type);
                 }
                 break;
-            case DeclareTableVariableStatement:
-                throw new SqlError(50000, "The stand-in SQL Server does not serve table variables.");
-            case SetVariableStatement sv when sv.AssignmentKind == AssignmentKind.Equals && sv.Expression != null:
-                vars[sv.Variable.Name] = Assign(Scalar(sv.Expression), VarType(sv.Variable.Name));
+            case DeclareTableVariableStatement d:
+                CreateTable(new() { Identifiers = { d.Body.VariableName } }, d.Body.Definition);
+                types[d.Body.VariableName.Value] = "TABLE";
+                break;
+            case SetVariableStatement sv when sv.AssignmentKind is AssignmentKind.Equals or AssignmentKind.AddEquals && sv.Expression != null:
+                var value = sv.AssignmentKind == AssignmentKind.Equals ? sv.Expression
+                    : new BinaryExpression { FirstExpression = sv.Variable, SecondExpression = sv.Expression, BinaryExpressionType = BinaryExpressionType.Add };
+                vars[sv.Variable.Name] = Assign(Scalar(value), VarType(sv.Variable.Name));
                 break;
             case SelectStatement s when s.Into != null:
                 var (query, cols) = T().Select(s.QueryExpression, s.WithCtesAndXmlNamespaces);
@@ -352,7 +361,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
                 Select(select, info);
                 break;
             case InsertStatement { InsertSpecification.InsertSource: ExecuteInsertSource e } i:
-                var target = Table(((NamedTableReference)i.InsertSpecification.Target).SchemaObject).Sql;
+                var target = Table(SqlText.Named(i.InsertSpecification.Target).SchemaObject).Sql;
                 var captured = capture;
                 capture = [];
                 List<object?[]> got;
@@ -391,10 +400,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
                 Done(0, 0, 0);
                 break;
             case CreateTableStatement c:
-                var defs = c.Definition.ColumnDefinitions;
-                foreach (var sql in T().CreateTable(c.SchemaObjectName, defs.Select(x => new ColInfo(x.ColumnIdentifier.Value, x.DataType == null ? null : SqlText.TypeName(x.DataType))).ToList(),
-                             defs, c.Definition.TableConstraints.OfType<UniqueConstraintDefinition>()))
-                    NonQuery(sql);
+                CreateTable(c.SchemaObjectName, c.Definition);
                 Done(0, 0, 0);
                 break;
             case CreateViewStatement v:
@@ -457,6 +463,21 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
         }
     }
 
+    void CreateTable(SchemaObjectName name, TableDefinition definition)
+    {
+        var defs = definition.ColumnDefinitions;
+        foreach (var sql in T().CreateTable(name, defs.Select(x => new ColInfo(x.ColumnIdentifier.Value, x.DataType == null ? null : SqlText.TypeName(x.DataType))).ToList(),
+                     defs, definition.TableConstraints.OfType<UniqueConstraintDefinition>()))
+            NonQuery(sql);
+    }
+
+    /// <summary>A table variable (DECLARE @T TABLE) is a temp table of its name that lives for its batch or procedure.</summary>
+    void DropTableVariables()
+    {
+        foreach (var (name, type) in types)
+            if (type == "TABLE") NonQuery("DROP TABLE IF EXISTS temp." + SqlText.Q(name));
+    }
+
     (SelectStatement Select, List<object?[]> Rows, int At) Cursor(CursorId id) =>
         cursors.TryGetValue(id.Name.Value, out var c) ? c : throw new SqlError(16916, $"A cursor with the name '{id.Name.Value}' does not exist.");
 
@@ -487,7 +508,11 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
             foreach (var s in body.StatementList.Statements) Exec(s);
         }
         catch (Signal s) when (s.Kind == "RETURN") { }
-        finally { (vars, types, src) = (outerVars, outerTypes, outerSrc); }
+        finally
+        {
+            DropTableVariables();
+            (vars, types, src) = (outerVars, outerTypes, outerSrc);
+        }
     }
 
     /// <summary>A procedure call that no seed defined: the host ERP's own (AP_…, JL_…) are recorded and answer status 0; any other is unknown.</summary>
@@ -549,12 +574,12 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
     };
 
     /// <summary>A table or view as SQLite names it: dbo. dropped, another schema kept in the name ("CDN.Bazy"),
-    /// #temp tables in SQLite's per-connection temp schema, another database's tables through ATTACH.</summary>
+    /// #temp tables and table variables in SQLite's per-connection temp schema, another database's tables through ATTACH.</summary>
     public (string Sql, List<ColInfo>? Cols) Table(SchemaObjectName n)
     {
         var name = n.SchemaIdentifier == null || n.SchemaIdentifier.Value.Equals("dbo", StringComparison.OrdinalIgnoreCase)
             ? n.BaseIdentifier.Value : n.SchemaIdentifier.Value + "." + n.BaseIdentifier.Value;
-        var schema = name.StartsWith('#') ? "temp" : n.DatabaseIdentifier?.Value is { } other && !other.Equals(db, StringComparison.OrdinalIgnoreCase) ? Attach(other) : "main";
+        var schema = name[0] is '#' or '@' ? "temp" : n.DatabaseIdentifier?.Value is { } other && !other.Equals(db, StringComparison.OrdinalIgnoreCase) ? Attach(other) : "main";
         using var cmd = Command("SELECT name, type FROM pragma_table_info(@__t, @__s)");
         cmd.Parameters.AddWithValue("@__t", name);
         cmd.Parameters.AddWithValue("@__s", schema);

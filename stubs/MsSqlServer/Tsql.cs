@@ -1,7 +1,8 @@
 // Stand-in for Microsoft SQL Server, for tests and local runs; not a SQL Server.
 // T-SQL's conversions and built-in functions as SQLite functions of each connection, so that values come out as
 // SQL Server computes them: CAST/CONVERT with styles, string +, DATEDIFF/DATEADD, LIKE classes, dates as text
-// 'yyyy-MM-dd HH:mm:ss.fff' (DATE: 'yyyy-MM-dd'), dd.mm.yyyy read day first as under a Polish login.
+// 'yyyy-MM-dd HH:mm:ss.fff' (DATE: 'yyyy-MM-dd'), dd.mm.yyyy read day first as under a Polish login; text compared
+// in the collation the stand-in announces, registered as NOCASE.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Text;
@@ -18,6 +19,11 @@ static class Tsql
 
     /// <summary>The T-SQL error a function raised inside SQLite on this thread, which SQLite passes on as text only.</summary>
     [ThreadStatic] public static SqlError? Failed;
+    /// <summary>GETDATE() of the statement running on this thread: one value for the whole statement.</summary>
+    [ThreadStatic] public static string? Now;
+    /// <summary>The collation the stand-in announces: Polish, case-insensitive, accent-sensitive.</summary>
+    static readonly CultureInfo Polish = CultureInfo.GetCultureInfo("pl-PL");
+    const CompareOptions CaseInsensitive = CompareOptions.IgnoreCase | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth;
     static readonly string[] Defaults = ["yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss.FFFFFFF",
         "yyyyMMdd", "yyyyMMdd HH:mm:ss", "d.M.yyyy", "d.M.yyyy H:mm:ss", "d.M.yyyy H:mm", "d/M/yyyy", "d-M-yyyy", "MMM d yyyy h:mmtt"];
     static readonly Dictionary<int, string> Styles = new()
@@ -30,26 +36,33 @@ static class Tsql
 
     public static void Register(SqliteConnection c)
     {
+        // Text columns and compared text take NOCASE, which here is the announced collation; trailing blanks do not count.
+        c.CreateCollation("NOCASE", Compare);
         c.CreateFunction("tsql_cast", (object?[] a) => Cast(a[0], (string)a[1]!, a[2] is long s ? (int)s : null, a[3] is 1L, a[4] as string), true);
         c.CreateFunction<object?, object?, object?>("tsql_add", (a, b) => { try { return Add(a, b); } catch (SqlError e) { throw Failed = e; } }, true);
         c.CreateFunction<string, object?, object?, object?>("tsql_datediff", (p, a, b) => Date(a) is { } x && Date(b) is { } y ? Diff(p, x, y) : null, true);
         c.CreateFunction<string, object?, object?, object?>("tsql_dateadd", (p, n, d) => n is null or DBNull || Date(d) is not { } x ? null
             : Plus(p, x, System.Convert.ToInt32(n, Inv)).ToString(Tds.DateFormat, Inv), true);
         c.CreateFunction<string, object?, object?>("tsql_datepart", (p, d) => Date(d) is { } x ? (long)Part(p, x) : null, true);
-        c.CreateFunction("tsql_now", () => DateTime.Now.ToString(Tds.DateFormat, Inv), false);
+        c.CreateFunction("tsql_now", () => Now ??= DateTime.Now.ToString(Tds.DateFormat, Inv), false);
         c.CreateFunction("tsql_newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
         c.CreateFunction<object?, object?, object?, object?>("tsql_like", (v, p, e) => v is null or DBNull || p is null or DBNull ? null
             : Like(Text(p), e as string).IsMatch(Text(v)) ? 1L : 0L, true);
         c.CreateFunction<object?, object?, object?>("tsql_right", (s, n) => s is null or DBNull || n is null or DBNull ? null
             : Text(s) is var t && t.Length <= (long)n ? t : t[^(int)(long)n..], true);
         c.CreateFunction<object?, object?, object?, object?>("tsql_charindex", (f, s, start) => f is null or DBNull || s is null or DBNull ? null
-            : (long)Text(s).IndexOf(Text(f), Math.Max((int)(start as long? ?? 1) - 1, 0), StringComparison.OrdinalIgnoreCase) + 1, true);
+            : (long)Polish.CompareInfo.IndexOf(Text(s), Text(f), Math.Max((int)(start as long? ?? 1) - 1, 0), CaseInsensitive) + 1, true);
+        c.CreateFunction<object?, object?, object?, object?>("tsql_replace", (s, f, r) => s is null or DBNull || f is null or DBNull || r is null or DBNull ? null
+            : Text(f) == "" ? Text(s) : Text(s).Replace(Text(f), Text(r), true, Polish), true);
         c.CreateFunction<object?, object?, object?>("tsql_replicate", (s, n) => s is null or DBNull || n is not long k || k < 0 ? null : string.Concat(Enumerable.Repeat(Text(s), (int)k)), true);
         c.CreateFunction("tsql_concat", (object?[] a) => string.Concat(a.Select(Text)), true);
         c.CreateFunction<string?, string?>("upper", s => s?.ToUpperInvariant(), true);
         c.CreateFunction<string?, string?>("lower", s => s?.ToLowerInvariant(), true);
         c.CreateFunction<string?, string?>("reverse", s => s == null ? null : new string(s.Reverse().ToArray()), true);
     }
+
+    /// <summary>Two texts in the announced collation; trailing blanks do not count.</summary>
+    public static int Compare(string a, string b) => Polish.CompareInfo.Compare(a.TrimEnd(' '), b.TrimEnd(' '), CaseInsensitive);
 
     /// <summary>CAST / CONVERT / TRY_*: the value as the T-SQL type says; from is the value's own T-SQL type where known.</summary>
     public static object? Cast(object? v, string type, int? style, bool isTry, string? from)
@@ -224,7 +237,8 @@ static class Tsql
         return x is long lx && y is long ly ? lx + ly : System.Convert.ToDouble(x, Inv) + System.Convert.ToDouble(y, Inv);
     }
 
-    /// <summary>A LIKE pattern (%, _, [a-z], [^…], an ESCAPE character) as a regular expression, case-insensitive.</summary>
+    /// <summary>A LIKE pattern (%, _, [a-z], [^…], an ESCAPE character) as a regular expression, case-insensitive;
+    /// a range holds the letters the collation puts between its ends (Ł is in [A-Z]).</summary>
     static Regex Like(string pattern, string? escape) => Likes.GetOrAdd(pattern + "\0" + escape, _ =>
     {
         var sb = new StringBuilder("^");
@@ -236,12 +250,16 @@ static class Tsql
             else if (c == '_') sb.Append('.');
             else if (c == '[' && pattern.IndexOf(']', i + 1) is var end && end > i)
             {
-                var set = pattern[(i + 1)..end];
-                sb.Append('[').Append(set.StartsWith('^') ? "^" + set[1..].Replace("\\", "\\\\") : set.Replace("\\", "\\\\")).Append(']');
+                var set = Regex.Replace(pattern[(i + 1)..end], @"(?!^\^)(.)-(.)|\\", m => m.Value == "\\" ? "\\\\" : Range(m.Groups[1].Value, m.Groups[2].Value));
+                sb.Append('[').Append(set).Append(']');
                 i = end;
             }
             else sb.Append(Regex.Escape(c.ToString()));
         }
         return new Regex(sb.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant);
     });
+
+    /// <summary>The characters (Latin, Polish letters among them) that the collation puts from one end to the other, for a class.</summary>
+    static string Range(string from, string to) => string.Concat(Enumerable.Range(' ', 0x250 - ' ').Select(k => ((char)k).ToString())
+        .Where(k => Compare(k, from) >= 0 && Compare(k, to) <= 0).Select(k => k is "\\" or "]" or "[" or "^" or "-" ? "\\" + k : k));
 }
