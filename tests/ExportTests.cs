@@ -177,6 +177,34 @@ public class ExportTests
     }
 
     [Fact]
+    public async Task ArticlesImportedFromInsertGtGoOutWithTheirUnitsBarCodesPricesAndDescriptions()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging);
+        string[] hanging = ["ARTYKUL_OPIS", "CENA_ARTYKULU", "JEDNOSTKA", "KOD_KRESKOWY"];
+        string[] articles = ["CENA", "KATEGORIA_ARTYKULU", "KATEGORIA_ARTYKULU_TREE", "ARTYKUL", .. hanging];
+        foreach (var name in articles)
+        {
+            target.Execute("DROP TABLE " + name);
+            target.CreateTable(staging.Table(name), ("ID_ARTYKULU", "NUMERIC(18,0)"));
+        }
+        staging.SelectPlugin(new InsertGTImportPlugin.PluginMain(), target.Seed("GT", "InsertGT.sql"));
+        staging.ImportAndVerify(["FIRMA", "MAGAZYN", .. articles]);
+
+        await staging.Export();
+
+        // ARTYKUL's post-export commands ran (its table variable among them); each article of both warehouses got its id.
+        Assert.All(articles, name => Assert.Equal(TableStatus.Exported, staging.Context.SqliteService.LoadAllTableStatuses().Value[name]));
+        Assert.Equal<object>([1L, 2L, 3L, 4L, 5L, 6L], staging.Staged("ARTYKUL").Select(a => a["idExport"]!));
+        Assert.Equal(["1;100", "2;101", "3;102", "4;100", "5;101", "6;102"], target.Rows("SELECT ID_ARTYKULU, POLE10 FROM ARTYKUL ORDER BY ID_ARTYKULU"));
+        // Every unit, bar code, price and description points at an exported article (POLE10: its source id).
+        Assert.Equal(["ARTYKUL_OPIS;6", "CENA_ARTYKULU;8", "JEDNOSTKA;6", "KOD_KRESKOWY;8"],
+            target.Rows(string.Join(" UNION ALL ", hanging.Select(t => $"SELECT '{t}', COUNT(*) FROM {t} JOIN ARTYKUL A ON A.ID_ARTYKULU = {t}.ID_ARTYKULU"))));
+        Assert.Equal(["101;Ćwiartka", "101;Ćwiartka", "100;Opak.", "100;Opak.", "101;Paleta", "101;Paleta"],
+            target.Rows("SELECT A.POLE10, J.NAZWA FROM JEDNOSTKA J JOIN ARTYKUL A ON A.ID_ARTYKULU = J.ID_ARTYKULU ORDER BY J.NAZWA, A.ID_ARTYKULU"));
+    }
+
+    [Fact]
     public async Task InsertGtCleanupClearsTheHelperFieldsOfTheExportedCompanyOnly()
     {
         using var staging = new StagingContext();

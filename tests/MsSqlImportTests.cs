@@ -16,7 +16,7 @@ public class MsSqlImportTests
     {
         using var staging = new StagingContext();
         using var server = new TargetDatabase();
-        staging.SelectPlugin(new InsertGTImportPlugin.PluginMain(), server.Seed("SUBIEKT", "InsertGT.sql"));
+        staging.SelectPlugin(new InsertGTImportPlugin.PluginMain(), server.Seed("GT", "InsertGT.sql"));
         var parameters = new ParametersViewModel(staging.Context);
         Assert.True(parameters.LoadParameters().IsSuccess);
         foreach (var numbering in parameters.Parameters.Where(p => p.ParameterId.StartsWith("$Transfer")))
@@ -34,5 +34,9 @@ public class MsSqlImportTests
         Assert.Equal(["KASA-", "K2"], staging.Staged("KASY_FIRMY").Select(k => k["SYMBOL"]));
         var remanent = Assert.Single(staging.Staged("REM_ARTYKUL"));
         Assert.Equal(("Cegła pełna", 400m, "S-2026/01", "8  "), (remanent["NAZWA"], Convert.ToDecimal(remanent["STAN_PO"]), remanent["NR_SERII"], remanent["VAT_ZAKUPU"]));
+        // Units numbered by name in the server's Polish case-insensitive collation; the purchase price 2.455 is held
+        // as 2.46 in the DECIMAL(18,2) column of #ProcResult before the gross price is worked out from it.
+        Assert.Equal(["Ćwiartka", "km", "Opak.", "Paleta", "szt."], staging.Staged("JEDNOSTKA").OrderBy(j => Convert.ToInt32(j["ID_JEDNOSTKI"])).Select(j => j["NAZWA"]));
+        Assert.Equal(2.66m, Convert.ToDecimal(remanent["CENA_ZAKUPU_BRUTTO"]));
     }
 }

@@ -72,7 +72,7 @@ CREATE TABLE tw_Parametr (twp_Id INT, twp_NazwaCeny1 VARCHAR(50), twp_NazwaCeny2
     twp_NazwaCeny6 VARCHAR(50), twp_NazwaCeny7 VARCHAR(50), twp_NazwaCeny8 VARCHAR(50), twp_NazwaCeny9 VARCHAR(50), twp_NazwaCeny10 VARCHAR(50));
 INSERT INTO tw_Parametr VALUES (1, 'Detaliczna', 'Hurtowa', '', '', '', '', '', '', '', '');
 CREATE TABLE tw_JednMiary (jm_IdTowar INT, jm_IdJednMiary VARCHAR(10), jm_Przelicznik DECIMAL(16,6));
-INSERT INTO tw_JednMiary VALUES (101, 'paleta', 400), (100, 'opak.', 10);
+INSERT INTO tw_JednMiary VALUES (101, 'Paleta', 400), (101, 'Ćwiartka', 100), (100, 'Opak.', 10);
 CREATE TABLE tw_KodKreskowy (kk_Id INT, kk_IdTowar INT, kk_Kod VARCHAR(20));
 INSERT INTO tw_KodKreskowy VALUES (1, 100, '5901234123471'), (2, 101, '5901234123488');
 CREATE TABLE tw_ZdjecieTw (zd_Id INT, zd_IdTowar INT, zd_Zdjecie IMAGE, zd_Glowne BIT);
@@ -91,7 +91,7 @@ CREATE TABLE dok_Pozycja (ob_Id INT, ob_DokHanId INT, ob_DokMagId INT, ob_TowId 
 INSERT INTO dok_Pozycja VALUES
  (900, 500, NULL, 100, 10, 'szt.', 40, 49.2, 0, 23, 0, 'Młotki dla brygady', NULL),
  (901, 501, NULL, 100, 2, 'szt.', 40, 49.2, 0, 23, 5, NULL, NULL),
- (902, NULL, 502, 101, 400, 'szt.', 1.5, 1.62, 0, 8, 0, NULL, 'S-2026/01');
+ (902, NULL, 502, 101, 400, 'szt.', 2.455, 2.65, 0, 8, 0, NULL, 'S-2026/01');
 CREATE TABLE nz__Finanse (nzf_Id INT, nzf_Typ INT, nzf_TypObiektu INT, nzf_IdObiektu INT, nzf_IdAdresu INT, nzf_NumerPelny VARCHAR(50), nzf_Data DATETIME, nzf_TerminPlatnosci DATETIME,
     nzf_DataOstatniejSplaty DATETIME, nzf_Wartosc MONEY, nzf_WartoscWaluta MONEY, nzf_IdWaluty VARCHAR(3), nzf_Opis VARCHAR(255), nzf_Korekta BIT, nzf_PodtypPP INT);
 INSERT INTO nz__Finanse VALUES
