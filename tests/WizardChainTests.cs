@@ -71,16 +71,17 @@ public class WizardChainTests
         var plugin = new PluginMain();
         staging.SelectPlugin(plugin, StagingContext.CsvSource());
         var ticked = StagingContext.CsvTables.Select(t => t.Table).ToArray();
-        // The file step: its folder chosen, every table without a file un-ticked; Next saves the config.
+        // The file step: its folder chosen, every table without a file un-ticked and KONTRAHENT too; Next saves the config.
         var fileStep = new FileConfigViewModel(context.LogService, context.Tables, new TableDataService(context));
         fileStep.SetPlugin(plugin);
         fileStep.BaseFolder = StagingContext.CsvSource().BaseFolder!;
-        foreach (var row in fileStep.Files.Where(f => !ticked.Contains(f.TableName)))
+        foreach (var row in fileStep.Files.Where(f => !ticked[..3].Contains(f.TableName)))
             row.IsToImport = false;
         var config = fileStep.ValidateAndGetConfig()!;
         Assert.True(context.SqliteService.SaveFileConnectionConfig(config).IsSuccess);
         context.ImportContext.ConnectionConfig = config;
-        // The un-ticked tables saved Disabled, the others loaded and verified; the run stops at verification.
+        // The un-ticked tables saved Disabled but KONTRAHENT, switched on at the load step (Empty, as ProcessingViewModel.ExecuteActive
+        // leaves it); it and the others loaded from their files and verified; the run stops at verification.
         foreach (var table in context.Tables.Where(t => !ticked.Contains(t.Name)))
         {
             table.TableStatus = TableStatus.Disabled;
@@ -91,19 +92,21 @@ public class WizardChainTests
 
         // The resume as WizardViewModel.LoadStepState runs it (that view model builds WPF views): the
         // saved file config put on the file step's rows as ApplyFileConfigToViewModel does, the
-        // source checked as ValidateStepConnections does, the statuses loaded.
+        // statuses loaded and the rows ticked as LoadSavedTablesState does, the source checked as ValidateStepConnections does.
         var saved = context.SqliteService.LoadFileConnectionConfig(ConnectionType.FileCsv).Value;
-        var resumed = new FileConfigViewModel(context.LogService, context.Tables, new TableDataService(context));
+        var tables = TableDataRegistry.RegisterDefinitions();
+        var resumed = new FileConfigViewModel(context.LogService, tables, new TableDataService(context));
         resumed.SetPlugin(plugin);
         resumed.BaseFolder = saved.BaseFolder!;
         resumed.Files.Clear();
         foreach (var (table, file) in saved.TableFiles!)
             resumed.Files.Add(new FileConfigItemViewModel { TableName = table, FileName = file });
-        var tables = TableDataRegistry.RegisterDefinitions();
 
         Assert.Equal(WizardStep.DataVerification, context.SqliteService.LoadStep().Value);
-        Assert.True(resumed.Validate(showMessageBox: false));
         Assert.True(context.SqliteService.LoadTableStatuses(tables).IsSuccess);
+        resumed.ApplyTableStatuses();
+        Assert.Equal(ticked.Order(), resumed.Files.Where(f => f.IsToImport).Select(f => f.TableName).Order());
+        Assert.True(resumed.Validate(showMessageBox: false));
         Assert.Equal(["FIRMA Verified", "KASY_FIRMY Verified", "MAGAZYN Verified", "KONTRAHENT WithWarnings"],
             tables.Where(t => t.TableStatus != TableStatus.Disabled).OrderBy(t => t.Position).Select(t => $"{t.Name} {t.TableStatus}"));
     }

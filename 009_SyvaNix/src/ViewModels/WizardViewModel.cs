@@ -977,6 +977,9 @@ public class WizardViewModel : ViewModelBase
     private void LoadSavedTablesState()
     {
         _processingVm.LoadTableStatusesToMemory();
+        // The file rows come back ticked as the user left them, before ValidateStepConnections
+        // checks their files.
+        _sourceFileConfigVm.ApplyTableStatuses();
     }
 
 }

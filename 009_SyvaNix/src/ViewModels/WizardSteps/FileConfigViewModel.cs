@@ -99,6 +99,16 @@ namespace SyvaNix.ViewModels.WizardSteps
             OnPropertyChanged(nameof(FileTypeLabel));
             OnPropertyChanged(nameof(FolderLabel));
         }
+
+        /// <summary>
+        /// On resume the rows come back ticked as the user left them: a table saved Disabled was
+        /// un-ticked.
+        /// </summary>
+        public void ApplyTableStatuses()
+        {
+            foreach (var file in Files)
+                file.IsToImport = _tables.FirstOrDefault(t => string.Equals(t.Name, file.TableName, StringComparison.OrdinalIgnoreCase))?.TableStatus != TableStatus.Disabled;
+        }
         #endregion
 
         #region Properties
@@ -248,9 +258,9 @@ namespace SyvaNix.ViewModels.WizardSteps
         private BaseFileConnectionConfig GetConfig()
         {
             var tableFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            // Only the rows ticked for import are stored, so a resumed run rebuilds just those and
-            // checks no file for a table the user left out.
-            foreach (var csvFile in Files.Where(f => f.IsToImport))
+            // Every row is stored, ticked or not, so a table switched on at the load step finds its
+            // file. A resumed run un-ticks the rows of the tables saved Disabled (ApplyTableStatuses).
+            foreach (var csvFile in Files)
             {
                 // The full FileName string, including any comma-separated parts, is stored under
                 // the table name. Because the dictionary ignores case, a later row whose name
