@@ -139,14 +139,21 @@ public class ExportTests
         using var target = new TargetDatabase();
         // A target whose OPIS is narrower than the definition: "Gwoździe ocynkowane" does not fit.
         target.CreateTable(staging.Table("POZYCJA_ZAMOWIENIA"), ("OPIS", "NVARCHAR(10)"));
+        target.CreateTable(staging.Table("ZAMOWIENIE"), ("ID_ZAMOWIENIA", "INT"));
         staging.UseTarget(target);
         staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(("POZYCJA_ZAMOWIENIA", "POZYCJA_ZAMOWIENIA.csv")));
-        // The order and its two articles (POLE10 = source id), exported earlier as 7, 21 and 22.
+        // The order and its two articles (POLE10 = source id), exported earlier as 7, 21 and 22; a second order
+        // rejected then (ExportedError) and retried, of the company, customer and warehouse exported as 1.
         var exported = (int)RowStatus.Exported;
         Assert.True(staging.Context.SqliteService.ExecuteQuery(
-            $"INSERT INTO ZAMOWIENIE (idExport, ID_ZAMOWIENIA, ID_MAGAZYNU, RowStatus) VALUES (7, '1', '1', {exported});"
+            "INSERT INTO ZAMOWIENIE (idExport, ID_ZAMOWIENIA, ID_FIRMY, ID_KONTRAHENTA, ID_MAGAZYNU, NUMER, RowStatus)"
+            + $" VALUES (7, '1', '1', '1', '1', 'Z1', {exported}), (NULL, '2', '1', '1', '1', 'Z2', {(int)RowStatus.ExportedError});"
+            + $"INSERT INTO FIRMA (idExport, ID_FIRMY, GUID_RODO_FIRMA, RODO_DATA, RODO_ZANONIMIZOWANY, RowStatus) VALUES (1, 1, '', 0, 0, {exported});"
+            + "INSERT INTO KONTRAHENT (idExport, ID_KONTRAHENTA, UTWORZONY_W_SYSTEMIE_ZEWNETRZNYM, NR_AKCYZOWY, AKCYZA_ZWOLNIONY, GUID_RODO_KONTRAHENT,"
+            + $" RODO_ZANONIMIZOWANY, RowStatus) VALUES (1, 1, 0, '', 0, '', 0, {exported}); INSERT INTO MAGAZYN (idExport, ID_MAGAZYNU, RowStatus) VALUES (1, 1, {exported});"
             + "INSERT INTO ARTYKUL (idExport, ID_MAGAZYNU, POLE10, DATA_ZM_CZ, AKTYWNY_DLA_SYS_ZEW, INDEKS_PRODUCENTA, PODLEGA_PP, RowStatus)"
             + $" VALUES (21, 1, '1', 0, 1, '', 0, {exported}), (22, 1, '2', 0, 1, '', 0, {exported});").IsSuccess);
+        staging.Table("ZAMOWIENIE").TableStatus = TableStatus.ExportedWithErrors;
         staging.ImportAndVerify("POZYCJA_ZAMOWIENIA");
         await staging.Export();
         var lines = staging.Table("POZYCJA_ZAMOWIENIA");
@@ -158,6 +165,7 @@ public class ExportTests
         Assert.True(staging.Context.SqliteService.UpdateRows(lines, [new Dictionary<string, object> { ["idLocal"] = rejected[0], ["OPIS"] = "Gwoździe" }]).IsSuccess);
         await staging.Export();
 
+        Assert.Equal(["Z2"], target.Rows("SELECT NUMER FROM ZAMOWIENIE"));
         Assert.Equal(["1;7;21;Śruby", "2;7;22;Gwoździe"], target.Rows("SELECT ID_POZYCJI_ZAMOWIENIA, ID_ZAMOWIENIA, ID_ARTYKULU, OPIS FROM POZYCJA_ZAMOWIENIA ORDER BY ID_POZYCJI_ZAMOWIENIA"));
         Assert.Equal(TableStatus.Exported, staging.Context.SqliteService.LoadAllTableStatuses().Value["POZYCJA_ZAMOWIENIA"]);
     }
