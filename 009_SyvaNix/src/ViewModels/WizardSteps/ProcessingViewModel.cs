@@ -569,6 +569,10 @@ namespace SyvaNix.ViewModels.WizardSteps
             CurrentTableName = string.Empty;
             // Set to 100 also when no table was exported at all.
             RowProgressPercent = 100;
+            // The step ends with the spinner hidden and the last table's timer stopped, whether a
+            // cleanup follows or not.
+            _finalizationExportTimer.Stop();
+            ShowExportSpinner = false;
             IsBusy = false;
 
             _integrationContext.LogService.AddImportLog(LogLevel.Info, "Migracja danych zakończona");
@@ -595,6 +599,8 @@ namespace SyvaNix.ViewModels.WizardSteps
         private TableStatus ExportError(TableData table)
         {
             CurrentTableName = string.Empty;
+            _finalizationExportTimer.Stop();
+            ShowExportSpinner = false;
             IsBusy = false;
             ProgressCaption = "Migracja danych zakończona niepowodzeniem";
             _integrationContext.LogService.AddTableLog(LogLevel.Critical, "Błąd migracji danych - operacja przerwana", table);
@@ -618,9 +624,6 @@ namespace SyvaNix.ViewModels.WizardSteps
         {
             IsBusy = true;
             ProgressCaption = "Czyszczenie bazy po migracji";
-            // The finalisation timer left running by the last table would show the spinner again
-            // after the cleanup has hidden it.
-            _finalizationExportTimer.Stop();
             ShowExportSpinner = true;
 
             var exportService = new WizardExportService(_integrationContext);
