@@ -481,11 +481,13 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
     (SelectStatement Select, List<object?[]> Rows, int At) Cursor(CursorId id) =>
         cursors.TryGetValue(id.Name.Value, out var c) ? c : throw new SqlError(16916, $"A cursor with the name '{id.Name.Value}' does not exist.");
 
-    /// <summary>EXEC: a procedure a seed defined runs with its arguments; the host ERP's own (AP_…, JL_…) are recorded and answer status 0.</summary>
+    /// <summary>EXEC: a procedure a seed defined runs with its arguments and hands each one passed OUTPUT (to a parameter declared
+    /// OUTPUT) back to the caller's variable; the host ERP's own (AP_…, JL_…) are recorded and answer status 0.</summary>
     void Execute(ExecuteSpecification spec)
     {
         var proc = (spec.ExecutableEntity as ExecutableProcedureReference)?.ProcedureReference?.ProcedureReference?.Name ?? throw SqlText.NotServed(spec);
-        var args = spec.ExecutableEntity.Parameters.Select(p => (Name: p.Variable?.Name, Value: Scalar(p.ParameterValue))).ToList();
+        var args = spec.ExecutableEntity.Parameters.Select(p => (Name: p.Variable?.Name, Value: Scalar(p.ParameterValue),
+            Output: p.IsOutput ? (p.ParameterValue as VariableReference)?.Name : null)).ToList();
         if (spec.Variable != null) vars[spec.Variable.Name] = 0L;
         var module = Module(proc.BaseIdentifier.Value);
         if (module is not CreateProcedureStatement body)
@@ -495,6 +497,8 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
         }
         var (outerVars, outerTypes, outerSrc) = (vars, types, src);
         (vars, types, src) = (new(StringComparer.OrdinalIgnoreCase), new(StringComparer.OrdinalIgnoreCase), modules[proc.BaseIdentifier.Value].Text);
+        List<(string Caller, string Parameter)> outputs = [];
+        List<(string Caller, object? Value)> back = [];
         try
         {
             for (int i = 0; i < body.Parameters.Count; i++)
@@ -502,17 +506,21 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
                 var p = body.Parameters[i];
                 var type = SqlText.TypeName(p.DataType);
                 var arg = args.FindIndex(a => string.Equals(a.Name, p.VariableName.Value, StringComparison.OrdinalIgnoreCase));
+                if (arg < 0 && i < args.Count && args[i].Name == null) arg = i;
                 types[p.VariableName.Value] = type;
-                vars[p.VariableName.Value] = Assign(arg >= 0 ? args[arg].Value : i < args.Count && args[i].Name == null ? args[i].Value : p.Value == null ? null : Scalar(p.Value), type);
+                vars[p.VariableName.Value] = Assign(arg >= 0 ? args[arg].Value : p.Value == null ? null : Scalar(p.Value), type);
+                if (arg >= 0 && args[arg].Output is string caller && p.Modifier == ParameterModifier.Output) outputs.Add((caller, p.VariableName.Value));
             }
-            foreach (var s in body.StatementList.Statements) Exec(s);
+            try { foreach (var s in body.StatementList.Statements) Exec(s); }
+            catch (Signal s) when (s.Kind == "RETURN") { }
+            back = [.. outputs.Select(o => (o.Caller, vars[o.Parameter]))];
         }
-        catch (Signal s) when (s.Kind == "RETURN") { }
         finally
         {
             DropTableVariables();
             (vars, types, src) = (outerVars, outerTypes, outerSrc);
         }
+        foreach (var (caller, value) in back) vars[caller] = Assign(value, VarType(caller));
     }
 
     /// <summary>A procedure call that no seed defined: the host ERP's own (AP_…, JL_…) are recorded and answer status 0; any other is unknown.</summary>
