@@ -185,7 +185,7 @@ public class ExportTests
     }
 
     [Fact]
-    public async Task ArticlesImportedFromInsertGtGoOutWithTheirUnitsBarCodesPricesAndDescriptions()
+    public async Task ArticlesImportedFromInsertGtGoOutWithTheirUnitsBarCodesPricesDescriptionsAndStockTaking()
     {
         using var staging = new StagingContext();
         using var target = Target(staging);
@@ -196,8 +196,15 @@ public class ExportTests
             target.Execute("DROP TABLE " + name);
             target.CreateTable(staging.Table(name), ("ID_ARTYKULU", "NUMERIC(18,0)"));
         }
+        // The target ERP's stock-taking procedure as a plain one: a new document, its id handed back through the first parameter.
+        target.CreateTable(staging.Table("REM_ARTYKUL"), ("ID_POZYCJI", "NUMERIC(18,0)"), ("ID_ARTYKULU", "NUMERIC(18,0)"), ("ID_KATEGORII", "NUMERIC(18,0)"),
+            ("ID_DOK_MAG_OLD", "NUMERIC(18,0)"), ("ID_POZ_DOK_MAG", "NUMERIC(18,0)"));
+        target.Execute("CREATE TABLE DOKUMENT_MAGAZYNOWY (ID_DOK_MAGAZYNOWEGO NUMERIC(18,0) IDENTITY(1,1), ID_FIRMY NUMERIC(18,0), ID_MAGAZYNU NUMERIC(18,0))",
+            "CREATE PROCEDURE AP_WprowadzArtykulyDoRemanentu @ID NUMERIC(18,0) OUTPUT, @TYP VARCHAR(3), @ID_FIRMY NUMERIC(18,0), @ID_MAGAZYNU NUMERIC(18,0),"
+                + " @DATA INT, @ID_UZYTKOWNIKA NUMERIC(18,0), @P1 INT, @P2 INT, @P3 INT AS"
+                + " INSERT INTO DOKUMENT_MAGAZYNOWY (ID_FIRMY, ID_MAGAZYNU) VALUES (@ID_FIRMY, @ID_MAGAZYNU); SET @ID = SCOPE_IDENTITY();");
         staging.SelectPlugin(new InsertGTImportPlugin.PluginMain(), target.Seed("GT", "InsertGT.sql"));
-        staging.ImportAndVerify(["FIRMA", "MAGAZYN", .. articles]);
+        staging.ImportAndVerify(["FIRMA", "MAGAZYN", .. articles, "REM_ARTYKUL"]);
 
         await staging.Export();
 
@@ -210,6 +217,12 @@ public class ExportTests
             target.Rows(string.Join(" UNION ALL ", hanging.Select(t => $"SELECT '{t}', COUNT(*) FROM {t} JOIN ARTYKUL A ON A.ID_ARTYKULU = {t}.ID_ARTYKULU"))));
         Assert.Equal(["101;Ćwiartka", "101;Ćwiartka", "100;Opak.", "100;Opak.", "101;Paleta", "101;Paleta"],
             target.Rows("SELECT A.POLE10, J.NAZWA FROM JEDNOSTKA J JOIN ARTYKUL A ON A.ID_ARTYKULU = J.ID_ARTYKULU ORDER BY J.NAZWA, A.ID_ARTYKULU"));
+        // Article 100's numeric catalogue index is given by the host ERP, per warehouse of the new company.
+        Assert.Equal(["JL_NadajIndeksKatalogowy 4, 2, 1, 'NAR######', 'NAR######', '', ''", "JL_NadajIndeksKatalogowy 4, 3, 2, 'NAR######', 'NAR######', '', ''"],
+            target.Server.ProcedureCalls.Where(c => c.StartsWith("JL_NadajIndeksKatalogowy")));
+        // The stock-taking item lands on the document the procedure opened, for the exported article and warehouse.
+        Assert.Equal(["1;4;2;2;101"], target.Rows("SELECT D.ID_DOK_MAGAZYNOWEGO, D.ID_FIRMY, R.ID_MAGAZYNU, R.ID_ARTYKULU, A.POLE10 FROM REM_ARTYKUL R"
+            + " JOIN DOKUMENT_MAGAZYNOWY D ON D.ID_DOK_MAGAZYNOWEGO = R.ID_DOK_MAGAZYNOWEGO AND D.ID_MAGAZYNU = R.ID_MAGAZYNU JOIN ARTYKUL A ON A.ID_ARTYKULU = R.ID_ARTYKULU AND A.ID_MAGAZYNU = R.ID_MAGAZYNU"));
     }
 
     [Fact]

@@ -57,7 +57,7 @@ CREATE TABLE tw__Towar (tw_Id INT, tw_Symbol VARCHAR(20), tw_Nazwa VARCHAR(50), 
     tw_KodTowaru VARCHAR(20), tw_PLU INT, tw_PodstKodKresk VARCHAR(20), tw_Masa MONEY, tw_Wysokosc MONEY, tw_Szerokosc MONEY, tw_Glebokosc MONEY, tw_StanMin MONEY, tw_StanMaks MONEY,
     tw_SklepInternet BIT, tw_MechanizmPodzielonejPlatnosci BIT, tw_Akcyza BIT);
 INSERT INTO tw__Towar VALUES
- (100, 'MŁOT-1', 'Młotek stolarski', 'Młotek 500 g', 1, 0, 'szt.', 'szt.', 'szt.', 1, 1, 1, 10, 0, 1, '25.73.30', NULL, '8205', NULL, '5901234123457', 0.5, 30, 10, 3, 2, 50, 1, 0, 0),
+ (100, '1001', 'Młotek stolarski', 'Młotek 500 g', 1, 0, 'szt.', 'szt.', 'szt.', 1, 1, 1, 10, 0, 1, '25.73.30', NULL, '8205', NULL, '5901234123457', 0.5, 30, 10, 3, 2, 50, 1, 0, 0),
  (101, 'CEG-P', 'Cegła pełna', NULL, 1, 0, 'szt.', 'paleta', 'szt.', 2, 2, 2, NULL, 1, 1, NULL, NULL, NULL, NULL, '5901234123464', 3.2, 6.5, 12, 25, 0, 0, 0, 0, 0),
  (102, 'USŁ-TR', 'Usługa transportowa', NULL, 2, 0, 'km', 'km', 'km', 1, 1, NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL, NULL, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 CREATE TABLE tw_Cena (tc_Id INT, tc_IdTowar INT,
