@@ -488,8 +488,8 @@ public class WizardViewModel : ViewModelBase
                     _integrationContext.ImportContext.ConnectionConfig = fileConfig;
                     // The file list decides which tables take part. Unchecked files mark their
                     // table Disabled, so later steps can tell those tables apart
-                    // from Empty ones. Files whose table name matches no known table are
-                    // ignored.
+                    // from Empty ones, and a resumed run finds them saved. Files whose table name
+                    // matches no known table are ignored.
                     UpdateTableDataStatusFromSourceFileConfig();
                 }
                 break;
@@ -610,6 +610,9 @@ public class WizardViewModel : ViewModelBase
             if (table != null)
             {
                 table.TableStatus = fileItem.IsToImport ? TableStatus.Empty : TableStatus.Disabled;
+                Result saveResult = _integrationContext.SqliteService.SaveTableStatus(table.Name, table.TableStatus);
+                if (saveResult.IsFailure)
+                    _integrationContext.LogService.AddImportLog(LogLevel.Warning, saveResult.Error, true);
             }
         }
     }
@@ -786,7 +789,9 @@ public class WizardViewModel : ViewModelBase
             LoadSavedParameters();
         }
 
-        if (step >= WizardStep.DataLoad)
+        // A file migration saved its tables' statuses at the file step, so from the next step on
+        // its un-ticked rows come back un-ticked.
+        if (step >= WizardStep.DataLoad || step > WizardStep.SourceConfig && _integrationContext.ImportContext.Plugin.ConnectionType != ConnectionType.MsSql)
         {
             LoadSavedTablesState();
         }
