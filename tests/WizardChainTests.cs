@@ -71,7 +71,8 @@ public class WizardChainTests
         var plugin = new PluginMain();
         staging.SelectPlugin(plugin, StagingContext.CsvSource());
         var ticked = StagingContext.CsvTables.Select(t => t.Table).ToArray();
-        // The file step: its folder chosen, every table without a file un-ticked and KONTRAHENT too; Next saves the config.
+        // The file step: its folder chosen, every table without a file un-ticked and KONTRAHENT too; Next saves the config
+        // and, as UpdateTableDataStatusFromSourceFileConfig does, each row's table status. The run is closed on Parameters.
         var fileStep = new FileConfigViewModel(context.LogService, context.Tables, new TableDataService(context));
         fileStep.SetPlugin(plugin);
         fileStep.BaseFolder = StagingContext.CsvSource().BaseFolder!;
@@ -80,6 +81,12 @@ public class WizardChainTests
         var config = fileStep.ValidateAndGetConfig()!;
         Assert.True(context.SqliteService.SaveFileConnectionConfig(config).IsSuccess);
         context.ImportContext.ConnectionConfig = config;
+        foreach (var row in fileStep.Files)
+            Assert.True(context.SqliteService.SaveTableStatus(row.TableName, row.IsToImport ? TableStatus.Empty : TableStatus.Disabled).IsSuccess);
+        Assert.True(context.SqliteService.SaveStep(WizardStep.Parameters).IsSuccess);
+
+        Resume(WizardStep.Parameters, ticked[..3]);
+
         // The un-ticked tables saved Disabled but KONTRAHENT, switched on at the load step (Empty, as ProcessingViewModel.ExecuteActive
         // leaves it); it and the others loaded from their files and verified; the run stops at verification.
         foreach (var table in context.Tables.Where(t => !ticked.Contains(t.Name)))
@@ -90,25 +97,30 @@ public class WizardChainTests
         staging.ImportAndVerify(ticked);
         Assert.True(context.SqliteService.SaveStep(WizardStep.DataVerification).IsSuccess);
 
-        // The resume as WizardViewModel.LoadStepState runs it (that view model builds WPF views): the
-        // saved file config put on the file step's rows as ApplyFileConfigToViewModel does, the
-        // statuses loaded and the rows ticked as LoadSavedTablesState does, the source checked as ValidateStepConnections does.
-        var saved = context.SqliteService.LoadFileConnectionConfig(ConnectionType.FileCsv).Value;
-        var tables = TableDataRegistry.RegisterDefinitions();
-        var resumed = new FileConfigViewModel(context.LogService, tables, new TableDataService(context));
-        resumed.SetPlugin(plugin);
-        resumed.BaseFolder = saved.BaseFolder!;
-        resumed.Files.Clear();
-        foreach (var (table, file) in saved.TableFiles!)
-            resumed.Files.Add(new FileConfigItemViewModel { TableName = table, FileName = file });
-
-        Assert.Equal(WizardStep.DataVerification, context.SqliteService.LoadStep().Value);
-        Assert.True(context.SqliteService.LoadTableStatuses(tables).IsSuccess);
-        resumed.ApplyTableStatuses();
-        Assert.Equal(ticked.Order(), resumed.Files.Where(f => f.IsToImport).Select(f => f.TableName).Order());
-        Assert.True(resumed.Validate(showMessageBox: false));
         Assert.Equal(["FIRMA Verified", "KASY_FIRMY Verified", "MAGAZYN Verified", "KONTRAHENT WithWarnings"],
-            tables.Where(t => t.TableStatus != TableStatus.Disabled).OrderBy(t => t.Position).Select(t => $"{t.Name} {t.TableStatus}"));
+            Resume(WizardStep.DataVerification, ticked).Where(t => t.TableStatus != TableStatus.Disabled).OrderBy(t => t.Position).Select(t => $"{t.Name} {t.TableStatus}"));
+
+        // The resume as WizardViewModel.LoadStepState runs it after the file step (that view model builds WPF views): the
+        // saved file config put on the file step's rows as ApplyFileConfigToViewModel does, the statuses loaded and the rows
+        // ticked as LoadSavedTablesState does, the source checked as ValidateStepConnections does.
+        List<Shared.DataStructures.TableData> Resume(WizardStep step, string[] rowsTicked)
+        {
+            var saved = context.SqliteService.LoadFileConnectionConfig(ConnectionType.FileCsv).Value;
+            var tables = TableDataRegistry.RegisterDefinitions();
+            var resumed = new FileConfigViewModel(context.LogService, tables, new TableDataService(context));
+            resumed.SetPlugin(plugin);
+            resumed.BaseFolder = saved.BaseFolder!;
+            resumed.Files.Clear();
+            foreach (var (table, file) in saved.TableFiles!)
+                resumed.Files.Add(new FileConfigItemViewModel { TableName = table, FileName = file });
+
+            Assert.Equal(step, context.SqliteService.LoadStep().Value);
+            Assert.True(context.SqliteService.LoadTableStatuses(tables).IsSuccess);
+            resumed.ApplyTableStatuses();
+            Assert.Equal(rowsTicked.Order(), resumed.Files.Where(f => f.IsToImport).Select(f => f.TableName).Order());
+            Assert.True(resumed.Validate(showMessageBox: false));
+            return tables;
+        }
     }
 
     [Fact]
