@@ -103,8 +103,8 @@ namespace InsertGTImportPlugin.Definitions.Dokument.Zamowienie
                     CAST(0 AS TINYINT) AS DOK_ZWERYFIKOWANY,
                     CAST(0 AS INT) AS ID_TYPU_DH,
                     CAST(0 AS NUMERIC(18,0)) AS ID_DOK_POWIELONEGO,
-                    CAST(DATEDIFF(DAY, '1800-12-28', GETDATE()) AS DATETIME) AS DATA_UTWORZENIA_WIERSZA,
-                    CAST(DATEDIFF(DAY, '1800-12-28', GETDATE()) AS DATETIME) AS DATA_BLOKADY_WIERSZA
+                    CAST(GETDATE() AS DATETIME) AS DATA_UTWORZENIA_WIERSZA,
+                    CAST(GETDATE() AS DATETIME) AS DATA_BLOKADY_WIERSZA
                 FROM dbo.dok__Dokument
                 JOIN kh__Kontrahent ON dok_OdbiorcaId = kh_Id
                 JOIN dbo.adr__Ewid AS ADR_GLOWNY ON kh_Id = ADR_GLOWNY.adr_IdObiektu and adr_TypAdresu IN (1)
