@@ -80,7 +80,6 @@ namespace InsertGTImportPlugin.Definitions.Kontrahent
                                     nzf_Typ in (39, 40)
                                     AND nzf_Wartosc <> 0
                         )  
-                    )
                     OR
                     EXISTS
                     (
@@ -92,6 +91,7 @@ namespace InsertGTImportPlugin.Definitions.Kontrahent
                                 dok_Status IN (5,6)
                                 AND 
                                 (dok_PlatnikId = adr_IdObiektu OR dok_OdbiorcaId = adr_IdObiektu)
+                    )
                     )";
 
         /// <summary>
