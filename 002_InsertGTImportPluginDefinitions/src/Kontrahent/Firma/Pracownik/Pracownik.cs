@@ -55,7 +55,7 @@ public class Pracownik : ISqlTableDefinition
                     CAST(NULL AS VARCHAR(50)) AS TREE_STRUKTURY,
                     CAST(NULL AS VARCHAR(20)) AS NR_ANALITYKI,
                     CAST(adr_Telefon AS VARCHAR(30)) AS TELEFON,
-                    CAST(IIF(pr_Aktywny=1,1,0)  AS TINYINT) AS ARCHIWUM,
+                    CAST(IIF(pr_Aktywny=1,0,1)  AS TINYINT) AS ARCHIWUM,
                     CAST(0 AS INT) AS RODZAJ_PRACOWNIKA,
                     CAST(DATEDIFF(DAY, '1800-12-28', CAST(GETDATE() AS DATE)) AS INT) AS DATA_WPROWADZENIA_DANYCH,
                     CAST(DATEDIFF(DAY, '1800-12-28', CAST(GETDATE() AS DATE)) AS INT) AS DATA_MODYFIKACJI_DANYCH,
