@@ -49,7 +49,7 @@ namespace InsertGTImportPlugin.Definitions.Kontrahent.Firma
                              ELSE rb_Nazwa
                         END AS VARCHAR(50)) AS NAZWA,
                         CAST('' AS VARCHAR(70)) AS KONTO_FK,
-                        CAST(IIF(rb_IdWaluty <> 'PLN', 1, 0) AS TINYINT) AS RAP_WALUTOWE,
+                        CAST(IIF(rb_IdWaluty <> 'PLN' AND rb_IdWaluty <> '', 1, 0) AS TINYINT) AS RAP_WALUTOWE,
                         CAST(0 AS TINYINT) AS DOMYSLNY_WAL,
                         CAST('PL' AS VARCHAR(3)) AS SYM_KRAJU,
                         CAST(NEWID() AS UNIQUEIDENTIFIER) AS GUID_RODO_RACHUNEK_FIRMY,
