@@ -80,7 +80,6 @@ public class MiejsceDostawy : ISqlTableDefinition
                           nzf_Typ in (39, 40)
                           AND nzf_Wartosc <> 0
                 )  
-            )
             OR
             EXISTS
             (
@@ -92,6 +91,7 @@ public class MiejsceDostawy : ISqlTableDefinition
                       dok_Status IN (5,6)
                       AND 
                       (dok_PlatnikId = kh_Id OR dok_OdbiorcaId = kh_Id)
+            )
             )
 
             UNION 
@@ -154,7 +154,6 @@ public class MiejsceDostawy : ISqlTableDefinition
                           nzf_Typ in (39, 40)
                           AND nzf_Wartosc <> 0
                 )  
-            )
             OR
             EXISTS
             (
@@ -166,6 +165,7 @@ public class MiejsceDostawy : ISqlTableDefinition
                       dok_Status IN (5,6)
                       AND 
                       (dok_PlatnikId = kh_Id OR dok_OdbiorcaId = kh_Id)
+            )
             )
         )
         SELECT
