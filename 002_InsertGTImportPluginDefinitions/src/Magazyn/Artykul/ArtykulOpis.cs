@@ -15,8 +15,8 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
         public string Name { get => "ARTYKUL_OPIS"; }
 
         /// <summary>
-        /// With SQL Server's default concatenation, a NULL tw_Symbol, tw_Nazwa or tw_Opis makes the
-        /// whole OPIS NULL. The trimming only touches the fixed text at the ends.
+        /// With SQL Server's default concatenation, a NULL tw_Symbol or tw_Nazwa makes the whole
+        /// OPIS NULL; a NULL tw_Opis counts as empty text. The trimming only touches the fixed text at the ends.
         /// </summary>
         public string SelectSql
             => @"
@@ -24,7 +24,7 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
 
                 SELECT
                     CAST(tw_Id AS NUMERIC(18,0)) AS ID_ARTYKULU,
-                    CAST(LTRIM(RTRIM('Kod towaru: ' + tw_Symbol + ' | Nazwa towaru: ' + tw_Nazwa + ' | Opis: ' + tw_Opis)) AS NVARCHAR(MAX)) AS OPIS
+                    CAST(LTRIM(RTRIM('Kod towaru: ' + tw_Symbol + ' | Nazwa towaru: ' + tw_Nazwa + ' | Opis: ' + ISNULL(tw_Opis, ''))) AS NVARCHAR(MAX)) AS OPIS
                 FROM 
                     dbo.tw__Towar
                 WHERE
