@@ -116,7 +116,7 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
                 JOIN CTE_JM ON tw_JednMiary = SKROT
                 WHERE
                 tw_PodstKodKresk <> ''
-                AND
+                AND (
                 (
                     (
                         YEAR(TRY_CAST(TRY_CONVERT(DATE, @ArticlesTransactionsFromDate, 104) AS DATE)) = '1900'
@@ -143,7 +143,7 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
                             dok_Status IN (5,6)
                             AND 
                             tw_Id = ob_TowId
-                )
+                ))
 
                 UNION ALL
 
@@ -162,7 +162,7 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
                 CROSS JOIN sl_Magazyn
                 JOIN CTE_JM ON tw_JednMiary = SKROT 
                 WHERE kk_Kod <> ''
-                AND
+                AND (
                 (
                     (
                         YEAR(TRY_CAST(TRY_CONVERT(DATE, @ArticlesTransactionsFromDate, 104) AS DATE)) = '1900'
@@ -189,7 +189,7 @@ namespace InsertGTImportPlugin.Definitions.Magazyn.Artykul
                             dok_Status IN (5,6)
                             AND 
                             tw_Id = ob_TowId
-                );";
+                ));";
 
         /// <summary>
         /// Copies one barcode row into the target table. OPIS_CD is always NULL in the SQL, so its
