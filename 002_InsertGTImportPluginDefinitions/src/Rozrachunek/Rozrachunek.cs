@@ -130,10 +130,10 @@ public class Rozrachunek : ISqlTableDefinition
                     AS VARCHAR(1000)
                     ) AS UWAGI,
                     CAST('gotówka' AS VARCHAR(50)) AS FORMA_PLATNOSCI,
-                    CAST(CASE WHEN nzf_Wartosc = 0 THEN 0 ELSE 1 END AS TINYINT) AS CZY_ROZLICZONY,
+                    CAST(CASE WHEN nzf_Wartosc = 0 THEN 1 ELSE 0 END AS TINYINT) AS CZY_ROZLICZONY,
                     CAST(0 AS TINYINT) AS CZY_ROZLICZONY_K,
-                    CAST(CASE WHEN nzf_Wartosc = 0 AND nzf_TerminPlatnosci < GETDATE() THEN 1 ELSE 0 END AS TINYINT) AS CZY_PRZETERMINOWANY,
-                    CAST(CASE WHEN nzf_Korekta = 1 AND nzf_Wartosc = 0 AND nzf_TerminPlatnosci < GETDATE() THEN 1 ELSE 0 END AS TINYINT) AS CZY_PRZETERMINOWANY_K,
+                    CAST(CASE WHEN nzf_Wartosc <> 0 AND nzf_TerminPlatnosci < GETDATE() THEN 1 ELSE 0 END AS TINYINT) AS CZY_PRZETERMINOWANY,
+                    CAST(CASE WHEN nzf_Korekta = 1 AND nzf_Wartosc <> 0 AND nzf_TerminPlatnosci < GETDATE() THEN 1 ELSE 0 END AS TINYINT) AS CZY_PRZETERMINOWANY_K,
                     CAST(IIF(ISNULL(nzf_Korekta,0) = 0,0,1) AS TINYINT) AS CZY_KOREKTA,
                     CAST(0 AS TINYINT) AS CZY_RK,
                     CAST(0 AS TINYINT) AS CZY_BO,
