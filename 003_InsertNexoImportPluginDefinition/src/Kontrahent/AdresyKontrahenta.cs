@@ -75,7 +75,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                     (
                         YEAR(TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)) = 1900
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany, '') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR
                     (
@@ -88,7 +88,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                                 AND TRY_CAST(TRY_CONVERT(DATE, Dokumenty.DataWprowadzenia, 104) AS DATE) >= TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)
                         )
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany,'') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR  
                     EXISTS 
@@ -98,7 +98,6 @@ public class AdresyKontrahenta : ISqlTableDefinition
                         WHERE Podmioty.Id = Rozrachunki.Podmiot_Id
                           AND Rozrachunki.KwotaPozostala <> 0
                     )  
-                )
                 OR
                 EXISTS
                 (
@@ -110,6 +109,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                       AND ISNULL(StanyRealizacjiZamowien.ProcentowyStanRealizacji, 0) < 100
                       AND StatusDokumentuId NOT IN (7)
                       AND (Dokumenty.PodmiotId = Podmioty.Id OR Dokumenty.OdbiorcaId = Podmioty.Id)
+                )
                 )
 
                 UNION ALL
@@ -153,7 +153,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                     (
                         YEAR(TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)) = 1900
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany, '') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR
                     (
@@ -166,7 +166,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                                 AND TRY_CAST(TRY_CONVERT(DATE, Dokumenty.DataWprowadzenia, 104) AS DATE) >= TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)
                         )
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany,'') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR  
                     EXISTS 
@@ -176,7 +176,6 @@ public class AdresyKontrahenta : ISqlTableDefinition
                         WHERE Podmioty.Id = Rozrachunki.Podmiot_Id
                           AND Rozrachunki.KwotaPozostala <> 0
                     )  
-                )
                 OR
                 EXISTS
                 (
@@ -188,6 +187,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                       AND ISNULL(StanyRealizacjiZamowien.ProcentowyStanRealizacji, 0) < 100
                       AND StatusDokumentuId NOT IN (7)
                       AND (Dokumenty.PodmiotId = Podmioty.Id OR Dokumenty.OdbiorcaId = Podmioty.Id)
+                )
                 )
 
                 UNION ALL
@@ -231,7 +231,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                     (
                         YEAR(TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)) = 1900
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany, '') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR
                     (
@@ -244,7 +244,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                                 AND TRY_CAST(TRY_CONVERT(DATE, Dokumenty.DataWprowadzenia, 104) AS DATE) >= TRY_CAST(TRY_CONVERT(DATE, @CustomersTransactionsFromlDate, 104) AS DATE)
                         )
                         AND (@SkipContractorsWithoutTaxId = 0 OR ISNULL(Podmioty.NIPSformatowany,'') <> '')
-                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 0)
+                        AND (@SkipInactiveContractors = 0 OR Podmioty.Aktywny = 1)
                     )
                     OR  
                     EXISTS 
@@ -254,7 +254,6 @@ public class AdresyKontrahenta : ISqlTableDefinition
                         WHERE Podmioty.Id = Rozrachunki.Podmiot_Id
                           AND Rozrachunki.KwotaPozostala <> 0
                     )  
-                )
                 OR
                 EXISTS
                 (
@@ -266,6 +265,7 @@ public class AdresyKontrahenta : ISqlTableDefinition
                       AND ISNULL(StanyRealizacjiZamowien.ProcentowyStanRealizacji, 0) < 100
                       AND StatusDokumentuId NOT IN (7)
                       AND (Dokumenty.PodmiotId = Podmioty.Id OR Dokumenty.OdbiorcaId = Podmioty.Id)
+                )
                 )";
         }
     }
