@@ -14,15 +14,15 @@ public class ArtykulOpis : ISqlTableDefinition
     public string Name => "ARTYKUL_OPIS";
 
     /// <summary>
-    /// OPIS joins symbol, name, description and remarks with '+'; under default SQL Server settings
-    /// a NULL in any part makes the whole OPIS NULL.
+    /// OPIS joins symbol, name, description and remarks with '+'; a NULL description or remarks
+    /// is treated as an empty string.
     /// </summary>
     public string SelectSql => @"
                 DECLARE @ArticlesTransactionsFromDate DATE = TRY_CAST(ISNULL(TRY_CONVERT(DATE, TRY_CAST('$ArticlesTransactionsFromDate' AS DATE), 104), '1900-01-01') AS DATE);
 
                 SELECT
                     CAST(Asortymenty.Id AS NUMERIC(18,0)) AS ID_ARTYKULU,
-                    CAST(LTRIM(RTRIM('Symbol: ' + Asortymenty.Symbol + ' | Nazwa towaru: ' + Asortymenty.Nazwa + ' | Opis: ' + Asortymenty.Opis + ' | Uwagi: ' + Asortymenty.Uwagi)) AS NVARCHAR(MAX)) AS OPIS
+                    CAST(LTRIM(RTRIM('Symbol: ' + Asortymenty.Symbol + ' | Nazwa towaru: ' + Asortymenty.Nazwa + ' | Opis: ' + ISNULL(Asortymenty.Opis, '') + ' | Uwagi: ' + ISNULL(Asortymenty.Uwagi, ''))) AS NVARCHAR(MAX)) AS OPIS
                 FROM [ModelDanychContainer].[Asortymenty]
                 WHERE
                 (
