@@ -119,12 +119,12 @@ namespace OptimaImportPlugin.Definitions.Kontrahent.Firma
 	                UNION ALL
 
 	                -- 42 - DomJedMag - Domyślna jednostka magazynowania -- ID W RALSAVEL POLA W TABELI POZYCJAKONFIG,
-	                SELECT TOP 1 CAST(42 AS NUMERIC(18,0)) AS [ID_POZYCJI], 
+	                SELECT * FROM (SELECT TOP 1 CAST(42 AS NUMERIC(18,0)) AS [ID_POZYCJI], 
 		                   CAST(@FirmID AS NUMERIC(18,0)) AS [ID_FIRMY],
 		                   CAST(ISNULL(CAST(Gru_Nazwa AS VARCHAR(10)),'szt.' )AS VARCHAR(200)) AS [WARTOSC]  
 	                FROM CDN.Grupy 
                     WHERE Gru_Typ = 32 --AND MIN(Gru_GruID)  -- Jednostki miar
-	                ORDER BY Gru_GruID ASC
+	                ORDER BY Gru_GruID ASC) AS JEDNOSTKA
                 )
 
                 SELECT CAST(ROW_NUMBER() OVER (ORDER BY [ID_POZYCJI]) AS NUMERIC(18,0)) AS [ID],
