@@ -67,7 +67,6 @@ namespace OptimaImportPlugin
                 new Magazyn(),
                 new CennikIndywidualny(),
                 new CennikKontrahenta(),
-                new KlasyfikacjaKontrahenta(),
                 new Rozrachunek(),
                 new ArtykulOpis(),
                 new KasyFirmy(),
