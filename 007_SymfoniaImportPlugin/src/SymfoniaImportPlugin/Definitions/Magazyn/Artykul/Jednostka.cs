@@ -49,7 +49,7 @@ namespace SymfoniaImportPlugin.Definitions.Magazyn.Artykul
                 UNION ALL
 
                 SELECT  
-	                CAST(ROW_NUMBER() OVER (ORDER BY TW.ID)  AS NUMERIC(18,0)) AS ID_JEDNOSTKI,  
+	                CAST(ISNULL(@MAXID, 0) + 2 * ROW_NUMBER() OVER (ORDER BY TW.ID) - 1 AS NUMERIC(18,0)) AS ID_JEDNOSTKI,  
 	                CAST(TW.ID AS NUMERIC(18,0)) AS ID_ARTYKULU,
 	                CAST((SELECT TOP 1 ID FROM SSCOMMON.STCOMPANYDATA WHERE ENDDATE = '9999-12-31 00:00:00.000') AS NUMERIC(18,0)) AS ID_FIRMY,
                     CAST(IIF(ISNULL(EL.DESCRIPTION, '') = '', EL.TITLE, EL.DESCRIPTION) AS VARCHAR(20)) AS NAZWA,
@@ -135,7 +135,7 @@ namespace SymfoniaImportPlugin.Definitions.Magazyn.Artykul
                 UNION ALL
 
                 SELECT  
-	                CAST(ROW_NUMBER() OVER (ORDER BY T.ID)  AS NUMERIC(18,0)) AS ID_JEDNOSTKI,  
+	                CAST(ISNULL(@MAXID, 0) + 2 * ROW_NUMBER() OVER (ORDER BY T.ID) AS NUMERIC(18,0)) AS ID_JEDNOSTKI,  
 	                CAST(T.ID AS NUMERIC(18,0)) AS ID_ARTYKULU,
 	                CAST((SELECT TOP 1 ID FROM SSCOMMON.STCOMPANYDATA WHERE ENDDATE = '9999-12-31 00:00:00.000') AS NUMERIC(18,0)) AS ID_FIRMY,
                     CAST(IIF(ISNULL(EL.DESCRIPTION, '') = '', EL.TITLE, EL.DESCRIPTION) AS VARCHAR(20)) AS NAZWA,
