@@ -123,13 +123,14 @@ namespace AlneZa.UI.Behaviors
         }
 
         /// <summary>
-        /// Every change of the command value adds another Click handler, so rebinding the command
-        /// on the same button makes one click open the dialog once per change.
+        /// Each change of the command value keeps a single Click handler on the button, so
+        /// rebinding the command still opens the dialog once per click.
         /// </summary>
         private static void PropertyChangedCallback(DependencyObject depObj, DependencyPropertyChangedEventArgs args)
         {
             if (depObj is Button buttonObj)
             {
+                buttonObj.Click -= Button_Click;
                 buttonObj.Click += Button_Click;
             }
         }
