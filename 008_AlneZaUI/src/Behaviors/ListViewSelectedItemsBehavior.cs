@@ -19,6 +19,13 @@ namespace AlneZa.UI.Behaviors
                         typeof(ListViewSelectedItemsBehavior),
                         new PropertyMetadata(SelectedItemsChanged));
 
+        private static readonly DependencyProperty CollectionChangedHandlerProperty =
+                    DependencyProperty.RegisterAttached(
+                        "CollectionChangedHandler",
+                        typeof(NotifyCollectionChangedEventHandler),
+                        typeof(ListViewSelectedItemsBehavior),
+                        new PropertyMetadata(null));
+
         public static object GetSelectedItems(DependencyObject obj)
         {
             return obj.GetValue(SelectedItemsProperty);
@@ -36,6 +43,13 @@ namespace AlneZa.UI.Behaviors
         private static void SelectedItemsChanged(
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is INotifyCollectionChanged oldValueNotify
+                && d.GetValue(CollectionChangedHandlerProperty) is NotifyCollectionChangedEventHandler oldHandler)
+            {
+                oldValueNotify.CollectionChanged -= oldHandler;
+                d.ClearValue(CollectionChangedHandlerProperty);
+            }
+
             if (e.NewValue is INotifyCollectionChanged newValueNotify)
             {
                 if (e.NewValue is IList newValue)
@@ -50,13 +64,14 @@ namespace AlneZa.UI.Behaviors
                             lstView.SelectedItems.Add(item);
                         }
 
-                        // The lambda keeps the ListView reachable from the list and is never
-                        // removed, so binding a new list leaves the old one still adding to the
-                        // selection.
-                        newValueNotify.CollectionChanged += (sender, args) =>
+                        // The handler keeps the ListView reachable from the list; it is removed
+                        // when another list is bound.
+                        NotifyCollectionChangedEventHandler handler = (sender, args) =>
                         {
                             ListViewSelectedItemsBehavior_CollectionChanged(d, sender, args);
                         };
+                        d.SetValue(CollectionChangedHandlerProperty, handler);
+                        newValueNotify.CollectionChanged += handler;
                     }
                 }
             }
