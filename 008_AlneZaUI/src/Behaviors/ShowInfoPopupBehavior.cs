@@ -29,7 +29,7 @@ namespace AlneZa.UI.Behaviors
         }
 
         public static readonly DependencyProperty InfoConfirmationCaptionProperty =
-                    DependencyProperty.RegisterAttached("InfoConfirmationCaption", typeof(string), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
+                    DependencyProperty.RegisterAttached("ConfirmationCaption", typeof(string), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
 
         public static string GetConfirmationCaption(DependencyObject obj)
         {
@@ -42,7 +42,7 @@ namespace AlneZa.UI.Behaviors
         }
 
         public static readonly DependencyProperty InfoConfirmationMessageProperty =
-                    DependencyProperty.RegisterAttached("InfoConfirmationMessage", typeof(string), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
+                    DependencyProperty.RegisterAttached("ConfirmationMessage", typeof(string), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
 
         public static string GetConfirmationMessage(DependencyObject obj)
         {
@@ -75,13 +75,13 @@ namespace AlneZa.UI.Behaviors
             return (string)obj.GetValue(InfoButtonTextProperty);
         }
 
-        public static void SeInfoButtonText(DependencyObject obj, string value)
+        public static void SetInfoButtonText(DependencyObject obj, string value)
         {
             obj.SetValue(InfoButtonTextProperty, value);
         }
 
         public static readonly DependencyProperty InfoCommandWithConfirmationProperty =
-                    DependencyProperty.RegisterAttached("InfoCommandWithConfirmation", typeof(ICommand), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
+                    DependencyProperty.RegisterAttached("CommandWithConfirmation", typeof(ICommand), typeof(ShowInfoPopupBehavior), new PropertyMetadata());
 
         public static ICommand GetCommandWithConfirmation(DependencyObject obj)
         {
@@ -93,13 +93,8 @@ namespace AlneZa.UI.Behaviors
             obj.SetValue(InfoCommandWithConfirmationProperty, value);
         }
 
-        /// <summary>
-        /// The owner type given here is ShowOKPopupBehavior although the accessors live in this
-        /// class; the registered name "InfoButtonOK" keeps it separate from that class's own
-        /// properties.
-        /// </summary>
         public static readonly DependencyProperty InfoButtonOKProperty =
-                    DependencyProperty.RegisterAttached("InfoButtonOK", typeof(int), typeof(ShowOKPopupBehavior), new PropertyMetadata(default(int)));
+                    DependencyProperty.RegisterAttached("CountDownOK", typeof(int), typeof(ShowInfoPopupBehavior), new PropertyMetadata(default(int)));
 
         public static int GetCountDownOK(DependencyObject obj)
         {
@@ -125,7 +120,7 @@ namespace AlneZa.UI.Behaviors
         }
 
         public static readonly DependencyProperty InfoShowPopupProperty =
-                    DependencyProperty.RegisterAttached("InfoShowPopup", typeof(bool), typeof(ShowInfoPopupBehavior), new PropertyMetadata(OnShowPopupChanged));
+                    DependencyProperty.RegisterAttached("ShowPopup", typeof(bool), typeof(ShowInfoPopupBehavior), new PropertyMetadata(OnShowPopupChanged));
 
         public static bool GetShowPopup(DependencyObject obj)
         {
@@ -181,8 +176,8 @@ namespace AlneZa.UI.Behaviors
         }
 
         /// <summary>
-        /// The value read into the command argument here comes from the same property as the
-        /// command itself, so the command is passed itself as its argument.
+        /// The value read into commandToExecute here comes from the same property as the
+        /// command itself, so it is not passed as the argument; the command receives null.
         /// </summary>
         private static void CustomAction(object sender)
         {
@@ -225,7 +220,7 @@ namespace AlneZa.UI.Behaviors
                     {
                         if (commandToExecute is not null)
                         {
-                            executeAction.Execute(commandToExecute);
+                            executeAction.Execute(null);
                         }
                         else
                         {
