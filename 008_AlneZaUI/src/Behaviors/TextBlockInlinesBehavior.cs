@@ -33,8 +33,7 @@ namespace AlneZa.UI.Behaviors
 
         #region private static methods
         /// <summary>
-        /// Inlines are only added, never cleared, so each new value appends to what the TextBlock
-        /// already shows.
+        /// Each new non-empty value replaces the inlines the TextBlock already shows.
         /// </summary>
         private static void InlinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -49,6 +48,8 @@ namespace AlneZa.UI.Behaviors
                     // "a'color=red'b'color'c" the matches give "a" with red "b", then "c".
                     var rgx = new Regex(@"([\s\S]*?)'color=red'([\s\S]*?)'color'|([\s\S]*)", RegexOptions.Multiline);
                     var matches = rgx.Matches(text);
+
+                    textBlock.Inlines.Clear();
 
                     // Matches always has at least one entry here, because the last alternative can
                     // match the empty string.
