@@ -13,11 +13,9 @@ namespace AlneZa.UI.Popups
     {
 
         /// <summary>
-        /// Static, so every instance shares one timer, and each new instance replaces it. A box
-        /// opened earlier keeps ticking handlers on the old timer, and its buttons then stop the
-        /// newest one.
+        /// Each instance has its own timer, so a box only starts and stops its own countdown.
         /// </summary>
-        private static System.Windows.Threading.DispatcherTimer _timer;
+        private System.Windows.Threading.DispatcherTimer _timer;
         #region Metody
 
         #region Caption
@@ -118,8 +116,8 @@ namespace AlneZa.UI.Popups
                 // The lambda captures this control, and Timer_Tick needs it as sender because the
                 // handler is static. Each 0-to-positive change adds one more handler to the same
                 // timer, so a reused box counts down several steps per tick.
-                _timer.Tick += (s, args) => CustomMessageBox.Timer_Tick(d, args);
-                _timer.Start();
+                ((CustomMessageBox)d)._timer.Tick += (s, args) => CustomMessageBox.Timer_Tick(d, args);
+                ((CustomMessageBox)d)._timer.Start();
             }
         }
 
@@ -155,7 +153,7 @@ namespace AlneZa.UI.Popups
         {
             this.InitializeComponent();
             
-             // Runs for every new instance and overwrites the shared static timer.
+             // Runs for every new instance and creates that instance's own timer.
              _timer = new System.Windows.Threading.DispatcherTimer();
             // One tick per second, so CountDownOK is the number of seconds before the box confirms
             // itself.
@@ -241,7 +239,7 @@ namespace AlneZa.UI.Popups
                         int countDown = (int)dp.GetValue(CustomMessageBox.CountDownOKProperty);
                         if (countDown == 0)
                         {
-                            _timer.Stop();
+                            ((CustomMessageBox)uc)._timer.Stop();
                             dp.SetValue(ResultProperty, true);
                             w.DialogResult = true;
                             w.Close();
