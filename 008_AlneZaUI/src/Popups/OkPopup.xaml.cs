@@ -14,10 +14,9 @@ namespace AlneZa.UI.Popups
     {
 
         /// <summary>
-        /// Shared by all OkPopup instances, and each constructor replaces it. Handlers added for an
-        /// earlier popup stay on the old timer.
+        /// Each OkPopup instance has its own countdown timer.
         /// </summary>
-        private static System.Windows.Threading.DispatcherTimer _timer;
+        private System.Windows.Threading.DispatcherTimer _timer;
         #region Metody
 
         #region CornerRadius
@@ -147,7 +146,7 @@ namespace AlneZa.UI.Popups
 
         /// <summary>
         /// The countdown starts only on a change from 0 to a positive value. Every such change adds
-        /// one more Tick handler to the shared timer.
+        /// one more Tick handler to this popup's timer.
         /// </summary>
         private static void CountDownOKChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -155,8 +154,9 @@ namespace AlneZa.UI.Popups
             {
                 // The static handler gets this popup through the captured d. Repeated
                 // 0-to-positive changes stack handlers and speed up the countdown.
-                _timer.Tick += (s, args) => OkPopup.Timer_Tick(d, args);
-                _timer.Start();
+                OkPopup popup = (OkPopup)d;
+                popup._timer.Tick += (s, args) => OkPopup.Timer_Tick(d, args);
+                popup._timer.Start();
             }
         }
 
@@ -167,7 +167,7 @@ namespace AlneZa.UI.Popups
         {
             this.InitializeComponent();
             
-             // Every new OkPopup replaces the static timer that the other instances also use.
+             // Every new OkPopup creates its own timer.
              _timer = new System.Windows.Threading.DispatcherTimer();
             // One second per tick, so CountDownOK counts seconds until the popup confirms itself.
             _timer.Interval = TimeSpan.FromSeconds(1);
@@ -251,7 +251,7 @@ namespace AlneZa.UI.Popups
                         int countDown = (int)dp.GetValue(OkPopup.CountDownOKProperty);
                         if (countDown == 0)
                         {
-                            _timer.Stop();
+                            ((OkPopup)dp)._timer.Stop();
                             dp.SetValue(ResultProperty, true);
                             w.DialogResult = true;
                             w.Close();
