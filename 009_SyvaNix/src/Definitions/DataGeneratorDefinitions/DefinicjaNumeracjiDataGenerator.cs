@@ -167,8 +167,8 @@ public class DefinicjaNumeracjiDataGenerator : IDataGenerator
     /// </summary>
     private void InsertUpdateMssqlLastIDNumeracja(SqlConnection msSqlConnection, SqlTransaction transaction, string id_firmy , string last_id, string dokument, string id_typu)
     {
-        // The UPDATE joins MAGAZYN, so counters whose ID_MAGAZYNU has no warehouse of that company
-        // are not changed, even though the EXISTS test found them.
+        // The UPDATE left-joins MAGAZYN, so every counter found by the EXISTS test is changed,
+        // including those with ID_MAGAZYNU 0.
         var query = @"
                                 IF EXISTS
 	                                (SELECT 1 
@@ -182,7 +182,7 @@ public class DefinicjaNumeracjiDataGenerator : IDataGenerator
                                  UPDATE NUMERACJA 
                                  SET LAST_ID = @LAST_ID 
                                  FROM NUMERACJA
-                                 JOIN MAGAZYN ON NUMERACJA.ID_MAGAZYNU = MAGAZYN.ID_MAGAZYNU AND NUMERACJA.ID_FIRMY = MAGAZYN.ID_FIRMY
+                                 LEFT JOIN MAGAZYN ON NUMERACJA.ID_MAGAZYNU = MAGAZYN.ID_MAGAZYNU AND NUMERACJA.ID_FIRMY = MAGAZYN.ID_FIRMY
                                  WHERE NUMERACJA.ID_FIRMY = @ID_FIRMY 
                                    AND NUMERACJA.DOKUMENT = @DOKUMENT 
                                    AND NUMERACJA.TYP_DOKUMENTU = @TYP_DOKUMENTU 
