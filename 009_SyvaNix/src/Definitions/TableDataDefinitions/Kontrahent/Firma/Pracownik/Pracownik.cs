@@ -146,7 +146,7 @@ public class Pracownik
                 PRACOWNIK.NR_EWIDENCYJNY,
                 PRACOWNIK.SEMAFOR,
                 PRACOWNIK.FLAGA_STANU,
-                PRACOWNIK.ID_ZUS,
+                URZEDY_ZUS.idExport AS ID_ZUS,
                 URZEDY.idExport AS ID_US,
                 PRACOWNIK.ID_UZYTKOWNIKA,
                 PRACOWNIK.KP_DATA_WYDANIA,
@@ -186,7 +186,8 @@ public class Pracownik
                 PRACOWNIK.RODO_ZANONIMIZOWANY
             FROM PRACOWNIK
             JOIN FIRMA ON PRACOWNIK.ID_FIRMY = FIRMA.ID_FIRMY
-            LEFT JOIN URZEDY ON PRACOWNIK.ID_US = URZEDY.ID_URZEDU", "[0]['MaxIdPracownika']")
+            LEFT JOIN URZEDY ON PRACOWNIK.ID_US = URZEDY.ID_URZEDU
+            LEFT JOIN URZEDY AS URZEDY_ZUS ON PRACOWNIK.ID_ZUS = URZEDY_ZUS.ID_URZEDU", "[0]['MaxIdPracownika']")
         };
         // The validator is bound to the PESEL column by name, so renaming that column means
         // changing this string too.
