@@ -356,6 +356,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                 A.ID_KATEGORII,
                 A.ID_MAGAZYNU,
                 A.POLE10,
+                A.ID_ARTYKULU,
                 M.ID_FIRMY
             INTO #DANE
             FROM ARTYKUL A
@@ -416,14 +417,16 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                     ARTYKUL.INDEKS_KATALOGOWY = W.RES_MASKA_I_KATALOG
                 FROM ARTYKUL
                 JOIN @WYNIK W ON W.ID_ARTYKUL_ZEW_SYS = ARTYKUL.POLE10
-                WHERE TRY_CAST(ARTYKUL.INDEKS_KATALOGOWY AS INT) IS NOT NULL;
+                WHERE TRY_CAST(ARTYKUL.INDEKS_KATALOGOWY AS INT) IS NOT NULL
+                AND ARTYKUL.ID_ARTYKULU = (SELECT ID_ARTYKULU FROM #DANE WHERE RN = @I);
 
                 UPDATE ARTYKUL
                 SET
                     ARTYKUL.INDEKS_HANDLOWY = W.RES_MASKA_I_HANDL
                 FROM ARTYKUL
                 JOIN @WYNIK W ON W.ID_ARTYKUL_ZEW_SYS = ARTYKUL.POLE10
-                WHERE TRY_CAST(ARTYKUL.INDEKS_HANDLOWY AS INT) IS NOT NULL;
+                WHERE TRY_CAST(ARTYKUL.INDEKS_HANDLOWY AS INT) IS NOT NULL
+                AND ARTYKUL.ID_ARTYKULU = (SELECT ID_ARTYKULU FROM #DANE WHERE RN = @I);
 
                 SET @I += 1;
             END
