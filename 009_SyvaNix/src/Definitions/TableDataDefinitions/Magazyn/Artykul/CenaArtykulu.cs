@@ -34,8 +34,8 @@ public class CenaArtykulu {
             }
         };
 
-        // CENA is left-joined and limited to the firm of the item's warehouse, so a price with no
-        // matching CENA row is still exported with a null ID_CENY.
+        // CENA is inner-joined and limited to the firm of the item's warehouse, so a price with no
+        // matching CENA row is not exported.
         cenaArtykuluTableData.ApplyPositionAndRequiredTables(position, requiredTables);
         cenaArtykuluTableData.ExportQueryBatch = new ExportQueryBatch() {
             SqlExport = {
@@ -52,7 +52,7 @@ public class CenaArtykulu {
             FROM CENA_ARTYKULU
             JOIN ARTYKUL ON ARTYKUL.POLE10 = CENA_ARTYKULU.ID_ARTYKULU
             JOIN MAGAZYN ON MAGAZYN.ID_MAGAZYNU = ARTYKUL.ID_MAGAZYNU
-            LEFT JOIN CENA ON CENA.ID_CENY = CENA_ARTYKULU.ID_CENY AND CENA.ID_FIRMY = MAGAZYN.ID_FIRMY"
+            JOIN CENA ON CENA.ID_CENY = CENA_ARTYKULU.ID_CENY AND CENA.ID_FIRMY = MAGAZYN.ID_FIRMY"
             }
         };
 
