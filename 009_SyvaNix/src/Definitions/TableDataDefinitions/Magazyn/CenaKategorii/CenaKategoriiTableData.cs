@@ -17,16 +17,17 @@ public class CenaKategoriiTableData
     /// <returns>Obiekt TableData zawierający definicję tabeli CENA_KATEGORII</returns>
     public static TableData CreateTableData(int position, List<string> requiredTables)
     {
-        // A category without an export ID keeps its source ID_KATEGORII through IFNULL. A price
+        // A price row whose category has no export ID is skipped by the WHERE clause. A price
         // row without a matching CENA is dropped by the inner join.
         const string query = @"SELECT
-                    IFNULL(KATEGORIA_ARTYKULU.idExport, CENA_KATEGORII.ID_KATEGORII) AS ID_KATEGORII,
+                    KATEGORIA_ARTYKULU.idExport AS ID_KATEGORII,
                     CENA.idExport AS ID_CENY,
                     CENA_KATEGORII.DOMYSLNY_NARZUT AS DOMYSLNY_NARZUT,
                     CENA_KATEGORII.AKT_CEN_PRZY_DOSTAWIE AS AKT_CEN_PRZY_DOSTAWIE
                 FROM CENA_KATEGORII
                 LEFT JOIN KATEGORIA_ARTYKULU ON CENA_KATEGORII.ID_KATEGORII = KATEGORIA_ARTYKULU.ID_KATEGORII
-                JOIN CENA ON CENA.ID_CENY = CENA_KATEGORII.ID_CENY";
+                JOIN CENA ON CENA.ID_CENY = CENA_KATEGORII.ID_CENY
+                WHERE KATEGORIA_ARTYKULU.idExport IS NOT NULL";
         
         // The primary key is the pair ID_KATEGORII and ID_CENY. The unique rule repeats that pair,
         // so each category may hold each price at most once.
