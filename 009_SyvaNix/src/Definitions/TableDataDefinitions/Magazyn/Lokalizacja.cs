@@ -27,10 +27,11 @@ public class Lokalizacja
 
         tableData.ExportQueryBatch = new ExportQueryBatch();
         // ID_MAGAZYNU is taken from MAGAZYN.idExport, so warehouse rows must already carry their
-        // exported ids before this runs. ID_LOKALIZACJA and LOKALIZACJA are not selected; the key
+        // exported ids before this runs. ID_LOKALIZACJA is not selected; the key
         // comes from the identity column.
         tableData.ExportQueryBatch.SqlExport.Query = @"SELECT
                 MAGAZYN.idExport AS ID_MAGAZYNU,
+                LOKALIZACJA.LOKALIZACJA,
                 LOKALIZACJA.OPIS,
                 LOKALIZACJA.NR
             FROM LOKALIZACJA
