@@ -107,7 +107,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
     readonly Dictionary<string, (SelectStatement Select, List<object?[]> Rows, int At)> cursors = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, (string Text, TSqlStatement Statement)> modules = new(StringComparer.OrdinalIgnoreCase);
     List<object?[]>? capture;
-    long fetchStatus = -1;
+    long fetchStatus = -1, rowCount;
     TdsWriter o = new();
     (ushort Status, ushort Cmd, long Count)? pending;
     bool rpc;
@@ -228,6 +228,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
     {
         Flush(true);
         pending = (status, cmd, count);
+        rowCount = count;
     }
 
     void Flush(bool more)
@@ -577,6 +578,7 @@ sealed class Session(StandInServer server, Stream stream) : ICatalog
     {
         "@@FETCH_STATUS" => fetchStatus,
         "@@IDENTITY" => identity,
+        "@@ROWCOUNT" => rowCount,
         "@@VERSION" => "Stand-in SQL Server (not a SQL Server)",
         _ => throw new SqlError(137, $"Must declare the scalar variable \"{name}\".")
     };

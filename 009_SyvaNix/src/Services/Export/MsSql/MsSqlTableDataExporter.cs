@@ -7,6 +7,7 @@ using Shared.Enums;
 using Shared.Services;
 using Shared.Services.Logging;
 using System.Data;
+using System.Globalization;
 using System.Text;
 using SyvaNix.Enums;
 using SyvaNix.Properties;
@@ -318,9 +319,9 @@ namespace SyvaNix.Services.Export.MsSql
                     return $"'{guidValue.ToString()}'";
 
                 default:
-                    // Numbers use ToString() and therefore the current culture. A decimal like 1.5
-                    // may come out as "1,5" under a comma-decimal culture.
-                    return value.ToString(); // Dla liczb i innych bezpiecznych typów
+                    // Numbers use the invariant culture, so a decimal like 1.5 comes out as "1.5"
+                    // under a comma-decimal culture too.
+                    return Convert.ToString(value, CultureInfo.InvariantCulture); // Dla liczb i innych bezpiecznych typów
             }
         }
 
@@ -423,8 +424,9 @@ namespace SyvaNix.Services.Export.MsSql
                     exportedRows.Add(ExportSingleRow(cmd, exportColumnsResult.Value, tableData, rowsResult.Value[i]));
                     transaction.Commit();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    _logService.AddTableLog(LogLevel.Error, string.Format(Resources.MsSqlTableDataExporter_ExportSingleRow_Error, tableData.Name, $"{ex.GetType().Name}: {ex.Message}"), tableData, false);
                     try
                     {
                         // A rollback failure is swallowed so the loop continues with the next row.
@@ -681,9 +683,12 @@ namespace SyvaNix.Services.Export.MsSql
                 }
                 else
                 {
-                    // Without an identity column, the new key is taken as the highest key in the
-                    // table, which matches this row only if its key is the largest.
-                    cmd.CommandText += $";SELECT TOP 1 {primaryKeyName} FROM {tableData.Name} ORDER BY {primaryKeyName} DESC;";
+                    // Without an identity column, the key is taken from the row's own key parameter,
+                    // or else the highest key in the table, and only when a row was inserted.
+                    int pkIndex = exportColumns.IndexOf(primaryKeyName);
+                    cmd.CommandText += pkIndex >= 0
+                        ? $";IF @@ROWCOUNT > 0 SELECT @p{pkIndex};"
+                        : $";IF @@ROWCOUNT > 0 SELECT TOP 1 {primaryKeyName} FROM {tableData.Name} ORDER BY {primaryKeyName} DESC;";
                 }
 
                 // The INSERT returns no result set, so the scalar comes from the trailing SELECT.
