@@ -113,11 +113,11 @@ public class LogService : ILogService
 
     private void AddTableLog(string tableName, LogItem item)
     {
-        // The check-then-add is not atomic, and the inner List is not synchronized, despite the
-        // concurrent dictionary.
+        // The check-then-add is not atomic despite the concurrent dictionary; adds to the inner
+        // List are locked on that list.
         if (_tableLogs.TryGetValue(tableName, out var logs))
         {
-            logs.Add(item);
+            lock (logs) { logs.Add(item); }
         }
         else
         {
@@ -144,8 +144,9 @@ public class LogService : ILogService
     
     public IEnumerable<LogItem> GetTableLogs(string tableName)
     {
-        // Returns the live list, not a copy, so later additions show up in what the caller holds.
-        return _tableLogs.TryGetValue(tableName, out var logs) ? logs : new List<LogItem>();
+        // Returns a snapshot copy, so later additions do not show up in what the caller holds.
+        if (!_tableLogs.TryGetValue(tableName, out var logs)) return new List<LogItem>();
+        lock (logs) { return logs.ToArray(); }
     }
 
     #endregion
