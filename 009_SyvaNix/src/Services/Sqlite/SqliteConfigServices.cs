@@ -521,7 +521,7 @@ namespace SyvaNix.Services.Sqlite
                                 {
                                     var asm = Assembly.LoadFrom(file);
 
-                                    foreach (var t in asm.GetTypes().Where(t => typeof(IPlugin).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract))
+                                    foreach (var t in asm.GetTypes().Where(t => typeof(IPlugin).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
                                     {
                                         if (Activator.CreateInstance(t) is IPlugin cand &&
                                             string.Equals((cand.GetType().Assembly.GetName().Name), pluginAssemblyName, StringComparison.OrdinalIgnoreCase))
@@ -536,12 +536,11 @@ namespace SyvaNix.Services.Sqlite
                                         break;
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
-                                    // One DLL that fails to load or enumerate its types ends the
-                                    // whole search with a failure, even if a later file would have
-                                    // matched.
-                                    return Result.Failure<IPlugin>(string.Format(Properties.Resources.SqlitePluginService_LoadPlugin_AssemblyLoadError, pluginAssemblyName, ex.Message));
+                                    // A DLL that fails to load or enumerate its types is skipped,
+                                    // and the search goes on with the next file.
+                                    continue;
                                 }
                             }
 
