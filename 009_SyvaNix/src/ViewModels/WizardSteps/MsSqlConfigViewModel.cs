@@ -499,7 +499,16 @@ public class MsSqlConfigViewModel : ViewModelBase
                 JOIN [{escapedDb}].sys.columns c ON c.object_id = t.object_id
                 WHERE t.name = 'firma'
                   AND c.name = 'ID_FIRMY'";
-            var hasFirmaTable = (int)await cmd.ExecuteScalarAsync(cancellationToken) > 0;
+            bool hasFirmaTable;
+            try
+            {
+                hasFirmaTable = (int)await cmd.ExecuteScalarAsync(cancellationToken) > 0;
+            }
+            catch (SqlException) when (!cancellationToken.IsCancellationRequested)
+            {
+                // The login cannot read this database, so it is left out of the list.
+                continue;
+            }
 
             // Sources are the inverse of targets: only databases without the firma/ID_FIRMY table
             // are offered. A database therefore appears in exactly one of the two lists.
