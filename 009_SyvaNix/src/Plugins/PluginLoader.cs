@@ -9,7 +9,8 @@ using Application = System.Windows.Application;
 namespace SyvaNix.Plugins
 {
     /// <summary>
-    /// Any load failure shows an error and shuts the application down.
+    /// Any load failure shows an error and shuts the application down; a file that is not a .NET
+    /// assembly, such as a native dependency, is skipped.
     /// </summary>
     public static class PluginLoader
     {
@@ -33,15 +34,17 @@ namespace SyvaNix.Plugins
                 }
                 var assembly = Assembly.LoadFrom(pluginPath);
                 var pluginTypes = assembly.GetTypes()
-                    .Where(t => typeof(IPlugin).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
+                    .Where(t => typeof(IPlugin).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null);
 
                 foreach (var type in pluginTypes)
                 {
-                    // Throws, and lands in the catch below, for a type lacking a public
-                    // parameterless constructor.
                     if (Activator.CreateInstance(type) is IPlugin plugin)
                         return plugin;
                 }
+            }
+            catch (BadImageFormatException)
+            {
+                // Not a .NET assembly, so it holds no plug-in.
             }
             catch (Exception ex)
             {
