@@ -69,6 +69,8 @@ public class ExportTests
         Assert.Equal(["1;1;Kasa wcześniejsza", "2;2;Kasa główna", "3;2;Kasa pomocnicza"], target.Rows("SELECT ID_KASY, ID_FIRMY, NAZWA FROM KASY_FIRMY ORDER BY ID_KASY"));
         Assert.Equal(["1;1;Magazyn stary", "2;2;Magazyn główny", "3;2;Magazyn zewnętrzny"], target.Rows("SELECT ID_MAGAZYNU, ID_FIRMY, NAZWA FROM MAGAZYN ORDER BY ID_MAGAZYNU"));
         Assert.Equal(["1;1;", "11;2;7", "12;2;7"], target.Rows("SELECT ID_KONTRAHENTA, ID_FIRMY, ID_KLASYFIKACJI FROM KONTRAHENT ORDER BY ID_KONTRAHENTA"));
+        // The second contractor names the first as its payer; the first, naming none, pays for itself.
+        Assert.Equal(["1;", "11;11", "12;11"], target.Rows("SELECT ID_KONTRAHENTA, ID_PLATNIKA FROM KONTRAHENT ORDER BY ID_KONTRAHENTA"));
         Assert.Contains(target.Server.ProcedureCalls, c => c.StartsWith("AP_InicjacjaSystemu"));
 
         // Written back to the staging file: idExport and the row statuses, the Warning row as such.

@@ -52,4 +52,21 @@ public class NexoPluginTests
         Assert.Contains("4;20;opak.;;12", Rows("JEDNOSTKA", "ID_JEDNOSTKI", "ID_ARTYKULU", "SKROT", "PRZELICZNIK"));
         Assert.Equal(["1;5901234123457", "1;5901234123464", "2;5901234123457", "2;5901234123464"], Rows("KOD_KRESKOWY", "ID_MAGAZYNU", "KOD_KRESKOWY").Order());
     }
+
+    [Fact]
+    public void SkippingInactiveContractorsKeepsTheActiveOnes()
+    {
+        using var staging = new StagingContext();
+        using var server = new TargetDatabase();
+        staging.SelectPlugin(new InsertNexoImportPlugin.PluginMain(), server.Seed("NEXO", "Nexo.sql"));
+        var parameters = new ParametersViewModel(staging.Context);
+        Assert.True(parameters.LoadParameters().IsSuccess);
+        parameters.Parameters.Single(p => p.ParameterId == "$SkipInactiveContractors").Value = true;
+        parameters.SaveParameters();
+
+        staging.ImportStep();
+
+        // Both contractors are active, so the one with nothing left to settle and no open order is kept too.
+        Assert.Equal([100, 101, 102], staging.Staged("ADRESY_KONTRAHENTA").Select(a => Convert.ToInt32(a["ID_ADRESY_KONTRAHENTA"])).Order());
+    }
 }

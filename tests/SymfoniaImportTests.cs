@@ -38,6 +38,8 @@ public class SymfoniaImportTests
         Assert.Equal(["Społem Kraków Śródmieście", "Jan Kowalski"], staging.Staged("KONTRAHENT").Select(k => (string?)k["NAZWA_PELNA"]));
         Assert.Equal([45.5m, 52m, 12.99m], staging.Staged("CENA_ARTYKULU").Select(c => Number(c["CENA_NETTO"])));
         Assert.Equal([1000m, 500m], staging.Staged("ROZRACHUNEK").Select(r => Number(r["POZOSTALO"])));
+        // The coffee's two extra units are numbered past the global units, each its own.
+        Assert.Equal([10m, 11m, 12m, 13m, 14m], staging.Staged("JEDNOSTKA").Select(j => Number(j["ID_JEDNOSTKI"])).Order());
 
         var cleanup = plugin.BuildPostExportCleanupQueries(staging.Context.ImportContext);
         Assert.Contains("WHERE ID_FIRMY = 12;", cleanup[0].Query);
