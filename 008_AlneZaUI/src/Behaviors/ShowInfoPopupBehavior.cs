@@ -176,8 +176,7 @@ namespace AlneZa.UI.Behaviors
         }
 
         /// <summary>
-        /// The value read into commandToExecute here comes from the same property as the
-        /// command itself, so it is not passed as the argument; the command receives null.
+        /// The command receives null as its argument.
         /// </summary>
         private static void CustomAction(object sender)
         {
@@ -186,7 +185,6 @@ namespace AlneZa.UI.Behaviors
                 var messageForUser = btn.GetValue(InfoConfirmationMessageProperty) as string;
                 var caption = btn.GetValue(InfoConfirmationCaptionProperty) as string;
                 var countDownOK = (int)btn.GetValue(InfoButtonOKProperty);
-                var commandToExecute = btn.GetValue(InfoCommandWithConfirmationProperty);
                 var messageType = btn.GetValue(InfoMessageTypeProperty);
                 var items = btn.GetValue(ItemsProperty) as ObservableCollection<string>;
                 var okText = btn.GetValue(InfoButtonTextProperty) as string;
@@ -218,14 +216,7 @@ namespace AlneZa.UI.Behaviors
                     var executeAction = btn.GetValue(InfoCommandWithConfirmationProperty) as ICommand;
                     if (executeAction != null)
                     {
-                        if (commandToExecute is not null)
-                        {
-                            executeAction.Execute(null);
-                        }
-                        else
-                        {
-                            executeAction.Execute(null);
-                        }
+                        executeAction.Execute(null);
                     }
                 }
             }
