@@ -81,7 +81,7 @@ public class PluginMain : MsSqlImportPluginBase
         var parameterDefinitions = new List<ParameterDefinition>();
         AddBooleanParameters(parameterDefinitions);
         AddDateParametersControl(parameterDefinitions);
-        AddBooleanParameters2(parameterDefinitions);
+        AddExpiryDateSerialNumberParameter(parameterDefinitions);
         AddTextParameter(parameterDefinitions);
         AddComboParameters(parameterDefinitions);
         return parameterDefinitions;
@@ -197,7 +197,7 @@ public class PluginMain : MsSqlImportPluginBase
             ToolTipText = "Zaznacz, aby podczas importu przenieść numerację zamówień (np. zamówień od klientów i do dostawców). W przeciwnym wypadku zamówienia otrzymają nową numerację w systemie Ralsavel."
         });
     }
-    private void AddBooleanParameters2(List<ParameterDefinition> parameterDefinitions)
+    private void AddExpiryDateSerialNumberParameter(List<ParameterDefinition> parameterDefinitions)
     {
         parameterDefinitions.Add(new ParameterDefinition
         {
