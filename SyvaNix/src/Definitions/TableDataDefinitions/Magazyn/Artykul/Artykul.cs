@@ -373,7 +373,8 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                 @ID_KATEGORII INT,
                 @ID_MAGAZYNU INT,
                 @ID_FIRMY INT,
-                @POLE10 VARCHAR(100);
+                @POLE10 VARCHAR(100),
+                @ID_ARTYKULU INT;
 
             DECLARE @WYNIK TABLE
             (
@@ -393,7 +394,8 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                     @ID_KATEGORII = ID_KATEGORII,
                     @ID_MAGAZYNU = ID_MAGAZYNU,
                     @ID_FIRMY = ID_FIRMY,
-                    @POLE10 = POLE10
+                    @POLE10 = POLE10,
+                    @ID_ARTYKULU = ID_ARTYKULU
                 FROM #DANE
                 WHERE RN = @I;
 
@@ -418,7 +420,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                 FROM ARTYKUL
                 JOIN @WYNIK W ON W.ID_ARTYKUL_ZEW_SYS = ARTYKUL.POLE10
                 WHERE TRY_CAST(ARTYKUL.INDEKS_KATALOGOWY AS INT) IS NOT NULL
-                AND ARTYKUL.ID_ARTYKULU = (SELECT ID_ARTYKULU FROM #DANE WHERE RN = @I);
+                AND ARTYKUL.ID_ARTYKULU = @ID_ARTYKULU;
 
                 UPDATE ARTYKUL
                 SET
@@ -426,7 +428,7 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Magazyn.Artykul
                 FROM ARTYKUL
                 JOIN @WYNIK W ON W.ID_ARTYKUL_ZEW_SYS = ARTYKUL.POLE10
                 WHERE TRY_CAST(ARTYKUL.INDEKS_HANDLOWY AS INT) IS NOT NULL
-                AND ARTYKUL.ID_ARTYKULU = (SELECT ID_ARTYKULU FROM #DANE WHERE RN = @I);
+                AND ARTYKUL.ID_ARTYKULU = @ID_ARTYKULU;
 
                 SET @I += 1;
             END
