@@ -40,8 +40,13 @@ public class MsSqlImportTests
         Assert.Equal(2.66m, Convert.ToDecimal(remanent["CENA_ZAKUPU_BRUTTO"]));
         // Both settlements are still open and the employee is active; a customer on an open order
         // brings only its main address, not its mailing one.
-        Assert.All(staging.Staged("ROZRACHUNEK"), r => Assert.Equal(0, Convert.ToInt32(r["CZY_ROZLICZONY"])));
+        // Neither has been repaid yet, so neither has a last repayment date.
+        Assert.All(staging.Staged("ROZRACHUNEK"), r => Assert.Equal((0, 0), (Convert.ToInt32(r["CZY_ROZLICZONY"]), Convert.ToInt32(r["DATA_OST_ROZL"]))));
         Assert.Equal(0, Convert.ToInt32(Assert.Single(staging.Staged("PRACOWNIK"))["ARCHIWUM"]));
         Assert.Equal([2, 3], staging.Staged("ADRESY_KONTRAHENTA").Select(a => Convert.ToInt32(a["ID_ADRESY_KONTRAHENTA"])).Order());
+        // Street with the house number, and no apartment number where there is none.
+        Assert.Equal("Śląska 12", staging.Staged("ADRESY_KONTRAHENTA").Single(a => Convert.ToInt32(a["ID_ADRESY_KONTRAHENTA"]) == 2)["ULICA_LOKAL"]);
+        // An account number kept with its country prefix goes into NUMER_RB as its 26 digits.
+        Assert.Equal("34114020040000300200000002", Assert.Single(staging.Staged("RACHUNEK_KONTRAHENTA"))["NUMER_RB"]);
     }
 }

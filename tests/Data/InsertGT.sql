@@ -33,7 +33,7 @@ CREATE TABLE rb__RachBankowy (rb_Id INT, rb_IdObiektu INT, rb_TypObiektu INT, rb
     rb_Bank VARCHAR(100), rb_IdWaluty VARCHAR(3), rb_Podstawowy BIT, rb_Status CHAR(1), rb_RachunekVAT BIT, rb_IndywidualnyPodatkowy BIT);
 INSERT INTO rb__RachBankowy VALUES
  (1, 3, 0, '12 1020 1026 0000 0102 0000 0001', '12102010260000010200000001', 1, 'Rachunek główny', 'Bank Pierwszy', 'PLN', 1, 'N', 0, 0),
- (2, 10, 1, '34 1140 2004 0000 3002 0000 0002', '34114020040000300200000002', 1, 'Rachunek Kowalskiego', 'Bank Żółty', 'PLN', 1, 'N', 0, 0),
+ (2, 10, 1, 'PL34 1140 2004 0000 3002 0000 0002', 'PL34114020040000300200000002', 1, 'Rachunek Kowalskiego', 'Bank Żółty', 'PLN', 1, 'N', 0, 0),
  (3, 20, 2, '56 1020 1026 0000 0102 0000 0003', '56102010260000010200000003', 1, NULL, 'Bank Pierwszy', 'PLN', 1, 'N', 0, 0),
  (4, 30, 3, '78 1010 1371 0000 2222 0000 0004', '78101013710000222200000004', 1, 'Rachunek US', 'NBP', 'PLN', 1, 'N', 0, 0);
 CREATE TABLE pr_Pracownik (pr_Id INT, pr_Imie VARCHAR(30), pr_Imie2 VARCHAR(30), pr_Nazwisko VARCHAR(40), pr_NazwiskoRodowe VARCHAR(40), pr_ImieOjca VARCHAR(30), pr_ImieMatki VARCHAR(30),

@@ -19,8 +19,8 @@ namespace InsertGTImportPlugin.Definitions.Kontrahent
         /// <summary>
         /// The options are substituted as text. Anything other than 'true', in any letter case,
         /// counts as off. DATA_OD and RODO_DATA are day counts from 1800-12-28 to the run date, and
-        /// GETDATE() makes them differ between runs. ULICA_LOKAL adds the house number twice, once
-        /// bare and once after ', ', and is cut to 50 characters. NEWID() gives a new GUID on every
+        /// GETDATE() makes them differ between runs. ULICA_LOKAL adds the house number, then the
+        /// apartment number after ', ', and is cut to 50 characters. NEWID() gives a new GUID on every
         /// run, so repeated imports never reuse the same GUID.
         /// </summary>
         public string SelectSql => 
@@ -37,7 +37,7 @@ namespace InsertGTImportPlugin.Definitions.Kontrahent
                     CAST(pa_KodPanstwaISO AS VARCHAR(3)) AS SYM_KRAJU,
                     CAST(adr_Kod AS VARCHAR(20)) AS KOD_POCZTOWY,
                     CAST(adr_Miejscowosc AS VARCHAR(50)) AS MIEJSCOWOSC,
-                    CAST(CONCAT(LTRIM(RTRIM(adr_Ulica)), ' ', IIF(LTRIM(RTRIM(adr_NrDomu)) <> '', LTRIM(RTRIM(adr_NrDomu)),''), IIF(LTRIM(RTRIM(adr_NrDomu)) <> '', ', '+LTRIM(RTRIM(adr_NrDomu)),'')) AS VARCHAR(50)) AS ULICA_LOKAL,
+                    CAST(CONCAT(LTRIM(RTRIM(adr_Ulica)), ' ', IIF(LTRIM(RTRIM(adr_NrDomu)) <> '', LTRIM(RTRIM(adr_NrDomu)),''), IIF(LTRIM(RTRIM(adr_NrLokalu)) <> '', ', '+LTRIM(RTRIM(adr_NrLokalu)),'')) AS VARCHAR(50)) AS ULICA_LOKAL,
                     CAST(ISNULL(woj_Nazwa, '') AS VARCHAR(30)) AS WOJEWODZTWO,
                     CAST(adr_NIP AS VARCHAR(30)) AS NIP,
                     CAST(adr_Powiat AS VARCHAR(50)) AS POWIAT,

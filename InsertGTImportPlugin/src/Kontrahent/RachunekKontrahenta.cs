@@ -17,7 +17,8 @@ public class RachunekKontrahenta : ISqlTableDefinition
     /// The account number is split by position. If it starts with two letters, those letters are
     /// skipped and characters 3-4 become LK, with the rest from position 5 becoming NUMER_RACHUNKU.
     /// Otherwise the first two characters are LK and the rest from position 3 is the number. For
-    /// example, "PL12345..." gives LK "12" and a number starting "345". NAME falls back to the full
+    /// example, "PL12345..." gives LK "12" and a number starting "345". NUMER_RB is the number
+    /// without the two letters, so "PL12345..." gives "12345...". NAME falls back to the full
     /// normalised number when no bank name is set. The date token only serves to detect 1900 here:
     /// no branch compares document issue dates, so any other date leaves only the finance branch
     /// and the document branch. As in the other queries, those two branches ignore the tax-id and
@@ -52,7 +53,7 @@ public class RachunekKontrahenta : ISqlTableDefinition
             CAST(0 AS TINYINT) AS RODO_ZANONIMIZOWANY,
             CAST(0 AS TINYINT) AS PP_BLOKADA,
             CAST(rb_IBAN AS TINYINT) AS NRB,
-            CAST(rb_NumerZnormalizowany AS VARCHAR(26)) AS NUMER_RB,
+            CAST(IIF(rb_NumerZnormalizowany LIKE '[A-Z][A-Z]%', SUBSTRING(rb_NumerZnormalizowany, 3, LEN(rb_NumerZnormalizowany)), rb_NumerZnormalizowany) AS VARCHAR(26)) AS NUMER_RB,
             CAST(0 AS TINYINT) AS RACHUNEK_VAT
         FROM  
             rb__RachBankowy

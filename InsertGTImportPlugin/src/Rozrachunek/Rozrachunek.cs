@@ -164,7 +164,7 @@ public class Rozrachunek : ISqlTableDefinition
                     CAST(NULL AS NUMERIC(18,0)) AS ID_ZAMOWIENIA,
                     CAST(0 AS INT) AS APLIKACJA_STATUS,
                     CAST(0 AS NUMERIC(18,0)) AS ID_ETYKIETY,
-                    CAST(DATEDIFF(DAY, '1800-12-28', ISNULL(nzf_DataOstatniejSplaty, 0)) AS INT) AS DATA_OST_ROZL,
+                    CAST(ISNULL(DATEDIFF(DAY, '1800-12-28', nzf_DataOstatniejSplaty), 0) AS INT) AS DATA_OST_ROZL,
                     CAST(
                          CASE 
                          WHEN nzf_Typ = 39 AND RB_POD.rb_NumerZnormalizowany <> '' AND RB_POD.rb_NumerZnormalizowany IS NOT NULL THEN ISNULL(RB_POD.rb_Id, 0)
