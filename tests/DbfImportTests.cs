@@ -66,6 +66,22 @@ public class DbfImportTests
     }
 
     [Fact]
+    public void ContractorOptionsAreReadAsFlags()
+    {
+        using var staging = new StagingContext();
+        Write(Path.Combine(staging.Folder, "Kontrahenci.dbf"),
+            [new("LP", 'N', 5), new("SYMBOL_KON", 'C', 20), new("LIMIT", 'C', 10), new("NIP", 'C', 13), new("PROP_PROCE", 'N', 5, 2), new("OPCJE_KONT", 'N', 3)],
+            [1, "HURT", "", "", 0, 18], [2, "SKLEP", "", "", 0, 20]);
+        var config = new DbfConnectionConfig { BaseFolder = staging.Folder, Separator = ';', TableFiles = TableDataExtensions.FileNames(("KONTRAHENT", "Kontrahenci.dbf")) };
+        staging.SelectPlugin(new PluginMain(), config);
+
+        var kontrahent = staging.Execute("KONTRAHENT");
+
+        // 18 is a blocked supplier, 20 a blocked customer.
+        Assert.Equal(["1;0;1", "0;1;1"], kontrahent.Rows.Select(r => string.Join(";", new[] { "DOSTAWCA", "ODBIORCA", "ZABLOKOWANY" }.Select(c => kontrahent.Value(r, c)))));
+    }
+
+    [Fact]
     public void MissingSourceColumnIsLoggedForEveryRow()
     {
         using var staging = new StagingContext();

@@ -35,8 +35,8 @@ public class Kontrahent : IDbfTableDefinition, IFileTableDefinition
     };
 
     /// <summary>
-    /// The option values are compared as whole numbers, not as bit flags. Only 6 marks a contractor
-    /// as both supplier and customer, and a value such as 18 sets none of the three flags.
+    /// The option values are bit flags: 6 marks a contractor as both supplier and customer, and 18
+    /// a blocked supplier.
     /// </summary>
     private const int OpcjeDostawca = 2;
 
@@ -140,9 +140,9 @@ public class Kontrahent : IDbfTableDefinition, IFileTableDefinition
         // A null option value converts to 0, so it leaves all three flags at 0.
         var options = Convert.ToInt32(row[optionsIndex]);
 
-        row[columnIndex["DOSTAWCA"]] = options is OpcjeDostawca or OpcjeDostawcaOdbiorca ? 1 : 0;
-        row[columnIndex["ODBIORCA"]] = options is OpcjeOdbiorca or OpcjeDostawcaOdbiorca ? 1 : 0;
-        row[columnIndex["ZABLOKOWANY"]] = options == OpcjeZablokowany ? 1 : 0;
+        row[columnIndex["DOSTAWCA"]] = (options & OpcjeDostawca) == OpcjeDostawca ? 1 : 0;
+        row[columnIndex["ODBIORCA"]] = (options & OpcjeOdbiorca) == OpcjeOdbiorca ? 1 : 0;
+        row[columnIndex["ZABLOKOWANY"]] = (options & OpcjeZablokowany) == OpcjeZablokowany ? 1 : 0;
     }
 
     private static void SetTypValue(object[] row, Dictionary<string, int> columnIndex)
