@@ -187,6 +187,30 @@ public class ExportTests
     }
 
     [Fact]
+    public async Task CompanyAccountPointsAtItsBankAsTheTargetNumbersIt()
+    {
+        using var staging = new StagingContext();
+        using var target = Target(staging);
+        target.CreateTable(staging.Table("BANKI"));
+        target.CreateTable(staging.Table("RACHUNEK_FIRMY"));
+        target.Execute("INSERT INTO BANKI (ID_BANKU, SYMBOL, NUMER_BANKU) VALUES (40, 'PKO', '10201026')");
+        staging.SelectPlugin(new PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
+        staging.ImportAndVerify("FIRMA");
+        var valid = (int)RowStatus.Valid;
+        Assert.True(staging.Context.SqliteService.ExecuteQuery(
+            $"INSERT INTO BANKI (ID_BANKU, SYMBOL, NUMER_BANKU, RowStatus) VALUES (1, 'ING', '10501445', {valid});"
+            + "INSERT INTO RACHUNEK_FIRMY (ID_RACHUNKU, ID_FIRMY, ID_BANKU, NUMER_RACHUNKU, GUID_RODO_RACHUNEK_FIRMY, RODO_DATA, RODO_ZANONIMIZOWANY, RowStatus)"
+            + $" VALUES (1, 1, 1, '10501445000000001234567890', '6F9619FF-8B86-D011-B42D-00C04FC964FD', 0, 0, {valid});").IsSuccess);
+        staging.Table("BANKI").TableStatus = staging.Table("RACHUNEK_FIRMY").TableStatus = TableStatus.Verified;
+
+        await staging.Export();
+
+        // The bank is added past the target's 40; the account names it by that id.
+        Assert.Equal(["40;10201026", "41;10501445"], target.Rows("SELECT ID_BANKU, NUMER_BANKU FROM BANKI ORDER BY ID_BANKU"));
+        Assert.Equal(["2;41"], target.Rows("SELECT ID_FIRMY, ID_BANKU FROM RACHUNEK_FIRMY"));
+    }
+
+    [Fact]
     public async Task ArticlesImportedFromInsertGtGoOutWithTheirUnitsBarCodesPricesDescriptionsAndStockTaking()
     {
         using var staging = new StagingContext();
@@ -198,6 +222,8 @@ public class ExportTests
             target.Execute("DROP TABLE " + name);
             target.CreateTable(staging.Table(name), ("ID_ARTYKULU", "NUMERIC(18,0)"));
         }
+        // Prices of company 1: the new ones are numbered past 12, the highest, though not as text.
+        target.Execute("INSERT INTO CENA (ID_CENY, ID_FIRMY, NAZWA) VALUES ('9', 1, 'Detaliczna'), ('12', 1, 'Hurtowa')");
         // The target ERP's stock-taking procedure as a plain one: a new document, its id handed back through the first parameter.
         target.CreateTable(staging.Table("REM_ARTYKUL"), ("ID_POZYCJI", "NUMERIC(18,0)"), ("ID_ARTYKULU", "NUMERIC(18,0)"), ("ID_KATEGORII", "NUMERIC(18,0)"),
             ("ID_DOK_MAG_OLD", "NUMERIC(18,0)"), ("ID_POZ_DOK_MAG", "NUMERIC(18,0)"));
@@ -210,6 +236,7 @@ public class ExportTests
 
         await staging.Export();
 
+        Assert.Equal(["13;4", "14;4"], target.Rows("SELECT ID_CENY, ID_FIRMY FROM CENA WHERE ID_FIRMY <> 1"));
         // ARTYKUL's post-export commands ran (its table variable among them); each article of both warehouses got its id.
         Assert.All(articles, name => Assert.Equal(TableStatus.Exported, staging.Context.SqliteService.LoadAllTableStatuses().Value[name]));
         Assert.Equal<object>([1L, 2L, 3L, 4L, 5L, 6L], staging.Staged("ARTYKUL").Select(a => a["idExport"]!));

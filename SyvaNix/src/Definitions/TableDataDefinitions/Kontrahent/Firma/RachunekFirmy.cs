@@ -57,12 +57,12 @@ namespace SyvaNix.Definitions.TableDataDefinitions.Kontrahent.Firma
             // no parameter, and ids are not offset.
             ExportQueryBatch exportQueryBatch = new ExportQueryBatch();
             // The LEFT JOIN keeps accounts with no matching bank. COALESCE then stores 0 as
-            // ID_BANKU. ID_BANKU is filled from BANKI.NUMER_BANKU, not from the source bank id.
+            // ID_BANKU. ID_BANKU is the bank's target id, which the BANKI export wrote to idExport.
             // The inner JOIN on FIRMA drops accounts whose company is missing, and idExport
             // supplies the target company id.
             exportQueryBatch.SqlExport.Query = @"SELECT
                 FIRMA.idExport AS ID_FIRMY,
-                COALESCE(CAST(BANKI.NUMER_BANKU AS NUMERIC(18,0)),0) AS ID_BANKU,
+                COALESCE(BANKI.idExport,0) AS ID_BANKU,
                 RACHUNEK_FIRMY.SYM_WALUTY,
                 RACHUNEK_FIRMY.NUMER_RACHUNKU,
                 RACHUNEK_FIRMY.LK,

@@ -73,7 +73,7 @@ public class Cena
         {
             PreExportSqlQueries = new List<ExportQueryCommand>
             {
-                new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(ID_CENY), 0) AS MaxIdCeny FROM CENA;")
+                new ExportQueryCommand(ExportQuerySource.MsSQL, "SELECT ISNULL(MAX(CAST(ID_CENY AS NUMERIC(18,0))), 0) AS MaxIdCeny FROM CENA;")
             },
             SqlExport = new ExportQueryCommand(ExportQuerySource.SQLite, query, "[0]['MaxIdCeny']")
         };
