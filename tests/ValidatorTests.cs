@@ -1,13 +1,16 @@
 using Shared.DataStructures;
 using Shared.Enums;
 using Shared.Services.Validators;
+using SyvaNix.Services;
 using SyvaNix.Services.Validators;
+using SyvaNix.Tests.Support;
 using Xunit;
 
 namespace SyvaNix.Tests;
 
 /// <summary>
-/// The validators' checksum and format rules, on a one-column table.
+/// The validators' checksum and format rules, on a one-column table; the links to them that the
+/// staging file keeps per row.
 /// </summary>
 public class ValidatorTests
 {
@@ -48,6 +51,20 @@ public class ValidatorTests
         };
 
         Assert.Equal(expected, Check(validator, column, value));
+    }
+
+    [Fact]
+    public void RowDeletedInThePreviewTakesItsValidatorLinksAlong()
+    {
+        using var staging = new StagingContext();
+        staging.SelectPlugin(new CsvImportPlugin.PluginMain(), StagingContext.CsvSource(StagingContext.CsvTables));
+        staging.ImportAndVerify("KONTRAHENT");
+        var kontrahent = staging.Table("KONTRAHENT");
+        var warning = new TableDataService(staging.Context).LoadTableRows(kontrahent).Value.Single(r => r.RowStatus == RowStatus.Warning);
+
+        Assert.True(staging.Context.SqliteService.UpdateRows(kontrahent, [], [new Dictionary<string, object> { ["idLocal"] = warning[0] }]).IsSuccess);
+
+        Assert.Empty(staging.Context.SqliteService.ExecuteQuery("SELECT RowId FROM RowValidators").Value);
     }
 
     [Fact]

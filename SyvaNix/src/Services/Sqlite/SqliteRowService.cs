@@ -602,7 +602,7 @@ namespace SyvaNix.Services.Sqlite
                         cmd.CommandText =
                             $"DELETE FROM RowValidators " +
                             $"WHERE TableName = @tn " +
-                            $"AND RowId IN (SELECT rowid FROM \"{tableName}\" WHERE \"Id\" IN ({paramBuilder}));";
+                            $"AND RowId IN (SELECT rowid FROM \"{tableName}\" WHERE \"idLocal\" IN ({paramBuilder}));";
 
                         cmd.ExecuteNonQuery();
                     }
