@@ -38,9 +38,8 @@ public class MsSqlImportTests
         // as 2.46 in the DECIMAL(18,2) column of #ProcResult before the gross price is worked out from it.
         Assert.Equal(["Ćwiartka", "km", "Opak.", "Paleta", "szt."], staging.Staged("JEDNOSTKA").OrderBy(j => Convert.ToInt32(j["ID_JEDNOSTKI"])).Select(j => j["NAZWA"]));
         Assert.Equal(2.66m, Convert.ToDecimal(remanent["CENA_ZAKUPU_BRUTTO"]));
-        // Both settlements are still open and the employee is active; a customer on an open order
-        // brings only its main address, not its mailing one.
-        // Neither has been repaid yet, so neither has a last repayment date.
+        // Both settlements are still open, never repaid (no last repayment date), and the employee is
+        // active; a customer on an open order brings only its main address, not its mailing one.
         Assert.All(staging.Staged("ROZRACHUNEK"), r => Assert.Equal((0, 0), (Convert.ToInt32(r["CZY_ROZLICZONY"]), Convert.ToInt32(r["DATA_OST_ROZL"]))));
         Assert.Equal(0, Convert.ToInt32(Assert.Single(staging.Staged("PRACOWNIK"))["ARCHIWUM"]));
         Assert.Equal([2, 3], staging.Staged("ADRESY_KONTRAHENTA").Select(a => Convert.ToInt32(a["ID_ADRESY_KONTRAHENTA"])).Order());
