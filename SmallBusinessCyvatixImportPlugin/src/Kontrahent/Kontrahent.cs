@@ -42,8 +42,6 @@ public class Kontrahent : IDbfTableDefinition, IFileTableDefinition
 
     private const int OpcjeOdbiorca = 4;
 
-    private const int OpcjeDostawcaOdbiorca = 6;
-
     private const int OpcjeZablokowany = 16;
 
     public string Name
